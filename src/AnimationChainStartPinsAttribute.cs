@@ -1,0 +1,13 @@
+using UnityEngine;
+using System;
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using LitJSON; // uses litjson. http://litjson.sourceforge.net/doc/LitJSON.html
+
+/// <summary>
+/// Empty marker attribute; it carries no data, only its presence matters.
+/// </summary>
+public class AnimationChainStartPinsAttribute : System.Attribute
+{
+  
+}
