@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
-using LitJSON; // uses litjson. http://litjson.sourceforge.net/doc/LitJSON.html
+using LitJson; // uses litjson. http://litjson.sourceforge.net/doc/LitJSON.html
 
 /// <summary>
 /// Empty marker attribute; it carries no data, only its presence matters.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Braveland.Book1.Gameplay;
 using Braveland.GameData;
 using UnityEngine;
 

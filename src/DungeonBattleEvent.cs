@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RalteNex;
+using PPTech;
 using LitJson;
 using Braveland.GameData;
 using Braveland;

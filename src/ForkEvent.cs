@@ -1,4 +1,4 @@
-using RalteNex;
+using PPTech;
 using System.Collections;
 using UnityEngine;
 

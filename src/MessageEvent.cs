@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using RalteNex;
+using PPTech;
 
 public class MessageEvent : NodeEvent
 {

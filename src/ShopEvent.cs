@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using LitJson;
-using RalteNex.ConfAccess;
-using RalteNex;
+using PPTech;
 using Braveland;
 using Braveland.GameData;
 

@@ -1,7 +1,7 @@
-using RalteNex;
+using LitJson;
 using System;
 
-namespace GameData
+namespace Braveland.GameData
 {
 	/// <summary>
 	/// Fixed array of five attribute values. IsDirty is set on every write and never cleared here,
@@ -16,6 +16,8 @@ namespace GameData
 		/// out of range.
 		/// </summary>
 		private int[] attrs = new int[5];
+
+		public PlayerAttributes(Player owner) {}
 	
 		public int this[PlayerAttribute attr]
 		{
@@ -43,16 +45,16 @@ namespace GameData
 			}
 		}
 
-		public ElementaryType ToElementary()
+		public JValue ToElementary()
 		{
-			var data = new ElementaryDictionary();
+			var data = new JObject();
 			foreach (PlayerAttribute attr in Enum.GetValues(typeof(PlayerAttribute))) {
 				data[attr.ToString().ToLowerInvariant()] = attrs[(int)attr];
 			}
 			return data;
 		}
 
-		public void FromElementary(ElementaryType data)
+		public void FromElementary(JValue data)
 		{
 			foreach (PlayerAttribute attr in Enum.GetValues(typeof(PlayerAttribute))) {
 				// Attributes missing from the data read as 0. Keys are the lower-case enum names,

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using RalteNex;
+using PPTech;
 using Braveland.GameData;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using RalteNex;
+using PPTech;
 using System;
 using Braveland.GameData;
 using UnityEngine;

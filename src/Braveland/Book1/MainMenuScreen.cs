@@ -1,5 +1,5 @@
 using Braveland.GameData;
-using RalteNex;
+using PPTech;
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using RalteNex;
+using PPTech;
 using Braveland.GameData;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using RalteNex;
+using PPTech;
 using UnityEngine;
 
 namespace Braveland.Book1 {

@@ -154,7 +154,7 @@ namespace Braveland.GameData
                 // This reads from Save.Current.Player, not from this instance, so the state
                 // reflects whichever player is current.
                 Item item = Save.Current.Player.GetEquippedItem(ItemSlots[i]);
-                if (!item || RalteNex.PPText.IsNullOrWhiteSpace(item.stateTag))
+                if (!item || PPTech.PPText.IsNullOrWhiteSpace(item.stateTag))
                     continue;
                 // Only the presence of the key matters here; the stored value is a placeholder.
                 state[item.stateTag] = Utilities.DummyValue;

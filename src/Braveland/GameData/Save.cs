@@ -43,13 +43,13 @@ namespace Braveland.GameData
 			_isLocal = local;
 			if (_productId == 0)
 			{
-				_player = new Player(slotCount, maxStars);
+				_player = new Braveland.Book1.GameData.Player(slotCount, maxStars);
 				_progress = new Progress();
 			}
 
 			if (_player == null)
 			{
-				_player = new Player(slotCount, maxStars);
+				_player = new Braveland.Book1.GameData.Player(slotCount, maxStars);
 				_progress = new Progress();
 			}
 		}

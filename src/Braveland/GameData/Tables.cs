@@ -1,5 +1,4 @@
 using PPTech;
-using PPTech.TLConstruct;
 using UnityEngine;
 
 namespace Braveland.GameData

@@ -1,5 +1,5 @@
 using System;
-using RalteNex;
+using PPTech;
 using LitJson;
 
 namespace Braveland.Book1.GameData {

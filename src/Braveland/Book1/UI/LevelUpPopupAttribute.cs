@@ -1,6 +1,6 @@
 using Braveland.Book1.GameData;
 using Braveland.GameData;
-using RalteNex;
+using PPTech;
 using UnityEngine;
 
 namespace Braveland.Book1.UI

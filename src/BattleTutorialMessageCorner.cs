@@ -1,0 +1,18 @@
+using System;
+
+/// <summary>
+/// A tutorial message anchored by a corner, flipped by right and down.
+/// </summary>
+public class BattleTutorialMessageCorner : BattleTutorialMessage
+{
+	public bool right;
+	public bool down;
+
+	/// <summary>
+	/// Keeps the battle waiting until the message is dismissed or the time is up, then closes it.
+	/// </summary>
+	public BattleTutorialState WaitTutorial(float seconds)
+	{
+		throw new NotImplementedException();
+	}
+}

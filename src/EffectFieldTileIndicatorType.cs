@@ -1,0 +1,7 @@
+public enum EffectFieldTileIndicatorType
+{
+	Damage,
+	Defense,
+	Initiative,
+	Speed
+}

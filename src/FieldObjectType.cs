@@ -1,0 +1,5 @@
+public enum FieldObjectType
+{
+	Creature,
+	Placeable
+}

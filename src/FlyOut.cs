@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// A rising number over a tile; it moves only while enabled, which FieldTile uses to space
+/// flyouts out.
+/// </summary>
+public class FlyOut : MonoBehaviour
+{
+	public PPOpacityController opacityController;
+	public float speed;
+
+	public float travelled { get; private set; }
+
+	void Update()
+	{
+		float step = speed * Time.deltaTime;
+		Vector3 p = transform.position;
+		p.y += step;
+		transform.position = p;
+		travelled += step;
+	}
+}

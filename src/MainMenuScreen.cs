@@ -1,0 +1,48 @@
+using System;
+using System.Collections;
+using Braveland.GameData;
+using UnityEngine;
+
+/// <summary>
+/// The book's main menu. Books hook in through ConfigureSpecial (first, before any save is read),
+/// EnablePanelSpecial (for each panel shown) and StartSpecial (once the menu is visible).
+/// </summary>
+public class MainMenuScreen : MonoBehaviour
+{
+	public PPBackgroundArea background;
+
+	public PPButtonBase settingsButton;
+
+	public MainMenuPanel panel;
+
+	protected virtual void ConfigureSpecial()
+	{}
+
+	protected virtual IEnumerator StartSpecial()
+	{
+		yield break;
+	}
+
+	protected virtual void EnablePanelSpecial(MainMenuPanel panel)
+	{}
+
+	private IEnumerator Start()
+	{
+		ConfigureSpecial();
+		GlobalSingleton<PPSoundManager>.current.PlayMusic(ProductsManager.CurrentProduct.MusicMenu, true);
+		LoaderMain loader = Loader.FinishLoadingMain();
+		panel.gameObject.SetActive(true);
+		panel.startButton.Tap = OnStartTap;
+		EnablePanelSpecial(panel);
+		yield return loader.Hide();
+		yield return StartCoroutine(StartSpecial());
+	}
+
+	/// <summary>
+	/// Save slots and the new game are written by a later issue.
+	/// </summary>
+	private void OnStartTap(PPButtonBase button)
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Answer of a PromptPopup; None until the player answers.
+/// </summary>
+public enum PromptPopupResult
+{
+	None,
+	Yes,
+	No
+}

@@ -1,0 +1,174 @@
+// Stand-in for the engine's GameObject: a named, activatable node holding components, with a Transform.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> _components = new List<Component>();
+		internal bool _active = true;
+		internal bool _asset;
+		internal bool _keep;
+		private readonly Transform _transform;
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			_transform = new Transform();
+			Attach(_transform);
+			Host._live.Add(this);
+		}
+
+		public Transform transform { get { return _transform; } }
+
+		public int layer { get; set; }
+
+		public bool activeSelf { get { return _active; } }
+
+		public bool activeInHierarchy { get { return _active && (_transform._parent is null || _transform._parent._gameObject.activeInHierarchy); } }
+
+		/// <summary>Activation sends Awake to the components that have not had it.</summary>
+		public void SetActive(bool value)
+		{
+			_active = value;
+			if (value)
+			{
+				Host.Awaken(this);
+			}
+		}
+
+		internal void Attach(Component c)
+		{
+			c._gameObject = this;
+			_components.Add(c);
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			T c = (T)Activator.CreateInstance(typeof(T), true);
+			Attach(c);
+			if (c is MonoBehaviour b && Host.Messaged(this))
+			{
+				Host.Wake(b);
+			}
+			return c;
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (Component c in _components)
+			{
+				if (c is T t)
+				{
+					return t;
+				}
+			}
+			return default(T);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			List<T> found = new List<T>();
+			Collect(found, true, false);
+			return found.ToArray();
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive = false)
+		{
+			T[] found = GetComponentsInChildren<T>(includeInactive);
+			return found.Length > 0 ? found[0] : default(T);
+		}
+
+		/// <summary>This object and its descendants in hierarchy order; inactive objects are skipped unless asked for.</summary>
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		{
+			List<T> found = new List<T>();
+			if (includeInactive || activeInHierarchy)
+			{
+				Collect(found, includeInactive, true);
+			}
+			return found.ToArray();
+		}
+
+		private void Collect<T>(List<T> found, bool includeInactive, bool deep)
+		{
+			foreach (Component c in _components)
+			{
+				if (c is T t)
+				{
+					found.Add(t);
+				}
+			}
+			if (deep)
+			{
+				foreach (Transform child in _transform._children)
+				{
+					if (includeInactive || child._gameObject._active)
+					{
+						child._gameObject.Collect(found, includeInactive, true);
+					}
+				}
+			}
+		}
+
+		/// <summary>Calls the named method (any accessibility, 0 or 1 parameter) on every MonoBehaviour of this object.</summary>
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			Host.Send(this, methodName, value, options, false);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			Host.Send(this, methodName, null, options, false);
+		}
+
+		/// <summary>SendMessage on this object and its active descendants.</summary>
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			Host.Send(this, methodName, value, options, true);
+		}
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
+		{
+			Host.Send(this, methodName, null, options, true);
+		}
+
+		/// <summary>Finds a live active object by name, or by a path "A/B/C" of names (a leading "/" starts at a root).</summary>
+		public static GameObject Find(string name)
+		{
+			string[] parts = name.Split('/');
+			int first = name.StartsWith("/") ? 1 : 0;
+			foreach (GameObject go in Host._live)
+			{
+				if (go.name != parts[first] || !go.activeInHierarchy || first == 1 && !(go._transform._parent is null))
+				{
+					continue;
+				}
+				GameObject found = go;
+				for (int i = first + 1; !(found is null) && i < parts.Length; i++)
+				{
+					GameObject next = null;
+					foreach (Transform child in found._transform._children)
+					{
+						if (child._gameObject._active && child._gameObject.name == parts[i])
+						{
+							next = child._gameObject;
+							break;
+						}
+					}
+					found = next;
+				}
+				if (!(found is null))
+				{
+					return found;
+				}
+			}
+			return null;
+		}
+	}
+}
