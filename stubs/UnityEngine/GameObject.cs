@@ -28,8 +28,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public bool activeSelf { get { return _active; } }
-
 		public bool activeInHierarchy { get { return _active && (_transform._parent is null || _transform._parent._gameObject.activeInHierarchy); } }
 
 		/// <summary>Activation sends Awake to the components that have not had it.</summary>

@@ -76,6 +76,7 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Screen.width and Screen.height (1024 x 768 after Reset).</summary>
 		public static void SetScreen(int width, int height)
 		{
 			Screen.width = width;
@@ -96,6 +97,7 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Start for what is new, Update, coroutines, LateUpdate, WaitForEndOfFrame, pending destroys, pending load.</summary>
 		public static void Frame()
 		{
 			_frame++;
@@ -138,7 +140,8 @@ namespace UnityEngine
 			_routines.RemoveAll(c => c._done);
 		}
 
-		/// <summary>Destroys every live object (OnDestroy sent) and forgets scenes, prefabs, coroutines, time and errors.</summary>
+		/// <summary>Destroys every live object (OnDestroy sent) and forgets scenes, prefabs, coroutines, time, pending load,
+		/// screen size, Social.Active and errors. The data folder and the Random seed stay.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in roots)

@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		public static Vector2 zero { get { return new Vector2(0, 0); } }
 
-		public static Vector2 one { get { return new Vector2(1, 1); } }
-
 		public static implicit operator Vector2(Vector3 v)
 		{
 			return new Vector2(v.x, v.y);
@@ -28,10 +26,6 @@ namespace UnityEngine
 			return new Vector3(v.x, v.y, 0);
 		}
 
-		public override string ToString()
-		{
-			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")";
-		}
 	}
 
 	public struct Vector3
@@ -68,16 +62,6 @@ namespace UnityEngine
 		public static Vector3 operator *(float d, Vector3 a)
 		{
 			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
-
-		public static Vector3 operator *(Vector3 a, float d)
-		{
-			return d * a;
-		}
-
-		public override string ToString()
-		{
-			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")";
 		}
 	}
 
@@ -157,7 +141,7 @@ namespace UnityEngine
 		public float b;
 		public float a;
 
-		public Color(float r, float g, float b, float a = 1)
+		private Color(float r, float g, float b, float a = 1)
 		{
 			this.r = r;
 			this.g = g;
@@ -170,8 +154,6 @@ namespace UnityEngine
 		public static Color blue { get { return new Color(0, 0, 1); } }
 
 		public static Color black { get { return new Color(0, 0, 0); } }
-
-		public static Color white { get { return new Color(1, 1, 1); } }
 	}
 
 	public struct Bounds
@@ -184,8 +166,6 @@ namespace UnityEngine
 			this.center = center;
 			this.size = size;
 		}
-
-		public Vector3 min { get { return center - 0.5f * size; } }
 
 		public Vector3 max { get { return center + 0.5f * size; } }
 	}
@@ -217,14 +197,9 @@ namespace UnityEngine
 			return value < min ? min : value > max ? max : value;
 		}
 
-		public static float Clamp(float value, float min, float max)
-		{
-			return value < min ? min : value > max ? max : value;
-		}
-
 		public static float Clamp01(float value)
 		{
-			return Clamp(value, 0f, 1f);
+			return value < 0 ? 0 : value > 1 ? 1 : value;
 		}
 
 		public static float Abs(float f)

@@ -10,9 +10,9 @@ namespace UnityEngine
 	{
 		public float orthographicSize { get; set; } = 5;
 
-		public int cullingMask { get; set; } = -1;
+		public int cullingMask { get; } = -1;
 
-		public float depth { get; set; }
+		public float depth { get; }
 
 		public float aspect { get { return Screen.width / (float)Screen.height; } }
 
