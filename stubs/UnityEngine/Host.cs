@@ -65,6 +65,9 @@ namespace UnityEngine
 		/// <summary>The live root objects in creation order.</summary>
 		public static IEnumerable<GameObject> roots { get { return _live.FindAll(go => go.transform._parent is null); } }
 
+		/// <summary>The children of an object, in order.</summary>
+		public static IEnumerable<GameObject> Children(GameObject go) { return go.transform._children.ConvertAll(t => t._gameObject); }
+
 		/// <summary>The data folder (Application.persistentDataPath); setting it makes PlayerPrefs reload from there.</summary>
 		public static string dataPath
 		{
