@@ -5,7 +5,11 @@ using UnityEngine;
 
 public enum BattleScenePlayerAction
 {
-	None
+	None,
+	Move,
+	Action,
+	Special,
+	EndTurn
 }
 
 /// <summary>

@@ -1,5 +1,6 @@
-using System;
+using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 public enum BattleTutorialPhase
 {
@@ -23,10 +24,39 @@ public enum BattleTutorialCommand
 public class BattleTutorial
 {
 	readonly IEnumerator<BattleTutorialState> _logic;
+	BattleTutorialState _state;
+	bool _finished;
 
+	/// <summary>
+	/// Pumps itself once a frame on the logic's object; the logic's scene must be set.
+	/// </summary>
 	public BattleTutorial(BattleTutorialLogic logic)
 	{
 		_logic = logic.Logic();
+		logic.StartCoroutine(Pump());
+	}
+
+	public bool isFinished
+	{
+		get { return _finished; }
+	}
+
+	IEnumerator Pump()
+	{
+		while (!_finished)
+		{
+			if (_state == null || _state.Update())
+			{
+				Advance();
+			}
+			yield return null;
+		}
+	}
+
+	void Advance()
+	{
+		_finished = !_logic.MoveNext();
+		_state = _finished ? null : _logic.Current;
 	}
 
 	/// <summary>
@@ -34,7 +64,18 @@ public class BattleTutorial
 	/// </summary>
 	public bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase)
 	{
-		throw new NotImplementedException();
+		bool done;
+		while (_state != null)
+		{
+			bool wait = _state.ProcessPhase(scene, phase, out done);
+			if (!done)
+			{
+				return wait;
+			}
+			// The next state sees the same phase, so a step can follow at once.
+			Advance();
+		}
+		return false;
 	}
 
 	/// <summary>
@@ -42,7 +83,7 @@ public class BattleTutorial
 	/// </summary>
 	public static BattleTutorialState SkipUntil(CreatureStack stack, BattleTutorialPhase phase = BattleTutorialPhase.SelectStart)
 	{
-		throw new NotImplementedException();
+		return new UntilState() { stack = stack, phase = phase, skip = true };
 	}
 
 	/// <summary>
@@ -50,7 +91,7 @@ public class BattleTutorial
 	/// </summary>
 	public static BattleTutorialState WaitUntil(CreatureStack stack, BattleTutorialPhase phase)
 	{
-		throw new NotImplementedException();
+		return new UntilState() { stack = stack, phase = phase };
 	}
 
 	/// <summary>
@@ -58,7 +99,7 @@ public class BattleTutorial
 	/// </summary>
 	public static BattleTutorialState Command(BattleTutorialCommand command, FieldTile tile = null)
 	{
-		throw new NotImplementedException();
+		return new CommandState() { command = command, tile = tile };
 	}
 
 	/// <summary>
@@ -66,11 +107,108 @@ public class BattleTutorial
 	/// </summary>
 	public static BattleTutorialState WaitForUser(BattleTutorialCommand command, FieldTile tile = null, bool exclusive = false)
 	{
-		throw new NotImplementedException();
+		return new WaitForUserState() { command = command, tile = tile, exclusive = exclusive };
 	}
 
 	public static BattleTutorialState Wait(float seconds)
 	{
-		throw new NotImplementedException();
+		return new WaitState(seconds);
+	}
+
+	/// <summary>
+	/// The battle's action for a tutorial command.
+	/// </summary>
+	public static BattleScenePlayerAction GetAction(BattleTutorialCommand command)
+	{
+		switch (command)
+		{
+			case BattleTutorialCommand.Move:
+				return BattleScenePlayerAction.Move;
+			case BattleTutorialCommand.Action:
+				return BattleScenePlayerAction.Action;
+			case BattleTutorialCommand.SelectSpecial:
+				return BattleScenePlayerAction.Special;
+			default:
+				return BattleScenePlayerAction.EndTurn;
+		}
+	}
+
+	class UntilState : BattleTutorialState
+	{
+		public CreatureStack stack;
+		public BattleTutorialPhase phase;
+		public bool skip;
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			done = scene.currentStack == stack && phase == this.phase;
+			if (!done && skip && phase == BattleTutorialPhase.SelectStart && scene.currentStack != stack)
+			{
+				scene.skipPhase = true;
+			}
+			return false;
+		}
+	}
+
+	class CommandState : BattleTutorialState
+	{
+		public BattleTutorialCommand command;
+		public FieldTile tile;
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			done = phase == BattleTutorialPhase.SelectStart;
+			if (done)
+			{
+				scene.playerAction = GetAction(command);
+				scene.targetTile = tile;
+			}
+			return false;
+		}
+	}
+
+	class WaitForUserState : BattleTutorialState
+	{
+		public BattleTutorialCommand command;
+		public FieldTile tile;
+		public bool exclusive;
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			done = false;
+			if (phase == BattleTutorialPhase.SelectEnd)
+			{
+				done = scene.playerAction == GetAction(command) && (tile == null || scene.targetTile == tile);
+				if (!done && exclusive)
+				{
+					scene.playerAction = BattleScenePlayerAction.None;
+				}
+			}
+			return false;
+		}
+	}
+
+	/// <summary>
+	/// Holds the battle in its phase until the time is up.
+	/// </summary>
+	public class WaitState : BattleTutorialState
+	{
+		readonly float _end;
+
+		public WaitState(float seconds)
+		{
+			_end = Time.time + seconds;
+		}
+
+		public override bool Update()
+		{
+			return Time.time >= _end;
+		}
+
+		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
+		{
+			done = Update();
+			return !done;
+		}
 	}
 }

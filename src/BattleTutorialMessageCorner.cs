@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// A tutorial message anchored by a corner, flipped by right and down.
 /// </summary>
@@ -13,6 +11,28 @@ public class BattleTutorialMessageCorner : BattleTutorialMessage
 	/// </summary>
 	public BattleTutorialState WaitTutorial(float seconds)
 	{
-		throw new NotImplementedException();
+		return new WaitTutorialState(seconds) { message = this };
+	}
+
+	class WaitTutorialState : BattleTutorial.WaitState
+	{
+		public BattleTutorialMessage message;
+
+		public WaitTutorialState(float seconds) : base(seconds)
+		{
+		}
+
+		public override bool Update()
+		{
+			if (message && !message.button.fireAction && !base.Update())
+			{
+				return false;
+			}
+			if (message)
+			{
+				message.Close();
+			}
+			return true;
+		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,22 @@ public class Spell : ActionBase
 {
 	public string className;
 	public int rageCost;
+
+	/// <summary>
+	/// A spell without a target is cast at once on a whole side: the enemies when it deals
+	/// damage, else the caster's own stacks.
+	/// </summary>
+	public bool needsTarget = true;
+
+	/// <summary>
+	/// Dealt to each unit hit, as a share of its hit points.
+	/// </summary>
+	public int damage;
+
+	/// <summary>
+	/// Added to each hit stack's attributes for the rest of the battle.
+	/// </summary>
+	public CreatureAttributes bonus = new CreatureAttributes();
 
 	public static Spell Find(string className)
 	{
@@ -26,5 +43,46 @@ public class Spell : ActionBase
 	/// </summary>
 	public virtual void Initialize()
 	{
+	}
+
+	/// <summary>
+	/// Applies the spell to the target, or to its whole side when it needs none.
+	/// </summary>
+	public virtual void Cast(CreatureStack target)
+	{
+		BattleScene scene = BattleScene.current;
+		List<CreatureStack> targets = new List<CreatureStack>();
+		if (target)
+		{
+			targets.Add(target);
+		}
+		else
+		{
+			targets.AddRange((damage > 0 == (player == scene.userPlayer) ? scene.cpuPlayer : scene.userPlayer).aliveArmy);
+		}
+		foreach (CreatureStack stack in targets)
+		{
+			stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary });
+			if (damage > 0)
+			{
+				// TODO damage
+			}
+		}
+	}
+
+	class SpellEffect : CreatureStackEffect
+	{
+		public CreatureAttributes bonus;
+
+		public override void AffectAttributes(CreatureStack stack, CreatureAttributes attributes)
+		{
+			attributes.maxHitPoints += bonus.maxHitPoints;
+			attributes.physicalDefense += bonus.physicalDefense;
+			attributes.magicalDefense += bonus.magicalDefense;
+			attributes.speed += bonus.speed;
+			attributes.initiative += bonus.initiative;
+			attributes.damageFactor *= bonus.damageFactor;
+			attributes.defenseFactor *= bonus.defenseFactor;
+		}
 	}
 }
