@@ -7,7 +7,7 @@ public enum BattleScenePlayerAction
 {
 	None,
 	Move,
-	Action,
+	Attack,
 	Special,
 	EndTurn
 }

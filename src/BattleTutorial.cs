@@ -125,7 +125,7 @@ public class BattleTutorial
 			case BattleTutorialCommand.Move:
 				return BattleScenePlayerAction.Move;
 			case BattleTutorialCommand.Action:
-				return BattleScenePlayerAction.Action;
+				return BattleScenePlayerAction.Attack;
 			case BattleTutorialCommand.SelectSpecial:
 				return BattleScenePlayerAction.Special;
 			default:
