@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using Braveland.GameData;
 using UnityEngine;
@@ -30,7 +29,7 @@ public class MainMenuScreen : MonoBehaviour
 	{
 		ConfigureSpecial();
 		GlobalSingleton<PPSoundManager>.current.PlayMusic(ProductsManager.CurrentProduct.MusicMenu, true);
-		LoaderMain loader = Loader.FinishLoadingMain();
+		Loader loader = Loader.FinishLoading();
 		panel.gameObject.SetActive(true);
 		panel.startButton.Tap = OnStartTap;
 		EnablePanelSpecial(panel);
@@ -39,10 +38,10 @@ public class MainMenuScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Save slots and the new game are written by a later issue.
+	/// Plays the current slot's story; a slot with nothing stored starts at the opening comics.
 	/// </summary>
 	private void OnStartTap(PPButtonBase button)
 	{
-		throw new NotImplementedException();
+		Loader.LoadLevel(Save.PeekSaveAtSlot(SaveManager.current.currentSlot) == null ? "comics" : "worldmap");
 	}
 }
