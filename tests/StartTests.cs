@@ -179,6 +179,12 @@ public class StartTests : IDisposable
 		Assert.True(Build.Tap("MainMenu/settingsButton"));
 		Host.Frames(12);
 		Assert.Equal(1, Popup.popupsCount);
+		Assert.Equal(AchievementManager.GetSettingsTitle(), Text("MainMenuSettingsPopup(Clone)/socialTitle"));
+		PlayGamesPlatform platform = new PlayGamesPlatform();
+		Social.Active = platform;
+		AchievementManager.Initialize();
+		Assert.True(Build.Tap("MainMenuSettingsPopup(Clone)/socialButton"));
+		Assert.True(platform.authenticated);
 		Assert.True(Build.Tap("MainMenuSettingsPopup(Clone)/_closeButton"));
 		Host.Frames(12);
 		Assert.Null(Build.Find("MainMenuSettingsPopup(Clone)"));
