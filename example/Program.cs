@@ -45,7 +45,7 @@ public static class Program
 		}
 	}
 
-	/// <summary>Every scene in build order, then the prefabs.</summary>
+	/// <summary>Every area's scenes and prefabs; the menu's come first, so the boot scene is build index 0.</summary>
 	public static void Register()
 	{
 		MenuScenes.Register();
