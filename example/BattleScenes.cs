@@ -1,7 +1,141 @@
-// The host's part: what these scenes and prefabs hold.
+// The host's part: the arena battle scenes and a Book 1 mission battle, each a field of tiles, the stacks'
+// places, the battle buttons and the scripts.
+using PPTech;
+using UnityEngine;
+
 public static class BattleScenes
 {
+	private static readonly string[] HelpIcons = { "AbilityHelp", "WaitHelp", "DefenseHelp", "RageHelp", "ManaHelp", "RageButtonHelp" };
+
 	public static void Register()
 	{
+		for (int i = 1; i <= 6; i++)
+		{
+			int n = i;
+			Host.RegisterScene("arena_battle_" + n, () => Arena(n));
+		}
+		Host.RegisterScene("b1_mission_1_2", Mission);
+	}
+
+	/// <summary>Seven places a side down the field's edges; scene n has n - 1 rocks in the middle.</summary>
+	private static void Arena(int n)
+	{
+		BattleScene scene = Battle("arena");
+		for (int slot = 0; slot < 7; slot++)
+		{
+			CreatureStackPlayerSlot player = Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot);
+			player.slotNumber = slot;
+			Place(scene.field, player, Edge(slot, false));
+			CreatureStackArenaEnemySlot enemy = Build.Add<CreatureStackArenaEnemySlot>("EnemySlot" + slot);
+			enemy.slotNumber = slot;
+			Place(scene.field, enemy, Edge(slot, true));
+		}
+		for (int i = 1; i < n; i++)
+		{
+			Place(scene.field, Build.Add<Obstacle>("Rock" + i, scene.field), new IntVector2(3 + i / 2 + (i % 2) * 2, 1 + (i * 2) % 5));
+		}
+		Build.Add<ArenaBattleScript>("Script");
+	}
+
+	/// <summary>The user's army from the save against two hand-placed stacks, with a loot on the way.</summary>
+	private static void Mission()
+	{
+		BattleScene scene = Battle("worldmap");
+		scene.rewardGold = 100;
+		for (int slot = 0; slot < 7; slot++)
+		{
+			CreatureStackPlayerSlot player = Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot);
+			player.slotNumber = slot;
+			Place(scene.field, player, Edge(slot, false));
+		}
+		Enemy(scene, "Scout", 6, new IntVector2(10, 3));
+		Enemy(scene, "Footman", 4, new IntVector2(9, 1));
+		Place(scene.field, Build.Add<Obstacle>("Rock", scene.field), new IntVector2(5, 3));
+		LootRandomEffect loot = Build.Add<LootRandomEffect>("Chest", scene.field);
+		loot.effects = new LootEffect[0];
+		Place(scene.field, loot, new IntVector2(4, 4));
+	}
+
+	private static void Enemy(BattleScene scene, string className, int count, IntVector2 index)
+	{
+		GameObject prefab = Resources.Load("Book 1/Creatures/" + className) as GameObject;
+		if (prefab == null)
+		{
+			return;
+		}
+		CreatureStack stack = (CreatureStack)Object.Instantiate(scene.stackPrototype);
+		stack.name = className + "Stack";
+		stack.count = count;
+		stack.creature = ((GameObject)Object.Instantiate(prefab)).GetComponent<Creature>();
+		stack.creature.name = className;
+		stack.creature.transform.parent = stack.transform;
+		Place(scene.field, stack, index);
+	}
+
+	/// <summary>The scene object with its field, buttons, prototypes and help icons.</summary>
+	private static BattleScene Battle(string sceneToReturn)
+	{
+		BattleScene scene = Build.Object("Battle").AddComponent<BattleScene>();
+		scene.sceneToReturn = sceneToReturn;
+		scene.field = Build.Object("Field").AddComponent<Field>();
+		scene.field.tileWidth = 80;
+		scene.field.tileHeight = 60;
+		scene.field.tileThickness = 20;
+		scene.field.rows = 7;
+		scene.field.columns = 11;
+		scene.field.newFlyoutDistance = 20;
+		scene.field.newFlyoutHeight = 40;
+		scene.field.indicatorYStep = 15;
+		scene.field.pregenerated = true;
+		scene.field.tilePrototype = Host.Prefab(() =>
+		{
+			FieldTile tile = Build.Add<FieldTile>("Tile");
+			tile.gameObject.AddComponent<PPSprite>().startSprite = "tile";
+			tile.gameObject.AddComponent<PPButtonBase>();
+			return tile.gameObject;
+		});
+		scene.field.Init(true);
+		scene.field.GenerateTilesForEditor(p => Object.Instantiate(p), (p, t, row, x) =>
+		{
+			((FieldTile)t).tileY = row;
+			((FieldTile)t).tileX = x;
+		});
+		scene.stackPrototype = Host.Prefab(() =>
+		{
+			CreatureStack stack = Build.Object("Stack").AddComponent<CreatureStack>();
+			stack.indication = Build.Add<CreatureStackIndication>("Indication", stack);
+			stack.indication.order.gameObject.SetActive(false);
+			stack.indication.helpVisual.opacity = 0f;
+			stack.indication.helpButton.IsEnabled = false;
+			return stack.gameObject;
+		}).GetComponent<CreatureStack>();
+		scene.flyOutPrototype = Host.Prefab(() => Build.Add<FlyOut>("FlyOut").gameObject).GetComponent<FlyOut>();
+		scene.flyOutPrototype.speed = 60;
+		scene.flyOutPrototype.distance = 60;
+		scene.unitInfoFullPopupPrototype = Host.Prefab(() => Build.Add<UnitInfoFullPopup>("UnitInfoFullPopup").gameObject).GetComponent<UnitInfoFullPopup>();
+		scene.infoPopupPrototype = Host.Prefab(() => Build.Add<InfoPopup>("InfoPopup").gameObject).GetComponent<InfoPopup>();
+		scene.helpIconButtons = new PPButtonBase[HelpIcons.Length];
+		for (int i = 0; i < HelpIcons.Length; i++)
+		{
+			PPButtonBase icon = Build.Add<PPSpriteButton>(HelpIcons[i], scene);
+			icon.Index = i;
+			icon.IsEnabled = false;
+			icon.gameObject.AddComponent<PPOpacityController>().opacity = 0f;
+			scene.helpIconButtons[i] = icon;
+		}
+		Build.Fill(scene);
+		return scene;
+	}
+
+	/// <summary>A place on the left or right edge, slots 5 3 1 0 2 4 6 from the top row down.</summary>
+	private static IntVector2 Edge(int slot, bool right)
+	{
+		int row = slot == 0 ? 3 : slot % 2 == 1 ? 3 + (slot + 1) / 2 : 3 - slot / 2;
+		return new IntVector2(row / 2 + (right ? (row % 2 == 0 ? 9 : 10) : 0), row);
+	}
+
+	private static void Place(Field field, Component c, IntVector2 index)
+	{
+		c.transform.position = field.GetPositionAtIndex(index.x, index.y);
 	}
 }

@@ -22,6 +22,16 @@ public abstract class BattleSceneScript : MonoBehaviour
 		return null;
 	}
 
+	public IEnumerator ConfigureBattleResult()
+	{
+		return OnConfigureBattleResult();
+	}
+
+	public IEnumerator Win()
+	{
+		return OnWin();
+	}
+
 	public virtual IEnumerator OnCreatureMoved(CreatureStack stack)
 	{
 		return null;

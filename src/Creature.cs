@@ -1,22 +1,24 @@
-using System;
 using UnityEngine;
 
 /// <summary>
 /// The visible creature of a stack, a child of the stack's object; its data is read on prefabs
-/// too.
+/// too. Its sprite plays the state it is in: idle, move or dead.
 /// </summary>
-public class Creature : MonoBehaviour
+public class Creature : MonoBehaviour, IAnimation
 {
 	public CreatureAttributes attributes = new CreatureAttributes();
 	public CreatureAction defaultAction;
 	public CreatureAction[] specialActions;
 	public bool isShooter;
 	public float moveSpeed;
+	public PPSprite sprite;
 
 	/// <summary>
 	/// Animation event that starts the actual move; empty means no wait.
 	/// </summary>
 	public string moveStartEvent;
+
+	bool _visible = true;
 
 	public CreatureMetadata metadata
 	{
@@ -27,8 +29,15 @@ public class Creature : MonoBehaviour
 
 	public bool isVisible
 	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
+		get
+		{
+			return _visible;
+		}
+		set
+		{
+			_visible = value;
+			sprite.opacity = value ? 1f : 0f;
+		}
 	}
 
 	public void SetZ(float z)
@@ -38,23 +47,55 @@ public class Creature : MonoBehaviour
 		transform.position = p;
 	}
 
+	/// <summary>
+	/// Without animation clips the move animation fires its start event at once.
+	/// </summary>
 	public IAnimation SetMoving()
 	{
-		throw new NotImplementedException();
+		sprite.Play("move");
+		return this;
 	}
 
 	public void SetIdle()
 	{
-		throw new NotImplementedException();
+		sprite.Play("idle");
 	}
 
+	public void SetDead()
+	{
+		sprite.Play("dead");
+	}
+
+	/// <summary>
+	/// Mirrors the sprite to face left or right.
+	/// </summary>
 	public void Look(bool left)
 	{
-		throw new NotImplementedException();
+		Vector2 scale = sprite.scale;
+		scale.x = left ? -Mathf.Abs(scale.x) : Mathf.Abs(scale.x);
+		sprite.scale = scale;
 	}
 
 	public void MakeInvisible(bool immediate)
 	{
-		throw new NotImplementedException();
+		isVisible = false;
+	}
+
+	void IAnimation.Retain()
+	{
+	}
+
+	void IAnimation.Release()
+	{
+	}
+
+	string IAnimation.currentEvent
+	{
+		get { return moveStartEvent; }
+	}
+
+	bool IAnimation.isFinished
+	{
+		get { return true; }
 	}
 }

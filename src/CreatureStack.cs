@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using Braveland.GameData;
+using UnityEngine;
 
 /// <summary>
 /// A stack of one creature kind on the field; its creature object is a child of the stack's
 /// object. The stack is dead once its count reaches 0 and then stays as a body on its tile.
 /// </summary>
-public class CreatureStack : FieldObject
+public class CreatureStack : FieldObject, IBattleSceneActor
 {
 	public BattlePlayer player;
 	public Creature creature;
@@ -27,6 +28,16 @@ public class CreatureStack : FieldObject
 	public bool isSummoned;
 
 	/// <summary>
+	/// The count the stack started the battle with.
+	/// </summary>
+	public int startCount;
+
+	/// <summary>
+	/// Breaks initiative ties in the turn order, lower first.
+	/// </summary>
+	public float order;
+
+	/// <summary>
 	/// Effects in the order they were applied.
 	/// </summary>
 	public readonly List<CreatureStackEffect> effects = new List<CreatureStackEffect>();
@@ -39,6 +50,73 @@ public class CreatureStack : FieldObject
 	public bool isDead
 	{
 		get { return count <= 0; }
+	}
+
+	int IBattleSceneActor.initiative
+	{
+		get { return GetEffectiveAttributes().initiative; }
+	}
+
+	float IBattleSceneActor.order
+	{
+		get { return order; }
+	}
+
+	int IBattleSceneActor.extraOrder
+	{
+		get { return 0; }
+	}
+
+	bool IBattleSceneActor.isWaitingOrder
+	{
+		get { return false; }
+	}
+
+	BattleSceneActorType IBattleSceneActor.type
+	{
+		get { return BattleSceneActorType.Creature; }
+	}
+
+	bool IBattleSceneActor.expired
+	{
+		get { return isDead; }
+	}
+
+	void IBattleSceneActor.StartTurn()
+	{
+		actionPointsSpent = 0;
+	}
+
+	void IBattleSceneActor.FinishTurn()
+	{
+	}
+
+	/// <summary>
+	/// Damage is taken from the top unit down, so whole units die; e.g. 3 units of 10 hit points with
+	/// 4 left on the top take 9 and leave 2 units with 5 on the top.
+	/// </summary>
+	public void TakeDamage(int damage)
+	{
+		int maxHitPoints = GetEffectiveAttributes().maxHitPoints;
+		int total = Mathf.Max(0, (count - 1) * maxHitPoints + hitPoints - damage);
+		count = (total + maxHitPoints - 1) / maxHitPoints;
+		hitPoints = total - Mathf.Max(0, count - 1) * maxHitPoints;
+		RefreshIndication();
+	}
+
+	/// <summary>
+	/// Shows the count and health, with an arrow up for effects that raise attributes, down for
+	/// those that lower them, or both.
+	/// </summary>
+	public void RefreshIndication()
+	{
+		indication.SetCreatureInfo(this);
+		CreatureAttributes a = creature.attributes;
+		CreatureAttributes b = GetEffectiveAttributes();
+		int[] changes = { b.maxHitPoints - a.maxHitPoints, b.physicalDefense - a.physicalDefense, b.magicalDefense - a.magicalDefense, b.speed - a.speed, b.initiative - a.initiative, b.damageFactor.CompareTo(a.damageFactor), b.defenseFactor.CompareTo(a.defenseFactor) };
+		bool up = System.Array.Exists(changes, c => c > 0);
+		bool down = System.Array.Exists(changes, c => c < 0);
+		indication.SetEffect(up ? (down ? CreatureStackEffectIndication.Both : CreatureStackEffectIndication.Positive) : (down ? CreatureStackEffectIndication.Negative : CreatureStackEffectIndication.None));
 	}
 
 	public bool hasEffects

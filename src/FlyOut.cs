@@ -7,7 +7,13 @@ using UnityEngine;
 public class FlyOut : MonoBehaviour
 {
 	public PPOpacityController opacityController;
+	public PPTextMesh text;
 	public float speed;
+
+	/// <summary>
+	/// The flyout is gone once it has risen this far.
+	/// </summary>
+	public float distance;
 
 	public float travelled { get; private set; }
 
@@ -18,5 +24,9 @@ public class FlyOut : MonoBehaviour
 		p.y += step;
 		transform.position = p;
 		travelled += step;
+		if (travelled >= distance)
+		{
+			Destroy(gameObject);
+		}
 	}
 }

@@ -1,5 +1,6 @@
 public enum BattleSceneActorType
 {
+	Creature,
 	InstantCreature
 }
 
