@@ -18,7 +18,7 @@ public class Spell : ActionBase
 	public bool needsTarget = true;
 
 	/// <summary>
-	/// Dealt to each unit hit, as a share of its hit points.
+	/// Dealt to each stack hit.
 	/// </summary>
 	public int damage;
 
@@ -60,14 +60,18 @@ public class Spell : ActionBase
 		{
 			targets.AddRange((damage > 0 == (player == scene.userPlayer) ? scene.cpuPlayer : scene.userPlayer).aliveArmy);
 		}
+		AnimationSequence animationSequence = AnimationSequence.Acquire();
 		foreach (CreatureStack stack in targets)
 		{
 			stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary });
+			stack.RefreshIndication();
 			if (damage > 0)
 			{
-				// TODO damage
+				scene.DealDamage(stack, damage, this, null, animationSequence);
 			}
 		}
+		animationSequence.CheckFinished();
+		animationSequence.Release();
 	}
 
 	class SpellEffect : CreatureStackEffect
