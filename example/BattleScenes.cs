@@ -56,12 +56,12 @@ public static class BattleScenes
 		Place(scene.field, loot, new IntVector2(4, 4));
 	}
 
-	private static void Enemy(BattleScene scene, string className, int count, IntVector2 index)
+	internal static CreatureStack Enemy(BattleScene scene, string className, int count, IntVector2 index)
 	{
 		GameObject prefab = Resources.Load("Book 1/Creatures/" + className) as GameObject;
 		if (prefab == null)
 		{
-			return;
+			return null;
 		}
 		CreatureStack stack = (CreatureStack)Object.Instantiate(scene.stackPrototype);
 		stack.name = className + "Stack";
@@ -70,10 +70,11 @@ public static class BattleScenes
 		stack.creature.name = className;
 		stack.creature.transform.parent = stack.transform;
 		Place(scene.field, stack, index);
+		return stack;
 	}
 
 	/// <summary>The scene object with its field, buttons, prototypes and help icons.</summary>
-	private static BattleScene Battle(string sceneToReturn)
+	internal static BattleScene Battle(string sceneToReturn)
 	{
 		BattleScene scene = Build.Object("Battle").AddComponent<BattleScene>();
 		scene.sceneToReturn = sceneToReturn;
@@ -123,18 +124,19 @@ public static class BattleScenes
 			icon.gameObject.AddComponent<PPOpacityController>().opacity = 0f;
 			scene.helpIconButtons[i] = icon;
 		}
+		MissionScenes.Rage(scene);
 		Build.Fill(scene);
 		return scene;
 	}
 
 	/// <summary>A place on the left or right edge, slots 5 3 1 0 2 4 6 from the top row down.</summary>
-	private static IntVector2 Edge(int slot, bool right)
+	internal static IntVector2 Edge(int slot, bool right)
 	{
 		int row = slot == 0 ? 3 : slot % 2 == 1 ? 3 + (slot + 1) / 2 : 3 - slot / 2;
 		return new IntVector2(row / 2 + (right ? (row % 2 == 0 ? 9 : 10) : 0), row);
 	}
 
-	private static void Place(Field field, Component c, IntVector2 index)
+	internal static void Place(Field field, Component c, IntVector2 index)
 	{
 		c.transform.position = field.GetPositionAtIndex(index.x, index.y);
 	}

@@ -1,4 +1,7 @@
-// The host's part: what these scenes and prefabs hold.
+// The host's part: the rage popup, the rage parts of every battle scene, the Book 1 mission scenes with the four
+// battle tutorials and the closing scripts, and the demo's end scene.
+using Braveland.Book1;
+using PPTech;
 using UnityEngine;
 
 public static class MissionScenes
@@ -15,6 +18,85 @@ public static class MissionScenes
 			}
 			return popup.gameObject;
 		});
+		Prefabs.Creature("Wolf", 1, 15, 30, 1f, 12, 4, 2, 3, false, null);
+		Prefabs.Creature("Bandit", 1, 20, 30, 1f, 14, 3, 2, 4, false, null);
+		Prefabs.Creature("Peon", 1, 10, 40, 1f, 10, 2, 1, 2, false, null);
+		Host.RegisterScene("b1_mission_1_1", () =>
+		{
+			BattleScene scene = Mission();
+			BattleTutorial1 tutorial = Build.Add<BattleTutorial1>("Tutorial");
+			tutorial.peasantType = CreatureMetadata.Find("Peasant");
+			tutorial.wolf = BattleScenes.Enemy(scene, "Wolf", 3, new IntVector2(10, 3)).creature;
+			tutorial.wolfTarget = Tile(7, 3);
+			tutorial.peasantTarget = Tile(4, 3);
+		});
+		Host.RegisterScene("b1_mission_1_3", () =>
+		{
+			BattleScene scene = Mission();
+			BattleTutorial2 tutorial = Build.Add<BattleTutorial2>("Tutorial");
+			tutorial.archerType = CreatureMetadata.Find("Archer");
+			tutorial.wolf = BattleScenes.Enemy(scene, "Wolf", 3, new IntVector2(10, 3)).creature;
+			tutorial.bandit = BattleScenes.Enemy(scene, "Bandit", 4, new IntVector2(9, 1)).creature;
+			tutorial.wolfTarget = Tile(7, 3);
+		});
+		Host.RegisterScene("b1_mission_1_4", () =>
+		{
+			BattleScene scene = Mission();
+			BattleTutorial3 tutorial = Build.Add<BattleTutorial3>("Tutorial");
+			tutorial.archerType = CreatureMetadata.Find("Archer");
+			tutorial.peon = BattleScenes.Enemy(scene, "Peon", 5, new IntVector2(9, 3)).creature;
+		});
+		Host.RegisterScene("b1_mission_1_5", () =>
+		{
+			BattleScene scene = Mission();
+			Build.Add<BattleTutorial4>("Tutorial").spell = Spell.Find("Speed");
+			BattleScenes.Enemy(scene, "Bandit", 6, new IntVector2(9, 3));
+			BattleScenes.Enemy(scene, "Wolf", 4, new IntVector2(9, 1));
+		});
+		Host.RegisterScene("b1_mission_3_9", () =>
+		{
+			BattleScene scene = Mission();
+			scene.onWin = "CompleteGame";
+			Build.Add<Mission3_9Script>("Script");
+			BattleScenes.Enemy(scene, "Knight", 2, new IntVector2(9, 3));
+		});
+		Host.RegisterScene("b1_mission_5", () =>
+		{
+			BattleScene scene = Mission();
+			scene.onWin = "CompleteGame";
+			Build.Add<Mission5DemoScript>("Script");
+			BattleScenes.Enemy(scene, "Footman", 3, new IntVector2(9, 3));
+		});
 		Host.RegisterScene("demo_end", () => Build.Object("DemoEnd"));
+	}
+
+	/// <summary>The rage button with its counter animation, and the tutorial message prototypes.</summary>
+	internal static void Rage(BattleScene scene)
+	{
+		scene.rageButton = Build.Add<RageButton>("rageButton", scene);
+		scene.rageButton.counterText.gameObject.AddComponent<PPTextMesh>();
+		scene.rageButton.generateRageAnimation = Host.Prefab(() => Build.Add<RageCounterAnimation>("RageCounter").gameObject).GetComponent<RageCounterAnimation>();
+		scene.tutorialMessagePrototype = Host.Prefab(() => Build.Add<BattleTutorialMessage>("TutorialMessage").gameObject).GetComponent<BattleTutorialMessage>();
+		scene.tutorialMessageWaitPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageCorner>("TutorialMessageWait").gameObject).GetComponent<BattleTutorialMessageCorner>();
+		scene.tutorialMessageArrowPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageArrow>("TutorialMessageArrow").gameObject).GetComponent<BattleTutorialMessageArrow>();
+	}
+
+	/// <summary>The tile at a field index, found by its name while the scene is being built.</summary>
+	private static FieldTile Tile(int x, int y)
+	{
+		return Build.Find("Field/Tile(" + y + ", " + x + ")").GetComponent<FieldTile>();
+	}
+
+	/// <summary>A battle of the user's army from the save, back to the world map.</summary>
+	private static BattleScene Mission()
+	{
+		BattleScene scene = BattleScenes.Battle("worldmap");
+		for (int slot = 0; slot < 7; slot++)
+		{
+			CreatureStackPlayerSlot player = Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot);
+			player.slotNumber = slot;
+			BattleScenes.Place(scene.field, player, BattleScenes.Edge(slot, false));
+		}
+		return scene;
 	}
 }

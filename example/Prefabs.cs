@@ -69,7 +69,7 @@ public static class Prefabs
 		return action;
 	}
 
-	/// <summary>A spell with its rage cost and, for the armor and speed spells, the part counting uses for achievements.</summary>
+	/// <summary>A spell with its rage cost, made-up effects and, for the armor and speed spells, the part counting uses for achievements.</summary>
 	public static void Spell(string className, int rageCost, System.Action<GameObject> achievement)
 	{
 		Host.RegisterPrefab(Path + "Spells/" + className, () =>
@@ -78,6 +78,9 @@ public static class Prefabs
 			Spell spell = go.AddComponent<Spell>();
 			spell.className = className;
 			spell.rageCost = rageCost;
+			spell.needsTarget = className != "Inspiration" && className != "FireRain";
+			spell.damage = className.StartsWith("Fire") ? 5 * rageCost : 0;
+			spell.bonus = new CreatureAttributes { speed = className == "Speed" ? 2 : 0, physicalDefense = className == "Armor" ? 3 : 0, damageFactor = className == "Inspiration" ? 1.2f : 1f };
 			if (achievement != null)
 			{
 				achievement(go);

@@ -51,6 +51,11 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	public BattleTutorialMessageArrow tutorialMessageArrowPrototype;
 
 	public string sceneToReturn;
+
+	/// <summary>
+	/// Names a method of the scene's scripts run on a win, as map events name theirs; empty for none.
+	/// </summary>
+	public string onWin;
 	public bool hideHealing;
 	public FieldTile targetTile;
 	public BattleScenePlayerAction playerAction;
@@ -266,6 +271,10 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 					yield return runner.Current;
 				}
 				SendToScripts("OnWin");
+				if (!string.IsNullOrEmpty(onWin))
+				{
+					SendToScripts(onWin);
+				}
 			}
 			Player player = Save.Current.Player;
 			player.AddXP(BattleResult.xp);

@@ -150,18 +150,28 @@ public class BattleTutorial
 		}
 	}
 
+	/// <summary>
+	/// Sets the action at a selection start; the next step starts a frame or a phase later.
+	/// </summary>
 	class CommandState : BattleTutorialState
 	{
 		public BattleTutorialCommand command;
 		public FieldTile tile;
+		bool _applied;
+
+		public override bool Update()
+		{
+			return _applied;
+		}
 
 		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
 		{
-			done = phase == BattleTutorialPhase.SelectStart;
-			if (done)
+			done = _applied;
+			if (!_applied && phase == BattleTutorialPhase.SelectStart)
 			{
 				scene.playerAction = GetAction(command);
 				scene.targetTile = tile;
+				_applied = true;
 			}
 			return false;
 		}

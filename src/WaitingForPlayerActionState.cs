@@ -33,8 +33,8 @@ public class WaitingForPlayerActionState : BattleStateBase
 		scene.playerAction = BattleScenePlayerAction.None;
 		pendingSpell = null;
 		yield return ProcessPhase(BattleTutorialPhase.SelectStart);
-		// A tutorial skips the turn of a stack it does not wait for.
-		if (scene.skipPhase)
+		// A tutorial skips the turn of a stack it does not wait for, or ends it.
+		if (scene.skipPhase || scene.playerAction == BattleScenePlayerAction.EndTurn)
 		{
 			scene.ClearAccents();
 			yield break;

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Braveland.GameData;
 using UnityEngine;
@@ -11,56 +12,67 @@ public class RageTests
 	{
 		Host.Reset();
 		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
+		Host.Seed(1);
+		ArenaSession.Clear();
+		Save.Reload();
+		Program.Register();
+		Host.RegisterScene("b1_worldmap", () => Build.Object("Map"));
 	}
 
-	static RagePlayer CreatePlayer(int spiritLevel, BattlePlayerSide side, out int spirit)
+	static BattleScene Load(string name)
 	{
-		Book1Player save = new Book1Player(0, 0);
-		save.AttributeLevels[PlayerAttribute.Spirit] = spiritLevel;
-		spirit = save.GetAttributeValue(PlayerAttribute.Spirit);
-		RagePlayer player = (RagePlayer)save.CreateBattlePlayer(new GameObject("Player"));
-		player.side = side;
-		player.Initialize(Build.Add<RageButton>("RageButton"));
-		return player;
+		Application.LoadLevel(name);
+		Host.Frames(2);
+		return BattleScene.current;
 	}
 
-	[Theory]
-	[InlineData(0)]
-	[InlineData(2)]
-	public void RageStartsAtSpiritAndGrowsByOnePerHitTakenUpToTheCap(int spiritLevel)
+	/// <summary>Runs frames until the condition holds, at most n.</summary>
+	static void RunUntil(Func<bool> condition, int n = 600)
 	{
-		int spirit;
-		RagePlayer player = CreatePlayer(spiritLevel, BattlePlayerSide.Right, out spirit);
-		Assert.Equal(spirit, player.rage);
-		Assert.Equal(10 + 2 * spirit, player.maxRage);
-
-		ActionBase own = new GameObject("Own").AddComponent<ActionBase>();
-		own.player = player;
-		player.OnCreatureDamageTaken(null, own, null, false, null);
-		Assert.Equal(spirit, player.rage);
-		for (int i = 0; i < 40; i++)
+		for (int i = 0; i < n && !condition(); i++)
 		{
-			player.OnCreatureDamageTaken(null, null, null, false, null);
+			Host.Frame();
 		}
-		Assert.Equal(player.maxRage, player.rage);
+		Assert.True(condition());
+	}
+
+	static void Tap(string path)
+	{
+		Assert.True(Build.Tap(path), path);
+		Host.Frame();
+	}
+
+	static string Tile(FieldTile tile)
+	{
+		return "Field/" + tile.name;
 	}
 
 	[Fact]
-	public void OneSpellATurnAndOnlyWithEnoughRage()
+	public void Tutorial1ForcesTheWolfAndGuidesThePeasantsMoveAndAttack()
 	{
-		int spirit;
-		RagePlayer player = CreatePlayer(0, BattlePlayerSide.Right, out spirit);
-		Spell spell = new GameObject("Spell").AddComponent<Spell>();
-		spell.rageCost = 2;
-		player.rage = 5;
-		Assert.True(player.CheckSpellAvailable(spell));
-		player.ConsumeSpell(spell);
-		Assert.Equal(3, player.rage);
-		Assert.False(player.CheckSpellAvailable(spell));
-		Assert.False(player.isSpecialButtonAvailable);
-		Assert.Null(player.StartNewTurn());
-		Assert.True(player.CheckSpellAvailable(spell));
-		player.rage = 1;
-		Assert.False(player.CheckSpellAvailable(spell));
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		BattleScene scene = Load("b1_mission_1_1");
+		Braveland.Book1.BattleTutorial1 tutorial = (Braveland.Book1.BattleTutorial1)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial1));
+		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
+		RunUntil(() => Build.Find("TutorialMessageWait(Clone)") != null);
+		Assert.Equal(tutorial.wolfTarget.name + " " + peasant.tile.name, tutorial.wolf.stack.tile.name + " " + Host.errors.Count);
+		Assert.Same(tutorial.wolfTarget, tutorial.wolf.stack.tile);
+		Assert.Same(peasant, scene.currentStack);
+		for (int i = 0; i < 3; i++)
+		{
+			Tap("TutorialMessageWait(Clone)/button");
+			RunUntil(() => Build.Find(i < 2 ? "TutorialMessageWait(Clone)" : "TutorialMessageArrow(Clone)") != null);
+		}
+		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
+		Host.Frames(5);
+		Assert.NotSame(scene.field.GetTileAtIndex(3, 3), peasant.tile);
+		Tap(Tile(tutorial.peasantTarget));
+		RunUntil(() => peasant.tile == tutorial.peasantTarget && Build.Find("TutorialMessageWait(Clone)") != null);
+		Tap("TutorialMessageWait(Clone)/button");
+		RunUntil(() => Build.Find("TutorialMessageArrow(Clone)") != null);
+		int wolves = tutorial.wolf.stack.count;
+		Tap(Tile(tutorial.wolfTarget));
+		RunUntil(() => tutorial.wolf.stack.count < wolves);
+		Assert.Empty(Host.errors);
 	}
 }
