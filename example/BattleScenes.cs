@@ -1,10 +1,14 @@
 // The host's part: the arena battle scenes and a Book 1 mission battle, each a field of tiles, the stacks'
 // places, the battle buttons and the scripts.
+using System.Linq;
+using System.Reflection;
 using PPTech;
 using UnityEngine;
 
 public static class BattleScenes
 {
+	private static readonly string[] Attributes = { "Damage", "HitPoints", "PhysicalDefense", "MagicalDefense", "Speed", "Initiative" };
+
 	private static readonly string[] HelpIcons = { "AbilityHelp", "WaitHelp", "DefenseHelp", "RageHelp", "ManaHelp", "RageButtonHelp" };
 
 	public static void Register()
@@ -112,7 +116,16 @@ public static class BattleScenes
 		scene.flyOutPrototype = Host.Prefab(() => Build.Add<FlyOut>("FlyOut").gameObject).GetComponent<FlyOut>();
 		scene.flyOutPrototype.speed = 60;
 		scene.flyOutPrototype.distance = 60;
-		scene.unitInfoFullPopupPrototype = Host.Prefab(() => Build.Add<UnitInfoFullPopup>("UnitInfoFullPopup").gameObject).GetComponent<UnitInfoFullPopup>();
+		scene.unitInfoFullPopupPrototype = Host.Prefab(() =>
+		{
+			UnitInfoFullPopup popup = Build.Add<UnitInfoFullPopup>("UnitInfoFullPopup");
+			Set(popup, typeof(UnitInfoShortPopup), "_stars", Build.Object("Stars", popup).transform);
+			Set(popup, typeof(UnitInfoFullPopup), "_effectsContainer", Build.Object("Effects", popup).transform);
+			Set(popup, typeof(UnitInfoFullPopup), "_attributeButtons", Attributes.Select(a => Attribute(popup, a)).ToArray());
+			Get<Component>(popup, "_tooltipPrototype").gameObject.SetActive(false);
+			Get<Component>(popup, "_effectsPrototype").gameObject.SetActive(false);
+			return popup.gameObject;
+		}).GetComponent<UnitInfoFullPopup>();
 		scene.infoPopupPrototype = Host.Prefab(() => Build.Add<InfoPopup>("InfoPopup").gameObject).GetComponent<InfoPopup>();
 		scene.helpIconButtons = new PPButtonBase[HelpIcons.Length];
 		for (int i = 0; i < HelpIcons.Length; i++)
@@ -123,8 +136,33 @@ public static class BattleScenes
 			icon.gameObject.AddComponent<PPOpacityController>().opacity = 0f;
 			scene.helpIconButtons[i] = icon;
 		}
-		Build.Fill(scene);
+		scene.helpButton = Build.Add<HelpButton>("HelpButton", scene);
+		scene.rageButton = Build.Add<RageButton>("RageButton", scene);
+		scene.specialButton = Build.Add<SpecialActionButton>("SpecialButton", scene);
+		scene.exitButton = Build.Add<PPSpriteButton>("ExitButton", scene);
+		scene.uiSpriteBundle = Build.Add<PPSpriteBundle>("UI", scene);
+		scene.abilitiesSpriteBundle = Build.Add<PPSpriteBundle>("Abilities", scene);
+		scene.tutorialMessagePrototype = Host.Prefab(() => Build.Add<BattleTutorialMessage>("TutorialMessage").gameObject).GetComponent<BattleTutorialMessage>();
+		scene.tutorialMessageWaitPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageCorner>("TutorialMessageWait").gameObject).GetComponent<BattleTutorialMessageCorner>();
+		scene.tutorialMessageArrowPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageArrow>("TutorialMessageArrow").gameObject).GetComponent<BattleTutorialMessageArrow>();
 		return scene;
+	}
+
+	private static PPButtonBase Attribute(Component popup, string attribute)
+	{
+		PPButtonBase button = Build.Add<PPButtonBase>(attribute + "Button", popup);
+		button.Tag = "Attributes." + attribute;
+		return button;
+	}
+
+	private static void Set(object o, System.Type type, string name, object value)
+	{
+		type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
+	}
+
+	private static T Get<T>(object o, string name)
+	{
+		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 	}
 
 	/// <summary>A place on the left or right edge, slots 5 3 1 0 2 4 6 from the top row down.</summary>

@@ -142,6 +142,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 			stack.gameObject.SetActive(true);
 			stack.player = builder is CreatureStackPlayerSlot ? userPlayer : cpuPlayer;
 			stack.creature = builder.ConfigureStack(stack);
+			stack.name = stack.creature.name + "Stack";
 			stack.creature.transform.parent = stack.transform;
 			stack.creature.transform.localPosition = Vector3.zero;
 		}

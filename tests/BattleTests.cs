@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Braveland.GameData;
@@ -21,6 +20,7 @@ public class BattleTests
 		}
 		Host.RegisterScene("b1_worldmap", () => Build.Object("Map"));
 		Host.RegisterScene("arena", () => Build.Object("Arena"));
+		Host.RegisterScene("b1_mainmenu", () => Build.Object("Menu"));
 	}
 
 	static CreatureMetadata Creature(string className, int hitPoints, int damage, int speed, int initiative, bool shooter = false)
@@ -43,6 +43,15 @@ public class BattleTests
 		return CreatureMetadata.Find(className);
 	}
 
+	/// <summary>An arena wave: the user's stacks against the enemy's, in arena_battle_n.</summary>
+	static BattleScene Arena(int n, CreatureMetadata user, int userCount, CreatureMetadata enemy, int enemyCount)
+	{
+		ArenaSession session = ArenaSession.StartNew();
+		session.EnemyArmy.Add(new PlayerArmy { Creature = enemy, Count = enemyCount });
+		Save.Current.Player.AddCreatures(user, userCount);
+		return Load("arena_battle_" + n);
+	}
+
 	static BattleScene Load(string name)
 	{
 		Application.LoadLevel(name);
@@ -50,21 +59,157 @@ public class BattleTests
 		return BattleScene.current;
 	}
 
+	static void Tap(FieldTile tile)
+	{
+		Assert.True(Build.Tap("Field/" + tile.name));
+		Host.Frames(30);
+	}
+
 	[Fact]
-	public void MissionBattleSetsUpBothSidesOnTheField()
+	public void MissionBattleSetsUpBothSidesAndTheComputerWalksTowardTheUser()
 	{
 		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 2, 3, 5), 12);
 		Creature("Scout", 8, 2, 4, 6);
 		Creature("Footman", 12, 3, 3, 4);
 		BattleScene scene = Load("b1_mission_1_2");
+		Host.Frames(10);
 		Assert.Empty(Host.errors);
-		Assert.Single(scene.userPlayer.aliveArmy);
-		Assert.Equal(2, scene.cpuPlayer.aliveArmy.Count);
-		CreatureStack peasants = scene.userPlayer.aliveArmy[0];
-		Assert.Equal(12, peasants.count);
+		Assert.IsType<Braveland.Book1.BattlePlayer>(scene.userPlayer);
+		CreatureStack peasants = scene.userPlayer.aliveArmy.Single();
+		Assert.Equal(new[] { "ScoutStack", "FootmanStack" }, scene.cpuPlayer.aliveArmy.Select(s => s.name));
 		Assert.Same(peasants, peasants.tile.creature);
 		Assert.Same(peasants, peasants.creature.transform.parent.GetComponent<CreatureStack>());
 		Assert.Equal("12", peasants.indication.creatureCountText.text);
-		Assert.IsType<Braveland.Book1.BattlePlayer>(scene.userPlayer);
+		Assert.Equal("fight_units_red", scene.cpuPlayer.aliveArmy[0].indication.background.spriteName);
+		CreatureStack scouts = scene.cpuPlayer.aliveArmy[0];
+		Assert.Equal(4, BattleScene.GetDistance(scene.field.GetTileAtIndex(10, 3), scouts.tile));
+		Assert.Same(peasants, scene.currentStack);
+		Assert.Equal(FieldTileAccent.Selected, peasants.tile.accent);
+		Assert.Equal(FieldTileAccent.Move, scene.field.GetTileAtIndex(4, 3).accent);
+		Assert.Equal(FieldTileAccent.None, scene.field.GetTileAtIndex(5, 3).accent);
+	}
+
+	[Fact]
+	public void UserMovesAroundTheRockSpendingAPointATile()
+	{
+		BattleScene scene = Arena(2, Creature("Knight", 10, 2, 10, 9), 5, Creature("Goblin", 10, 1, 1, 1), 5);
+		CreatureStack knights = scene.currentStack;
+		Assert.Equal((1, 3), (knights.tile.tileX, knights.tile.tileY));
+		Tap(scene.field.GetTileAtIndex(1, 3));
+		Assert.Same(knights, scene.currentStack);
+		Assert.True(Build.Tap("Field/" + scene.field.GetTileAtIndex(6, 3).name));
+		while (scene.currentStack == knights)
+		{
+			Host.Frame();
+		}
+		Assert.Equal((6, 3), (knights.tile.tileX, knights.tile.tileY));
+		Assert.Same(knights, scene.field.GetTileAtIndex(6, 3).creature);
+		Assert.Null(scene.field.GetTileAtIndex(1, 3).creature);
+		Assert.Equal(6, knights.actionPointsSpent);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void ArenaWaveIsWonByShootingAndLeadsBackToTheArena()
+	{
+		BattleScene scene = Arena(1, Creature("Archer", 10, 10, 3, 9, true), 10, Creature("Goblin", 10, 1, 1, 1), 3);
+		CreatureStack goblins = scene.cpuPlayer.aliveArmy.Single();
+		int gold = Save.Current.Player.Gold;
+		Assert.True(Build.Tap("Field/" + goblins.tile.name));
+		Host.Frames(3);
+		Assert.True(goblins.isDead);
+		Assert.Same(goblins, goblins.tile.GetTopDeadCreature());
+		Assert.Null(goblins.tile.creature);
+		Assert.Equal("-100", goblins.tile.GetComponentsInChildren<FlyOut>().Single().text.text);
+		Host.Frames(40);
+		Assert.Empty(Host.errors);
+		Assert.True(BattleResult.win);
+		Assert.Equal("arena", Application.loadedLevelName);
+		Assert.Equal(1, ArenaSession.Current.Wave);
+		Assert.Equal(gold + 60, Save.Current.Player.Gold);
+		Assert.Equal(10, Save.Current.Player.GetEquippedArmy(0).Count);
+	}
+
+	[Fact]
+	public void ComputerKillsTheUsersLastStackAndTheBattleIsLost()
+	{
+		Arena(1, Creature("Peasant", 5, 1, 1, 1), 2, Creature("Orc", 50, 20, 20, 9), 5);
+		Host.Frames(40);
+		Assert.Empty(Host.errors);
+		Assert.False(BattleResult.win);
+		Assert.Equal("b1_mainmenu", Application.loadedLevelName);
+	}
+
+	[Theory]
+	[InlineData(24, 0, 1, 6)]
+	[InlineData(12, 50, 3, 4)]
+	[InlineData(200, 0, 0, 0)]
+	public void DamageKillsWholeUnitsAfterDefence(int damage, int defense, int count, int hitPoints)
+	{
+		BattleScene scene = Arena(1, Creature("Peasant", 10, damage / 12, 1, 9), 12, Creature("Wall", 10, 1, 1, 1), 3);
+		CreatureStack wall = scene.cpuPlayer.aliveArmy.Single();
+		wall.creature.attributes.physicalDefense = defense;
+		scene.Attack(scene.currentStack, wall, scene.currentStack.creature.defaultAction, AnimationSequence.Acquire());
+		Assert.Equal(count, wall.count);
+		Assert.Equal(hitPoints, wall.hitPoints);
+		Assert.Equal(count == 0, !scene.aliveCreatures.Contains(wall));
+	}
+
+	[Theory]
+	[InlineData(1f, 1, 0, 40)]
+	[InlineData(2f, 10, 0, 80)]
+	[InlineData(0.42f, 1, 0, 16)]
+	[InlineData(0.01f, 10, 5, 5)]
+	public void KillCostIsTheValueOfLossesTimesFactorInSteps(float factor, int step, int min, int cost)
+	{
+		BattleScene scene = Arena(1, Creature("Peasant", 10, 1, 1, 9), 12, Creature("Wall", 10, 1, 1, 1), 5);
+		CreatureStack wall = scene.cpuPlayer.aliveArmy.Single();
+		wall.TakeDamage(40);
+		Assert.Equal(cost, scene.CalculateKillCost(scene.cpuPlayer, factor, step, min));
+	}
+
+	[Fact]
+	public void TurnsGoByInitiativeAndAnInstantTurnKeepsTheActionPoints()
+	{
+		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 10, 5), 5, Creature("Wolf", 10, 1, 1, 7), 5);
+		CreatureStack wolves = scene.cpuPlayer.aliveArmy.Single();
+		CreatureStack knights = scene.userPlayer.aliveArmy.Single();
+		Host.Frames(10);
+		Assert.Equal(1, wolves.actionPointsSpent);
+		Assert.Same(knights, scene.currentStack);
+		scene.AddInstantTurn(knights);
+		Tap(scene.field.GetTileAtIndex(3, 3));
+		Assert.Same(knights, scene.currentStack);
+		Assert.Equal(BattleSceneActorType.InstantCreature, scene.currentActor.type);
+		Assert.Equal(0, knights.actionPointsSpent);
+		Assert.True(Build.Tap("Field/" + scene.field.GetTileAtIndex(4, 3).name));
+		while (scene.currentActor.type == BattleSceneActorType.InstantCreature)
+		{
+			Host.Frame();
+		}
+		Assert.Equal(2, knights.actionPointsSpent);
+		Assert.Same(wolves, scene.currentStack);
+	}
+
+	[Fact]
+	public void HelpModeOpensTheUnitInfoOfATappedStackAndEndsWhenItCloses()
+	{
+		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 10, 5), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		CreatureStack wolves = scene.cpuPlayer.aliveArmy.Single();
+		Assert.True(Build.Tap("Battle/HelpButton"));
+		Host.Frames(2);
+		Assert.True(scene.helpButton.isSelected);
+		Assert.True(wolves.indication.helpButton.IsEnabled);
+		Assert.True(scene.helpIconButtons[0].IsEnabled);
+		Assert.False(scene.helpIconButtons[3].IsEnabled);
+		Assert.True(wolves.indication.helpButton.Press());
+		Host.Frames(20);
+		UnitInfoFullPopup popup = Object.FindObjectOfType(typeof(UnitInfoFullPopup)) as UnitInfoFullPopup;
+		Assert.Same(wolves.creature.metadata, popup.creature);
+		popup.Close(null);
+		Host.Frames(20);
+		Assert.False(scene.helpButton.isSelected);
+		Assert.False(wolves.indication.helpButton.IsEnabled);
+		Assert.Empty(Host.errors);
 	}
 }
