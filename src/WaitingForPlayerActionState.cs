@@ -31,7 +31,8 @@ public class WaitingForPlayerActionState : BattleStateBase
 			yield return null;
 			if (scene.isExiting)
 			{
-				break;
+				scene.ClearAccents();
+				yield break;
 			}
 			if (scene.helpButton.fireAction)
 			{
@@ -39,7 +40,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 				yield return HelpState.instance.Logic();
 				continue;
 			}
-			if (scene.rageButton.fireAction)
+			if (scene.rageButton.fireAction && scene.currentPlayer.hasSpecialButton)
 			{
 				IEnumerator special = scene.currentPlayer.ProcessSpecialButton(this);
 				if (special != null)

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Braveland.GameData;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -211,5 +212,136 @@ public class BattleTests
 		Assert.False(scene.helpButton.isSelected);
 		Assert.False(wolves.indication.helpButton.IsEnabled);
 		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void WonMissionPaysTheRewardAndXpRecordsTheOutcomeOnTheMapAndReturns()
+	{
+		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 2, 3, 9), 12);
+		Creature("Scout", 8, 2, 4, 6);
+		Creature("Footman", 12, 3, 3, 4);
+		BattleScene.missionNode = "village";
+		BattleScene.missionEvent = "bandits";
+		int gold = Save.Current.Player.Gold;
+		BattleScene scene = Load("b1_mission_1_2");
+		foreach (CreatureStack enemy in scene.cpuPlayer.aliveArmy.ToArray())
+		{
+			scene.DealDamage(enemy, 999, null, null, AnimationSequence.Acquire());
+		}
+		Tap(scene.field.GetTileAtIndex(2, 3));
+		Host.Frames(20);
+		Assert.Empty(Host.errors);
+		Assert.True(BattleResult.win);
+		Assert.Equal(gold + 100, Save.Current.Player.Gold);
+		Assert.Equal(10, BattleResult.xp);
+		Assert.True(Save.Current.WorldMap.data.Object("nodes").Object("village").Object("events").Object("bandits").Array("notifications").Object(0).Bool("win"));
+		Assert.Null(BattleScene.missionNode);
+		Assert.Equal("b1_worldmap", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ExitButtonLeavesTheArenaThroughTheScriptsOnExit()
+	{
+		Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		Assert.True(Build.Tap("Battle/ExitButton"));
+		Host.Frames(30);
+		Assert.Empty(Host.errors);
+		Assert.Equal("b1_mainmenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void EquippedBeltRaisesOnlyTheUsersScoutsDefence()
+	{
+		Host.RegisterPrefab("Book 1/Items/BanditBelt", () =>
+		{
+			Item belt = Build.Add<Item>("BanditBelt");
+			belt.className = "BanditBelt";
+			belt.slot = PlayerItemSlot.Belt;
+			belt.gameObject.AddComponent<Braveland.Book1.BeltBanditEffect>().value = 20;
+			return belt.gameObject;
+		});
+		Save.Current.Player.SetEquippedItem(PlayerItemSlot.Belt, ((GameObject)Resources.Load("Book 1/Items/BanditBelt")).GetComponent<Item>());
+		Save.Current.Player.AddCreatures(Creature("Scout", 10, 1, 3, 9), 5);
+		BattleScene scene = Load("b1_mission_1_2");
+		CreatureStack user = scene.userPlayer.aliveArmy.Single();
+		CreatureStack enemy = scene.cpuPlayer.aliveArmy.Single();
+		Assert.Equal(20, user.GetEffectiveAttributes().physicalDefense);
+		Assert.Equal(0, enemy.GetEffectiveAttributes().physicalDefense);
+		Assert.Equal("arrow_green", user.indication.effect.spriteName);
+		Assert.True(string.IsNullOrEmpty(enemy.indication.effect.spriteName));
+	}
+
+	class TestLootEffect : LootEffect
+	{
+		public CreatureStack target;
+
+		public override void Apply(ActionBase action, CreatureStack target, int count, AnimationSequence animationSequence)
+		{
+			this.target = target;
+		}
+	}
+
+	[Fact]
+	public void LootStopsTheWalkAndAppliesOneEffectPickedByWeight()
+	{
+		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 2, 3, 9), 12);
+		Creature("Scout", 8, 2, 4, 6);
+		BattleScene scene = Load("b1_mission_1_2");
+		LootRandomEffect chest = Build.Find("Field/Chest").GetComponent<LootRandomEffect>();
+		TestLootEffect never = chest.gameObject.AddComponent<TestLootEffect>();
+		TestLootEffect always = chest.gameObject.AddComponent<TestLootEffect>();
+		always.successPercent = 100;
+		chest.effects = new LootEffect[] { never, always };
+		FieldTile tile = chest.tile;
+		Assert.True(tile.shouldStop);
+		Tap(tile);
+		Assert.Same(scene.userPlayer.aliveArmy[0], always.target);
+		Assert.Null(never.target);
+		Assert.Empty(tile.placeables);
+		Assert.False(chest);
+	}
+
+	[Theory]
+	[InlineData(0, 0)]
+	[InlineData(5, 3)]
+	[InlineData(3, 6)]
+	[InlineData(12, 6)]
+	public void PositionsAndTileIndicesConvertBothWays(int x, int y)
+	{
+		Field field = Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5).field;
+		FieldTile tile = field.GetTileAtIndex(x, y);
+		Assert.Equal((x, y), (tile.tileX, tile.tileY));
+		Vector3 p = field.GetPositionAtIndex(x, y);
+		Assert.Same(tile, field.GetTileAtPosition(new Vector2(p.x + 10, p.y - 5)));
+	}
+
+	[Fact]
+	public void ObstaclesBlockAndHideTheirTilesAndPlaceablesMaySpanTiles()
+	{
+		BattleScene scene = Arena(3, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		FieldTile rock = Build.Find("Field/Rock1").GetComponent<Obstacle>().tile;
+		Assert.True(rock.isHidden);
+		Assert.False(rock.isPassableThrough);
+		Assert.False(rock.IsFreeForCreature(null));
+		Placeable wagon = Build.Add<Placeable>("Wagon", scene.field);
+		wagon.additionalTiles = new[] { new PPTech.IntVector2(1, 0) };
+		scene.field.AssignPlaceable(wagon, scene.field.GetTileAtIndex(2, 2));
+		Assert.Equal(new[] { scene.field.GetTileAtIndex(2, 2), scene.field.GetTileAtIndex(3, 2) }, wagon.tiles);
+		Assert.True(scene.field.GetTileAtIndex(3, 2).isPassableThrough);
+		Assert.False(scene.field.GetTileAtIndex(3, 2).IsFreeFor(Build.Add<Obstacle>("Stone")));
+	}
+
+	[Fact]
+	public void InfernalPointsGiveFreeTilesOfOneSet()
+	{
+		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		InfernalPoints points = Build.Object("Infernal").AddComponent<InfernalPoints>();
+		Field field = scene.field;
+		Vector3 user = field.GetPositionAtIndex(1, 3);
+		Vector3 free = field.GetPositionAtIndex(4, 3);
+		points.gameObject.AddComponent<InfernalPointsSet>().locations = new[] { new Vector2(user.x, user.y), new Vector2(free.x, free.y), new Vector2(free.x + 80, free.y) };
+		var tiles = new System.Collections.Generic.List<FieldTile>();
+		points.FillTilesFor(null, 1, tiles);
+		Assert.Equal(new[] { field.GetTileAtIndex(4, 3) }, tiles);
 	}
 }
