@@ -70,15 +70,11 @@ public static class MissionScenes
 		Host.RegisterScene("demo_end", () => Build.Object("DemoEnd"));
 	}
 
-	/// <summary>The rage button with its counter animation, and the tutorial message prototypes.</summary>
-	internal static void Rage(BattleScene scene)
+	/// <summary>The rage button's shown counter and its counter animation.</summary>
+	internal static void Rage(RageButton button)
 	{
-		scene.rageButton = Build.Add<RageButton>("rageButton", scene);
-		scene.rageButton.counterText.gameObject.AddComponent<PPTextMesh>();
-		scene.rageButton.generateRageAnimation = Host.Prefab(() => Build.Add<RageCounterAnimation>("RageCounter").gameObject).GetComponent<RageCounterAnimation>();
-		scene.tutorialMessagePrototype = Host.Prefab(() => Build.Add<BattleTutorialMessage>("TutorialMessage").gameObject).GetComponent<BattleTutorialMessage>();
-		scene.tutorialMessageWaitPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageCorner>("TutorialMessageWait").gameObject).GetComponent<BattleTutorialMessageCorner>();
-		scene.tutorialMessageArrowPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageArrow>("TutorialMessageArrow").gameObject).GetComponent<BattleTutorialMessageArrow>();
+		button.counterText.gameObject.AddComponent<PPTextMesh>();
+		button.generateRageAnimation = Host.Prefab(() => Build.Add<RageCounterAnimation>("RageCounter").gameObject).GetComponent<RageCounterAnimation>();
 	}
 
 	/// <summary>The tile at a field index, found by its name while the scene is being built.</summary>
