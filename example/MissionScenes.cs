@@ -24,7 +24,7 @@ public static class MissionScenes
 		Host.RegisterScene("b1_mission_1_1", () =>
 		{
 			BattleScene scene = Mission();
-			BattleTutorial1 tutorial = Build.Add<BattleTutorial1>("Tutorial");
+			BattleTutorial1 tutorial = Build.Object("Tutorial").AddComponent<BattleTutorial1>();
 			tutorial.peasantType = CreatureMetadata.Find("Peasant");
 			tutorial.wolf = BattleScenes.Enemy(scene, "Wolf", 3, new IntVector2(10, 3)).creature;
 			tutorial.wolfTarget = Tile(7, 3);
@@ -33,7 +33,7 @@ public static class MissionScenes
 		Host.RegisterScene("b1_mission_1_3", () =>
 		{
 			BattleScene scene = Mission();
-			BattleTutorial2 tutorial = Build.Add<BattleTutorial2>("Tutorial");
+			BattleTutorial2 tutorial = Build.Object("Tutorial").AddComponent<BattleTutorial2>();
 			tutorial.archerType = CreatureMetadata.Find("Archer");
 			tutorial.wolf = BattleScenes.Enemy(scene, "Wolf", 3, new IntVector2(10, 3)).creature;
 			tutorial.bandit = BattleScenes.Enemy(scene, "Bandit", 4, new IntVector2(9, 1)).creature;
@@ -42,14 +42,14 @@ public static class MissionScenes
 		Host.RegisterScene("b1_mission_1_4", () =>
 		{
 			BattleScene scene = Mission();
-			BattleTutorial3 tutorial = Build.Add<BattleTutorial3>("Tutorial");
+			BattleTutorial3 tutorial = Build.Object("Tutorial").AddComponent<BattleTutorial3>();
 			tutorial.archerType = CreatureMetadata.Find("Archer");
 			tutorial.peon = BattleScenes.Enemy(scene, "Peon", 5, new IntVector2(9, 3)).creature;
 		});
 		Host.RegisterScene("b1_mission_1_5", () =>
 		{
 			BattleScene scene = Mission();
-			Build.Add<BattleTutorial4>("Tutorial").spell = Spell.Find("Speed");
+			Build.Object("Tutorial").AddComponent<BattleTutorial4>().spell = Spell.Find("Speed");
 			BattleScenes.Enemy(scene, "Bandit", 6, new IntVector2(9, 3));
 			BattleScenes.Enemy(scene, "Wolf", 4, new IntVector2(9, 1));
 		});
@@ -57,14 +57,14 @@ public static class MissionScenes
 		{
 			BattleScene scene = Mission();
 			scene.onWin = "CompleteGame";
-			Build.Add<Mission3_9Script>("Script");
+			Build.Object("Script").AddComponent<Mission3_9Script>();
 			BattleScenes.Enemy(scene, "Knight", 2, new IntVector2(9, 3));
 		});
 		Host.RegisterScene("b1_mission_5", () =>
 		{
 			BattleScene scene = Mission();
 			scene.onWin = "CompleteGame";
-			Build.Add<Mission5DemoScript>("Script");
+			Build.Object("Script").AddComponent<Mission5DemoScript>();
 			BattleScenes.Enemy(scene, "Footman", 3, new IntVector2(9, 3));
 		});
 		Host.RegisterScene("demo_end", () => Build.Object("DemoEnd"));

@@ -45,9 +45,10 @@ public static class Prefabs
 			metadata.maxCreatures = maxCreatures;
 			metadata.coolness = coolness;
 			Creature creature = go.AddComponent<Creature>();
+			creature.sprite = Build.Add<PPSprite>("sprite", creature);
 			creature.attributes = new CreatureAttributes { maxHitPoints = hitPoints, speed = speed, initiative = speed, physicalDefense = level, magicalDefense = level };
 			creature.isShooter = shooter;
-			creature.moveSpeed = 1f;
+			creature.moveSpeed = 400f;
 			creature.defaultAction = Action(className + "Attack", minDamage, maxDamage, creature);
 			creature.specialActions = specialFlag == null ? new CreatureAction[0] : new[] { Action(className + "Special", maxDamage, maxDamage * 2, creature) };
 			if (specialFlag != null)

@@ -264,7 +264,7 @@ public class BattleTests
 		Save.Current.Player.AddCreatures(Creature("Scout", 10, 1, 3, 9), 5);
 		BattleScene scene = Load("b1_mission_1_2");
 		CreatureStack user = scene.userPlayer.aliveArmy.Single();
-		CreatureStack enemy = scene.cpuPlayer.aliveArmy.Single();
+		CreatureStack enemy = scene.cpuPlayer.aliveArmy.First(s => s.creature.metadata.className == "Scout");
 		Assert.Equal(20, user.GetEffectiveAttributes().physicalDefense);
 		Assert.Equal(0, enemy.GetEffectiveAttributes().physicalDefense);
 		Assert.Equal("arrow_green", user.indication.effect.spriteName);

@@ -42,6 +42,11 @@ public class RageTests
 		Host.Frame();
 	}
 
+	static bool Shows(string line)
+	{
+		return Build.Show().Contains(line + "\n");
+	}
+
 	static string Tile(FieldTile tile)
 	{
 		return "Field/" + tile.name;
@@ -55,7 +60,6 @@ public class RageTests
 		Braveland.Book1.BattleTutorial1 tutorial = (Braveland.Book1.BattleTutorial1)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial1));
 		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
 		RunUntil(() => Build.Find("TutorialMessageWait(Clone)") != null);
-		Assert.Equal(tutorial.wolfTarget.name + " " + peasant.tile.name, tutorial.wolf.stack.tile.name + " " + Host.errors.Count);
 		Assert.Same(tutorial.wolfTarget, tutorial.wolf.stack.tile);
 		Assert.Same(peasant, scene.currentStack);
 		for (int i = 0; i < 3; i++)
@@ -70,9 +74,68 @@ public class RageTests
 		RunUntil(() => peasant.tile == tutorial.peasantTarget && Build.Find("TutorialMessageWait(Clone)") != null);
 		Tap("TutorialMessageWait(Clone)/button");
 		RunUntil(() => Build.Find("TutorialMessageArrow(Clone)") != null);
-		int wolves = tutorial.wolf.stack.count;
+		CreatureStack wolf = tutorial.wolf.stack;
+		int health = wolf.count * 100 + wolf.hitPoints;
 		Tap(Tile(tutorial.wolfTarget));
-		RunUntil(() => tutorial.wolf.stack.count < wolves);
+		RunUntil(() => wolf.count * 100 + wolf.hitPoints < health);
+		foreach (string key in new[] { "Tutorial.Mission1Alt.7", "Tutorial.Mission1Alt.8" })
+		{
+			RunUntil(() => Shows("TutorialMessageWait(Clone)/textMesh \"" + key + "\""));
+			Tap("TutorialMessageWait(Clone)/button");
+			Host.Frame();
+		}
+		Host.Frames(5);
+		Assert.Null(Build.Find("TutorialMessageWait(Clone)"));
 		Assert.Empty(Host.errors);
+	}
+
+	static RagePlayer CreatePlayer(int spiritLevel, out int spirit)
+	{
+		Book1Player save = new Book1Player(0, 0);
+		save.AttributeLevels[PlayerAttribute.Spirit] = spiritLevel;
+		spirit = save.GetAttributeValue(PlayerAttribute.Spirit);
+		RagePlayer player = (RagePlayer)save.CreateBattlePlayer(new GameObject("Player"));
+		player.side = BattlePlayerSide.Right;
+		player.Initialize(Build.Add<RageButton>("RageButton"));
+		return player;
+	}
+
+	[Theory]
+	[InlineData(0)]
+	[InlineData(2)]
+	public void RageStartsAtSpiritAndGrowsByOnePerHitTakenFromOthersUpToTheCap(int spiritLevel)
+	{
+		int spirit;
+		RagePlayer player = CreatePlayer(spiritLevel, out spirit);
+		Assert.Equal(spirit, player.rage);
+		Assert.Equal(10 + 2 * spirit, player.maxRage);
+		ActionBase own = new GameObject("Own").AddComponent<ActionBase>();
+		own.player = player;
+		player.OnCreatureDamageTaken(null, own, null, false, null);
+		Assert.Equal(spirit, player.rage);
+		for (int i = 0; i < 40; i++)
+		{
+			player.OnCreatureDamageTaken(null, null, null, false, null);
+		}
+		Assert.Equal(player.maxRage, player.rage);
+	}
+
+	[Fact]
+	public void OneSpellATurnAndOnlyWithEnoughRage()
+	{
+		int spirit;
+		RagePlayer player = CreatePlayer(0, out spirit);
+		Spell spell = Spell.Find("Armor");
+		player.rage = 5;
+		Assert.True(player.CheckSpellAvailable(spell));
+		player.ConsumeSpell(spell);
+		Assert.Equal(5 - spell.rageCost, player.rage);
+		player.rage = 5;
+		Assert.False(player.CheckSpellAvailable(spell));
+		Assert.False(player.isSpecialButtonAvailable);
+		Assert.Null(player.StartNewTurn());
+		Assert.True(player.CheckSpellAvailable(spell));
+		player.rage = spell.rageCost - 1;
+		Assert.False(player.CheckSpellAvailable(spell));
 	}
 }
