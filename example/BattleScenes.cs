@@ -25,6 +25,7 @@ public static class BattleScenes
 	private static void Arena(int n)
 	{
 		BattleScene scene = Battle("arena");
+		scene.rewardGold = 50;
 		for (int slot = 0; slot < 7; slot++)
 		{
 			CreatureStackPlayerSlot player = Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot);
@@ -93,7 +94,10 @@ public static class BattleScenes
 		scene.field.pregenerated = true;
 		scene.field.tilePrototype = Host.Prefab(() =>
 		{
-			FieldTile tile = Build.Add<FieldTile>("Tile");
+			FieldTile tile = Build.Object("Tile").AddComponent<FieldTile>();
+			tile.borderSprite = Build.Object("Border", tile).AddComponent<PPSprite>();
+			tile.indicatorSprite = Build.Object("Indicator", tile).AddComponent<PPSprite>();
+			tile.selected = Build.Object("Selected", tile).AddComponent<ParticleReference>();
 			tile.gameObject.AddComponent<PPSprite>().startSprite = "tile";
 			tile.gameObject.AddComponent<PPButtonBase>();
 			return tile.gameObject;
@@ -138,6 +142,7 @@ public static class BattleScenes
 		}
 		scene.helpButton = Build.Add<HelpButton>("HelpButton", scene);
 		scene.rageButton = Build.Add<RageButton>("RageButton", scene);
+		scene.rageButton.generateRageAnimation = Host.Prefab(() => Build.Add<Braveland.Book1.RageCounterAnimation>("RageCounter").gameObject).GetComponent<AnimationBase>();
 		scene.specialButton = Build.Add<SpecialActionButton>("SpecialButton", scene);
 		scene.exitButton = Build.Add<PPSpriteButton>("ExitButton", scene);
 		scene.uiSpriteBundle = Build.Add<PPSpriteBundle>("UI", scene);

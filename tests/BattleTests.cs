@@ -127,7 +127,7 @@ public class BattleTests
 		Assert.True(BattleResult.win);
 		Assert.Equal("arena", Application.loadedLevelName);
 		Assert.Equal(1, ArenaSession.Current.Wave);
-		Assert.Equal(gold + 60, Save.Current.Player.Gold);
+		Assert.Equal(gold + 60 + 50, Save.Current.Player.Gold);
 		Assert.Equal(10, Save.Current.Player.GetEquippedArmy(0).Count);
 	}
 
@@ -343,5 +343,32 @@ public class BattleTests
 		var tiles = new System.Collections.Generic.List<FieldTile>();
 		points.FillTilesFor(null, 1, tiles);
 		Assert.Equal(new[] { field.GetTileAtIndex(4, 3) }, tiles);
+	}
+
+	[Fact]
+	public void TileQueuesFlyoutsStacksIndicatorsAndShowsTheLastBody()
+	{
+		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		FieldTile tile = scene.field.GetTileAtIndex(5, 3);
+		FlyOut first = Object.Instantiate(scene.flyOutPrototype);
+		FlyOut second = Object.Instantiate(scene.flyOutPrototype);
+		tile.AddFlyOut(first);
+		tile.AddFlyOut(second);
+		Assert.False(second.enabled);
+		Host.Frames(12);
+		Assert.True(second.enabled);
+		Assert.True(first.travelled >= scene.field.newFlyoutDistance);
+		EffectFieldTileIndicator up = Build.Fill(Build.Object("Up").AddComponent<EffectFieldTileIndicator>());
+		EffectFieldTileIndicator down = Build.Fill(Build.Object("Down").AddComponent<EffectFieldTileIndicator>());
+		up.Configure(true, EffectFieldTileIndicatorType.Speed);
+		tile.AddIndicator(up, 10f);
+		tile.AddIndicator(down, 10f);
+		Assert.Equal(scene.field.indicatorYStep, down.transform.position.y - up.transform.position.y, 3);
+		CreatureStack knights = scene.userPlayer.aliveArmy.Single();
+		CreatureStack wolves = scene.cpuPlayer.aliveArmy.Single();
+		tile.AddDeadCreature(knights);
+		tile.AddDeadCreature(wolves);
+		Assert.False(knights.creature.isVisible);
+		Assert.True(wolves.creature.isVisible);
 	}
 }
