@@ -132,6 +132,24 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ArenaKeepsTheSurvivorsOfTheSlotAndAddsTheScore()
+	{
+		BattleScene scene = Arena(1, Creature("Knight", 10, 10, 10, 5), 5, Creature("Wolf", 10, 10, 10, 9), 2);
+		CreatureStack knights = scene.userPlayer.aliveArmy.Single();
+		CreatureStack wolves = scene.cpuPlayer.aliveArmy.Single();
+		Host.Frames(30);
+		Assert.Equal(1, BattleScene.GetDistance(knights.tile, wolves.tile));
+		Assert.Equal(3, knights.count);
+		Assert.Same(knights, scene.currentStack);
+		Tap(wolves.tile);
+		Host.Frames(20);
+		Assert.Empty(Host.errors);
+		Assert.Equal("arena", Application.loadedLevelName);
+		Assert.Equal(3, Save.Current.Player.GetEquippedArmy(0).Count);
+		Assert.Equal(8 - 5, ArenaSession.Current.Score);
+	}
+
+	[Fact]
 	public void ComputerKillsTheUsersLastStackAndTheBattleIsLost()
 	{
 		Arena(1, Creature("Peasant", 5, 1, 1, 1), 2, Creature("Orc", 50, 20, 20, 9), 5);
