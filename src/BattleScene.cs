@@ -205,27 +205,11 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	}
 
 	/// <summary>
-	/// Queues every living stack: higher initiative first, then the lower order.
+	/// Queues every living stack: waiting ones last, higher initiative first, then the lower order.
 	/// </summary>
 	void StartRound()
 	{
-		_queue.AddRange(aliveCreatures.Cast<IBattleSceneActor>());
-		SortQueue();
-	}
-
-	void SortQueue()
-	{
-		List<IBattleSceneActor> sorted = _queue.OrderBy(a => a.isWaitingOrder).ThenByDescending(a => a.initiative).ThenByDescending(a => a.extraOrder).ThenBy(a => a.order).ToList();
-		_queue.Clear();
-		_queue.AddRange(sorted);
-	}
-
-	/// <summary>
-	/// The actors still to act this round, in turn order.
-	/// </summary>
-	public List<IBattleSceneActor> queue
-	{
-		get { return _queue; }
+		_queue.AddRange(aliveCreatures.Cast<IBattleSceneActor>().OrderBy(a => a.isWaitingOrder).ThenByDescending(a => a.initiative).ThenByDescending(a => a.extraOrder).ThenBy(a => a.order));
 	}
 
 	/// <summary>
