@@ -1,5 +1,5 @@
-// The host's part: the rage popup, the rage parts of every battle scene, the Book 1 mission scenes with the four
-// battle tutorials and the closing scripts, and the demo's end scene.
+// The host's part: the rage popup, the Book 1 mission scenes with the four battle tutorials and the closing
+// scripts, and the demo's end scene.
 using Braveland.Book1;
 using PPTech;
 using UnityEngine;
@@ -68,13 +68,6 @@ public static class MissionScenes
 			BattleScenes.Enemy(scene, "Footman", 3, new IntVector2(9, 3));
 		});
 		Host.RegisterScene("demo_end", () => Build.Object("DemoEnd"));
-	}
-
-	/// <summary>The rage button's shown counter and its counter animation.</summary>
-	internal static void Rage(RageButton button)
-	{
-		button.counterText.gameObject.AddComponent<PPTextMesh>();
-		button.generateRageAnimation = Host.Prefab(() => Build.Add<RageCounterAnimation>("RageCounter").gameObject).GetComponent<RageCounterAnimation>();
 	}
 
 	/// <summary>The tile at a field index, found by its name while the scene is being built.</summary>
