@@ -89,6 +89,47 @@ public class RageTests
 		Assert.Empty(Host.errors);
 	}
 
+	[Fact]
+	public void RageButtonOpensThePopupAndTheChosenSpellIsCastOnTheTappedStackAndPaid()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 3;
+		Save.Current.Player.AddSpell(Spell.Find("Armor"));
+		BattleScene scene = Load("b1_mission_1_2");
+		RagePlayer player = (RagePlayer)scene.userPlayer;
+		CreatureStack peasant = player.aliveArmy[0];
+		RunUntil(() => scene.currentStack == peasant);
+		Assert.True(Shows("Battle/RageButton/counterText \"3\""));
+
+		Tap("Battle/RageButton");
+		Host.Frame();
+		Assert.True(Shows("RagePopup(Clone)/rageText \"3/16\""));
+		Assert.True(Shows("RagePopup(Clone)/Slot0 (button)"));
+		Tap("RagePopup(Clone)/closeButton");
+		Host.Frame();
+		Assert.Null(Build.Find("RagePopup(Clone)"));
+
+		Tap("Battle/RageButton");
+		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		Host.Frame();
+		Assert.Null(Build.Find("RagePopup(Clone)"));
+		int defense = peasant.GetEffectiveAttributes().physicalDefense;
+		Tap(Tile(peasant.tile));
+		Assert.Equal(defense + 3, peasant.GetEffectiveAttributes().physicalDefense);
+		Assert.Equal(0, player.rage);
+		Assert.Equal(1, Save.Current.Progress.armorUsed);
+		Assert.True(Shows("Battle/RageButton/counterText \"0\""));
+		Assert.True(Shows("Battle/RageButton/waiter"));
+		Assert.False(Build.Tap("Battle/RageButton"));
+		Assert.Same(peasant, scene.currentStack);
+
+		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
+		RunUntil(() => player.rage > 0 && scene.currentStack == peasant);
+		Assert.True(Shows("Battle/RageButton/counterText \"" + player.rage + "\""));
+		Assert.Empty(Host.errors);
+	}
+
 	static RagePlayer CreatePlayer(int spiritLevel, out int spirit)
 	{
 		Book1Player save = new Book1Player(0, 0);
