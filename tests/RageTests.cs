@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Braveland.GameData;
 using UnityEngine;
 using Xunit;
@@ -15,8 +16,30 @@ public class RageTests
 		Host.Seed(1);
 		ArenaSession.Clear();
 		Save.Reload();
+		Achievements.Current.FromElementary(null);
 		Program.Register();
 		Host.RegisterScene("b1_worldmap", () => Build.Object("Map"));
+		Host.RegisterScene("b1_comics_end", () => Build.Object("ComicsEnd"));
+	}
+
+	/// <summary>Loads the mission with peasants against enemies that die at once, and ends the user's turn.</summary>
+	static void Win(string mission, Action<BattleScene> beforeStart = null)
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		Application.LoadLevel(mission);
+		Host.Frame();
+		BattleScene scene = BattleScene.current;
+		if (beforeStart != null)
+		{
+			beforeStart(scene);
+		}
+		Host.Frame();
+		foreach (CreatureStack enemy in scene.cpuPlayer.aliveArmy.ToArray())
+		{
+			scene.DealDamage(enemy, 999, null, null, AnimationSequence.Acquire());
+		}
+		Tap(Tile(scene.field.GetTileAtIndex(2, 3)));
+		RunUntil(() => Application.loadedLevelName != mission);
 	}
 
 	static BattleScene Load(string name)
@@ -128,6 +151,55 @@ public class RageTests
 		RunUntil(() => player.rage > 0 && scene.currentStack == peasant);
 		Assert.True(Shows("Battle/RageButton/counterText \"" + player.rage + "\""));
 		Assert.Empty(Host.errors);
+	}
+
+	[Theory]
+	[InlineData(0, "sigurd_dead")]
+	[InlineData(1, "sigurd_dead champion")]
+	[InlineData(2, "sigurd_dead champion legend")]
+	public void WinningMission3_9CompletesTheGameByTheLowestDifficultyPlayed(int minDifficulty, string achievements)
+	{
+		Save.Current.Progress.InitializeDifficulty(minDifficulty);
+		Save.Current.Progress.difficulty = 2;
+		Win("b1_mission_3_9");
+		Assert.Equal(achievements, string.Join(" ", Achievements.Current.data.Select(a => a.id)));
+		Assert.Equal(1, PlayerPrefs.GetInt("HasCompletedGame"));
+		Assert.Equal("b1_comics_end", Application.loadedLevelName);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void WinningTheDemosMission5EndsTheDemo()
+	{
+		Win("b1_mission_5");
+		Assert.Equal("demo_end", Application.loadedLevelName);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void DungeonScriptScalesTheDefaultResultByTheDifficultyAndLogsTheWin()
+	{
+		Save.Current.Progress.difficulty = 2;
+		DungeonSession.dungeonIndex = 4;
+		int gold = Save.Current.Player.Gold;
+		Win("b1_mission_1_2");
+		int xp = BattleResult.xp;
+		int reward = Save.Current.Player.Gold - gold;
+		gold = Save.Current.Player.Gold;
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			Win("b1_mission_1_2", scene => Build.Object("Dungeon").AddComponent<DungeonBattleScript>());
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.Equal((int)(0.1f * xp), BattleResult.xp);
+		Assert.Equal(gold + (int)(0.4f * reward), Save.Current.Player.Gold);
+		Assert.Contains("DungeonWin difficulty=2 dungeon=4", log.ToString());
 	}
 
 	static RagePlayer CreatePlayer(int spiritLevel, out int spirit)
