@@ -62,6 +62,13 @@ public class WaitingForPlayerActionState : BattleStateBase
 				}
 				continue;
 			}
+			// Choosing the stack's special action is a selection a tutorial may wait for.
+			if (scene.specialButton.fireAction && scene.specialButton.action != null && !scene.specialButton.action.isLocked)
+			{
+				scene.playerAction = BattleScenePlayerAction.Special;
+				yield return ProcessPhase(BattleTutorialPhase.SelectEnd);
+				continue;
+			}
 			FieldTile tile = scene.GetTappedTile();
 			if (tile == null)
 			{

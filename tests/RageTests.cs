@@ -153,6 +153,113 @@ public class RageTests
 		Assert.Empty(Host.errors);
 	}
 
+	/// <summary>Taps the waiting message away once it shows the text.</summary>
+	static void Dismiss(string key)
+	{
+		RunUntil(() => Shows("TutorialMessageWait(Clone)/textMesh \"" + key + "\""));
+		Tap("TutorialMessageWait(Clone)/button");
+		Host.Frame();
+	}
+
+	static void Arrow(string key)
+	{
+		RunUntil(() => Shows("TutorialMessageArrow(Clone)/textMesh \"" + key + "\""));
+	}
+
+	[Fact]
+	public void Tutorial2PointsOutTheEnemiesAndAcceptsOnlyTheShotAtTheWolf()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 10);
+		BattleScene scene = Load("b1_mission_1_3");
+		Braveland.Book1.BattleTutorial2 tutorial = (Braveland.Book1.BattleTutorial2)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial2));
+		CreatureStack wolf = tutorial.wolf.stack;
+		CreatureStack bandit = tutorial.bandit.stack;
+		for (int i = 1; i <= 4; i++)
+		{
+			Dismiss("Tutorial.Mission2Alt." + i);
+		}
+		Arrow("Tutorial.Mission2Alt.5");
+		Assert.Same(tutorial.wolfTarget, wolf.tile);
+		int banditHealth = bandit.count * 100 + bandit.hitPoints;
+		Tap(Tile(bandit.tile));
+		Host.Frames(30);
+		Assert.Equal(banditHealth, bandit.count * 100 + bandit.hitPoints);
+		int wolfHealth = wolf.count * 100 + wolf.hitPoints;
+		Tap(Tile(wolf.tile));
+		RunUntil(() => wolf.count * 100 + wolf.hitPoints < wolfHealth);
+		Host.Frames(5);
+		Assert.Null(Build.Find("TutorialMessageArrow(Clone)"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void Tutorial3TeachesTheArchersUnlockedSpecialActionThenTheShot()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 10);
+		Save.Current.Variables.Data["ArcherSpecialEnabled"] = true;
+		BattleScene scene = Load("b1_mission_1_4");
+		Braveland.Book1.BattleTutorial3 tutorial = (Braveland.Book1.BattleTutorial3)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial3));
+		Dismiss("Tutorial.Mission3Alt.1");
+		Arrow("Tutorial.Mission3Alt.2");
+		Tap("Battle/SpecialButton");
+		Arrow("Tutorial.Mission3Alt.3");
+		CreatureStack peon = tutorial.peon.stack;
+		int health = peon.count * 100 + peon.hitPoints;
+		Tap(Tile(peon.tile));
+		RunUntil(() => peon.count * 100 + peon.hitPoints < health);
+		Dismiss("Tutorial.Mission3Alt.4");
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void Tutorial4WaitsForRageThenForTheRagePopupAndTheTaughtSpell()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 3;
+		Save.Current.Player.AddSpell(Spell.Find("Armor"));
+		Save.Current.Player.AddSpell(Spell.Find("Speed"));
+		BattleScene scene = Load("b1_mission_1_5");
+		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
+		RunUntil(() => Shows("TutorialMessage(Clone)/textMesh \"Tutorial.Mission4.1\""));
+		RunUntil(() => Build.Find("TutorialMessage(Clone)") == null, 120);
+		Tap(Tile(scene.field.GetTileAtIndex(2, 3)));
+		Arrow("Tutorial.Mission4.2");
+		FieldTile tile = peasant.tile;
+		Tap(Tile(scene.field.GetTileAtIndex(tile.tileX + 1, tile.tileY)));
+		Host.Frames(30);
+		Assert.Same(tile, peasant.tile);
+		Tap("Battle/RageButton");
+		Arrow("Tutorial.Mission4.3");
+		Tap("RagePopup(Clone)/closeButton");
+		Tap("RagePopup(Clone)/Slot0");
+		Host.Frame();
+		Assert.NotNull(Build.Find("RagePopup(Clone)"));
+		Assert.NotNull(Build.Find("TutorialMessageArrow(Clone)"));
+		Tap("RagePopup(Clone)/Slot1");
+		Host.Frame();
+		Assert.Null(Build.Find("RagePopup(Clone)"));
+		Assert.Null(Build.Find("TutorialMessageArrow(Clone)"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Theory]
+	[InlineData("b1_mission_1_1", "Archer", false)]
+	[InlineData("b1_mission_1_3", "Peasant", false)]
+	[InlineData("b1_mission_1_4", "Archer", false)]
+	[InlineData("b1_mission_1_5", "Peasant", false)]
+	[InlineData("b1_mission_1_5", "Peasant", true)]
+	public void TutorialsSkipThemselvesWithoutTheirCreatureUnlockedActionOrSpell(string mission, string creature, bool tutorialsDisabled)
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find(creature), 10);
+		Save.Current.Player.AddSpell(Spell.Find(tutorialsDisabled ? "Speed" : "Armor"));
+		Save.Current.Progress.disableTutorial = tutorialsDisabled;
+		BattleScene scene = Load(mission);
+		RunUntil(() => scene.currentPlayer == scene.userPlayer);
+		Host.Frames(150);
+		Assert.DoesNotContain("TutorialMessage", Build.Show());
+		Assert.Empty(Host.errors);
+	}
+
 	[Theory]
 	[InlineData(0, "sigurd_dead")]
 	[InlineData(1, "sigurd_dead champion")]
