@@ -1,7 +1,186 @@
-// The host's part: what these scenes and prefabs hold.
+// The host's part: the arena screen with its shop offers and enemy list, and the arena finish screen.
+using System.Reflection;
+using Braveland.Book1.UI;
+using Braveland.GameData;
+using UnityEngine;
+
 public static class ArenaScenes
 {
+	/// <summary>Creatures on sale with the price of a unit; the last one is the promoted offer.</summary>
+	public static readonly (string name, int cost)[] Creatures =
+	{
+		("Peasant", 15), ("Scout", 30), ("Footman", 40), ("Archer", 45), ("Healer", 60),
+		("Knight", 90), ("Arbalester", 80), ("Monk", 100), ("Mage", 140), ("Elementalist", 150)
+	};
+
+	public static readonly (string creature, string flag)[] Abilities =
+	{
+		("Archer", Flags.ArcherSpecial), ("Scout", Flags.ScoutSpecial), ("Footman", Flags.FootmanSpecial),
+		("Knight", Flags.KnightSpecial), ("Healer", Flags.HealerSpecial_Arena), ("Arbalester", Flags.ArbalesterSpecial_Arena),
+		("Monk", Flags.MonkSpecial), ("Mage", Flags.MageSpecial), ("Elementalist", Flags.ElementalistSpecial)
+	};
+
+	public static readonly string[] Spells = { "FireArrow", "Speed", "Armor", "Inspiration", "FireRain" };
+
 	public static void Register()
 	{
+		Host.RegisterScene(ArenaScreen.sceneName, BuildArena);
+		Host.RegisterScene(ArenaFinishScreen.sceneName, BuildFinish);
+	}
+
+	private static void BuildArena()
+	{
+		ArenaScreen screen = Build.Add<ArenaScreen>("ArenaScreen");
+		screen.panel.gameObject.SetActive(false);
+		Object.DestroyImmediate(screen.panel.arenaButton.gameObject);
+		screen.panel.transform.position = new Vector3(0, -330, 0);
+		screen.battleTitle.transform.position = new Vector3(0, 330, 0);
+		screen.shopAnchor.size = new Vector2(1024, 200);
+		screen.shopAnchor.transform.position = new Vector3(0, -240, 0);
+		screen.shop.slotsContainer = screen.shop.transform;
+		screen.shop.slotsSpacing = 220;
+		Slot(screen.shop.slotPrototype);
+		VolumePopup(screen.volumePopup);
+		UnitInfo(screen.unitInfoShortPopup);
+		Info(screen.infoPopup);
+		LevelUp(screen.levelUpPopup);
+
+		screen.availableCreatures = new CreatureShopItem[Creatures.Length];
+		GameObject holder = Build.Object("Creatures", screen);
+		for (int i = 0; i < Creatures.Length; i++)
+		{
+			CreatureShopItem item = Build.Object(Creatures[i].name, holder.transform).AddComponent<CreatureShopItem>();
+			item.creature = CreatureMetadata.Find(Creatures[i].name);
+			item.cost = Creatures[i].cost;
+			screen.availableCreatures[i] = item;
+		}
+		screen.availableEnemies = System.Array.ConvertAll(Creatures, c => CreatureMetadata.Find(c.name));
+
+		screen.availableAbilities = new CreatureAbilityShopItem[Abilities.Length];
+		holder = Build.Object("Abilities", screen);
+		for (int i = 0; i < Abilities.Length; i++)
+		{
+			CreatureAbilityShopItem item = Build.Object(Abilities[i].flag, holder.transform).AddComponent<CreatureAbilityShopItem>();
+			CreatureMetadata creature = CreatureMetadata.Find(Abilities[i].creature);
+			item.creature = creature != null ? creature.creature : null;
+			item.flagName = Abilities[i].flag;
+			item.cost = 250;
+			screen.availableAbilities[i] = item;
+		}
+
+		screen.availableSpells = new SpellShopItem[Spells.Length];
+		holder = Build.Object("Spells", screen);
+		for (int i = 0; i < Spells.Length; i++)
+		{
+			SpellShopItem item = Build.Object(Spells[i], holder.transform).AddComponent<SpellShopItem>();
+			item.spell = Spell.Find(Spells[i]);
+			item.iconSprite = "spell_" + Spells[i];
+			item.cost = 300 + 50 * i;
+			screen.availableSpells[i] = item;
+		}
+		Labels(screen);
+	}
+
+	private static void BuildFinish()
+	{
+		ArenaFinishScreen screen = Build.Add<ArenaFinishScreen>("ArenaFinishScreen");
+		VolumePopup(screen.volumePopup);
+		screen.exitButton.transform.position = new Vector3(-200, -330, 0);
+		screen.shareButton.transform.position = new Vector3(200, -330, 0);
+		screen.exit2Button.transform.position = new Vector3(400, -330, 0);
+		screen.ranks = new CreatureMetadata[ArenaSession.WaveCount + 1];
+		GameObject holder = Build.Object("ranks", screen);
+		holder.SetActive(false);
+		for (int i = 0; i < screen.ranks.Length; i++)
+		{
+			screen.ranks[i] = Build.Object("Rank" + i, holder.transform).AddComponent<CreatureMetadata>();
+			screen.ranks[i].title = "Creatures." + Creatures[Mathf.Max(i - 1, 0)].name + ".Title";
+			screen.ranks[i].iconSprite = "rank_" + i;
+		}
+		screen.nextGoldCoin = Build.Object("nextGoldCoin", screen.nextGoldText).transform;
+		screen.record = Build.Object("record", screen).transform;
+		screen.record.position = new Vector3(0, 150, 0);
+		screen.recordOffset = 40;
+		screen.recordLine.gameObject.SetActive(false);
+		screen.yourRecordLine.gameObject.SetActive(false);
+		screen.screenshotTransform = Build.Object("screenshot", screen).transform;
+		screen.screenshotShowOpacity.opacity = 0;
+		screen.screenshotRect = new Rect(-400, -300, 800, 600);
+		screen.preloadSpriteBundles = new PPSpriteBundle[0];
+		Labels(screen);
+	}
+
+	private static void Slot(ArenaShopItemSlot slot)
+	{
+		slot.gameObject.SetActive(false);
+		slot.coverSprite = "slot_back";
+		slot.cover.startSprite = "slot";
+		slot.doneSprite.startSprite = "done";
+		slot.coinSprite.startSprite = "coin";
+		slot.hintSprite.startSprite = "hint";
+		slot.opacityController.opacity = 0;
+	}
+
+	private static void Info(InfoPopup popup)
+	{
+		popup.gameObject.SetActive(false);
+	}
+
+	private static void UnitInfo(UnitInfoShortPopup popup)
+	{
+		popup.gameObject.SetActive(false);
+		Set(popup, "_stars", Build.Object("_stars", popup).transform);
+		Set(popup, "_starsSpacing", 30f);
+		Set(popup, "_unlockedAbilityBackground", "ability_unlocked");
+		GameObject star = (GameObject)Get(popup, "_starPrototype");
+		star.AddComponent<PPSprite>().startSprite = "star";
+		star.SetActive(false);
+		((PPOpacityController)Get(popup, "_ablilityOpacity")).opacity = 0;
+		((PPButtonBase)Get(popup, "_abilityButton")).IsEnabled = false;
+		((PPSprite)Get(popup, "_abilityBackground")).startSprite = "ability_locked";
+		Info((InfoPopup)Get(popup, "_infoPopupPrototype"));
+	}
+
+	private static void LevelUp(LevelUpPopup popup)
+	{
+		popup.gameObject.SetActive(false);
+		popup.ability1.gameObject.AddComponent<PPButtonBase>();
+		popup.ability2.gameObject.AddComponent<PPButtonBase>();
+	}
+
+	private static void VolumePopup(SettingsVolumePopup popup)
+	{
+		popup.gameObject.SetActive(false);
+		foreach (string name in new[] { "_musicControl", "_soundControl" })
+		{
+			SettingsVolumeControl control = (SettingsVolumeControl)Get(popup, name);
+			control.steps = new PPOpacityController[10];
+			for (int i = 0; i < control.steps.Length; i++)
+			{
+				control.steps[i] = Build.Add<PPOpacityController>("step" + i, control);
+			}
+		}
+	}
+
+	/// <summary>Lets the host print what the engine text meshes show.</summary>
+	private static void Labels(Component root)
+	{
+		foreach (TextMesh text in root.GetComponentsInChildren<TextMesh>(true))
+		{
+			if (text.GetComponent<PPTextMesh>() == null)
+			{
+				text.gameObject.AddComponent<PPTextMesh>();
+			}
+		}
+	}
+
+	private static object Get(object target, string field)
+	{
+		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	private static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }
