@@ -451,7 +451,7 @@ public class ArenaFinishScreen : MonoBehaviour
 		var maxS = mainCam.WorldToScreenPoint(max);
 
 		var minX = Mathf.Clamp(Mathf.FloorToInt(minS.x), 0, Screen.width - 1);
-		var minY = Mathf.Clamp(Mathf.FloorToInt(minS.y), 0, Screen.height + 1);
+		var minY = Mathf.Clamp(Mathf.FloorToInt(minS.y), 0, Screen.height - 1);
 		var maxX = Mathf.Clamp(Mathf.CeilToInt(maxS.x), 0, Screen.width - 1);
 		var maxY = Mathf.Clamp(Mathf.CeilToInt(maxS.y), 0, Screen.height - 1);
 
