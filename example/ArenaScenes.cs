@@ -30,8 +30,11 @@ public static class ArenaScenes
 
 	private static void BuildArena()
 	{
-		ArenaScreen screen = Build.Add<ArenaScreen>("ArenaScreen");
-		screen.panel.gameObject.SetActive(false);
+		Build.Object("Camera").AddComponent<Camera>().orthographicSize = 384;
+		ArenaScreen screen = Build.Object("ArenaScreen").AddComponent<ArenaScreen>();
+		screen.volumePopup = Prefab<SettingsVolumePopup>("SettingsVolumePopup");
+		screen.infoPopup = Prefab<InfoPopup>("InfoPopup");
+		Build.Fill(screen).panel.gameObject.SetActive(false);
 		Object.DestroyImmediate(screen.panel.arenaButton.gameObject);
 		screen.panel.transform.position = new Vector3(0, -330, 0);
 		screen.battleTitle.transform.position = new Vector3(0, 330, 0);
@@ -40,9 +43,7 @@ public static class ArenaScenes
 		screen.shop.slotsContainer = screen.shop.transform;
 		screen.shop.slotsSpacing = 220;
 		Slot(screen.shop.slotPrototype);
-		VolumePopup(screen.volumePopup);
 		UnitInfo(screen.unitInfoShortPopup);
-		Info(screen.infoPopup);
 		LevelUp(screen.levelUpPopup);
 
 		screen.availableCreatures = new CreatureShopItem[Creatures.Length];
@@ -78,13 +79,14 @@ public static class ArenaScenes
 			item.cost = 300 + 50 * i;
 			screen.availableSpells[i] = item;
 		}
-		Labels(screen);
 	}
 
 	private static void BuildFinish()
 	{
-		ArenaFinishScreen screen = Build.Add<ArenaFinishScreen>("ArenaFinishScreen");
-		VolumePopup(screen.volumePopup);
+		Build.Object("Camera").AddComponent<Camera>().orthographicSize = 384;
+		ArenaFinishScreen screen = Build.Object("ArenaFinishScreen").AddComponent<ArenaFinishScreen>();
+		screen.volumePopup = Prefab<SettingsVolumePopup>("SettingsVolumePopup");
+		Build.Fill(screen);
 		screen.exitButton.transform.position = new Vector3(-200, -330, 0);
 		screen.shareButton.transform.position = new Vector3(200, -330, 0);
 		screen.exit2Button.transform.position = new Vector3(400, -330, 0);
@@ -107,7 +109,6 @@ public static class ArenaScenes
 		screen.screenshotShowOpacity.opacity = 0;
 		screen.screenshotRect = new Rect(-400, -300, 800, 600);
 		screen.preloadSpriteBundles = new PPSpriteBundle[0];
-		Labels(screen);
 	}
 
 	private static void Slot(ArenaShopItemSlot slot)
@@ -121,9 +122,9 @@ public static class ArenaScenes
 		slot.opacityController.opacity = 0;
 	}
 
-	private static void Info(InfoPopup popup)
+	private static T Prefab<T>(string name) where T : Component
 	{
-		popup.gameObject.SetActive(false);
+		return ((GameObject)Resources.Load("Book 1/Prefabs/" + name)).GetComponent<T>();
 	}
 
 	private static void UnitInfo(UnitInfoShortPopup popup)
@@ -138,7 +139,7 @@ public static class ArenaScenes
 		((PPOpacityController)Get(popup, "_ablilityOpacity")).opacity = 0;
 		((PPButtonBase)Get(popup, "_abilityButton")).IsEnabled = false;
 		((PPSprite)Get(popup, "_abilityBackground")).startSprite = "ability_locked";
-		Info((InfoPopup)Get(popup, "_infoPopupPrototype"));
+		((InfoPopup)Get(popup, "_infoPopupPrototype")).gameObject.SetActive(false);
 	}
 
 	private static void LevelUp(LevelUpPopup popup)
@@ -146,32 +147,6 @@ public static class ArenaScenes
 		popup.gameObject.SetActive(false);
 		popup.ability1.gameObject.AddComponent<PPButtonBase>();
 		popup.ability2.gameObject.AddComponent<PPButtonBase>();
-	}
-
-	private static void VolumePopup(SettingsVolumePopup popup)
-	{
-		popup.gameObject.SetActive(false);
-		foreach (string name in new[] { "_musicControl", "_soundControl" })
-		{
-			SettingsVolumeControl control = (SettingsVolumeControl)Get(popup, name);
-			control.steps = new PPOpacityController[10];
-			for (int i = 0; i < control.steps.Length; i++)
-			{
-				control.steps[i] = Build.Add<PPOpacityController>("step" + i, control);
-			}
-		}
-	}
-
-	/// <summary>Lets the host print what the engine text meshes show.</summary>
-	private static void Labels(Component root)
-	{
-		foreach (TextMesh text in root.GetComponentsInChildren<TextMesh>(true))
-		{
-			if (text.GetComponent<PPTextMesh>() == null)
-			{
-				text.gameObject.AddComponent<PPTextMesh>();
-			}
-		}
 	}
 
 	private static object Get(object target, string field)

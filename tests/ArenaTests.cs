@@ -33,9 +33,10 @@ public class ArenaTests : System.IDisposable
 	{
 		Application.LoadLevel("empty");
 		Host.Frame();
+		ArenaSession.Clear();
 	}
 
-	/// <summary>Creature, spell and loader prefabs the scenes use, where the example does not hold them yet.</summary>
+	/// <summary>Creature and spell prefabs the arena scene uses, where the example does not hold them yet.</summary>
 	private static void Prefabs()
 	{
 		for (int i = 0; i < ArenaScenes.Creatures.Length; i++)
@@ -63,10 +64,6 @@ public class ArenaTests : System.IDisposable
 			{
 				Host.RegisterPrefab("Book 1/Spells/" + name, () => Spell(name).gameObject);
 			}
-		}
-		if (Resources.Load("Book 1/Prefabs/Loader") == null)
-		{
-			Host.RegisterPrefab("Book 1/Prefabs/Loader", () => Build.Add<Loader>("Loader").gameObject);
 		}
 	}
 
@@ -166,6 +163,7 @@ public class ArenaTests : System.IDisposable
 		Leave(session);
 
 		Application.LoadLevel("arena");
+		Host.Frame();
 		Assert.Equal(level, LevelAfter(100));
 		Assert.Equal(1, ArenaSession.Current.Wave);
 		if (!lost)
@@ -314,10 +312,10 @@ public class ArenaTests : System.IDisposable
 
 		Assert.True(Build.Tap("ArenaScreen/settingsButton"));
 		Host.Frames(20);
-		Assert.NotNull(Build.Find("volumePopup(Clone)"));
-		Assert.True(Build.Tap("volumePopup(Clone)/_closeButton"));
+		Assert.NotNull(Build.Find("SettingsVolumePopup(Clone)"));
+		Assert.True(Build.Tap("SettingsVolumePopup(Clone)/_closeButton"));
 		Host.Frames(20);
-		Assert.Null(Build.Find("volumePopup(Clone)"));
+		Assert.Null(Build.Find("SettingsVolumePopup(Clone)"));
 
 		Assert.True(screen.shop.slots[0].buyButton.Press());
 		Host.Frame();
