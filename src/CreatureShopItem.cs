@@ -1,5 +1,6 @@
 using System.Collections;
 using Braveland.GameData;
+using PPTech;
 
 /// <summary>
 /// Sells units of a creature; the arena sets startAmount to the units that fit the budget.
@@ -11,6 +12,11 @@ public class CreatureShopItem : ShopItem
 	public override bool hasAmountLabel
 	{
 		get { return true; }
+	}
+
+	public override string GetComment()
+	{
+		return creature.title.IfWhiteSpace(creature.className);
 	}
 
 	public override ShopItemIconInfo GetIcon()

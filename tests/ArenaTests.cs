@@ -207,6 +207,7 @@ public class ArenaTests : System.IDisposable
 		CreatureShopItem item = (CreatureShopItem)slot.item;
 		int amount = item.amount;
 		Assert.Equal(item.GetCost().ToString(), slot.priceText.text);
+		Assert.Equal(PPTech.PPExtensions.IfWhiteSpace(item.creature.title, item.creature.className), slot.unitText.text);
 
 		Assert.True(Build.Tap("ArenaScreen/shop/slotPrototype(Clone)/buyButton"));
 		Host.Frame();
