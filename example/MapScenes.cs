@@ -1,7 +1,133 @@
 // The host's part: what these scenes and prefabs hold.
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Braveland.GameData;
+using UnityEngine;
+
 public static class MapScenes
 {
 	public static void Register()
 	{
+		Host.RegisterScene("b1_worldmap", WorldMap);
+		Host.RegisterScene("b1_comics", () => Comics(Build.Object("ComicsScreen").AddComponent<Braveland.Book1.ComicsScreen1>()));
+		Host.RegisterScene("b1_comics_end", () => Comics(Build.Object("ComicsScreen").AddComponent<Braveland.Book1.ComicsScreen2>()));
+	}
+
+	/// <summary>The map's script: the coroutines that events name.</summary>
+	public class MapScript : MonoBehaviour
+	{
+		/// <summary>A message's onComplete: the hero finds a bow.</summary>
+		private IEnumerator FindBow(MessageEvent e)
+		{
+			Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponBow"), IsNew = true });
+			yield break;
+		}
+	}
+
+	/// <summary>Nodes 1 (the start) - 2 (a message) - 3 (a fork to 4 or 5) - 4 (a shop) - 7 (the battle of mission_1_2);
+	/// 5 holds the battle of mission_1_1. Node 3 opens once the message is read.</summary>
+	private static void WorldMap()
+	{
+		Braveland.Book1.WorldMap map = Build.Object("Map").AddComponent<Braveland.Book1.WorldMap>();
+		Node n1 = Node("1", map, 0), n2 = Node("2", map, 100), n3 = Node("3", map, 200), n4 = Node("4", map, 300), n5 = Node("5", map, 300), n7 = Node("7", map, 400);
+		n1.links = new[] { n2 };
+		n2.links = new[] { n3 };
+		n3.links = new[] { n4, n5 };
+		n4.links = new[] { n7 };
+
+		MessageEvent message = Build.Add<MessageEvent>("Message", n2);
+		message.text = "Map.Message.1";
+		message.onComplete = "FindBow";
+		message.enableNodes = new[] { n3 };
+		typeof(Node).GetField("_enabled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(n3, false);
+
+		ForkEvent fork = Build.Add<ForkEvent>("Fork", n3);
+		fork.nodes = new[] { new ForkEventNode { node = n4 }, new ForkEventNode { node = n5 } };
+
+		ShopEvent shop = Build.Add<ShopEvent>("Shop", n4);
+		CreatureShopItem archers = Build.Object("Archer", shop).AddComponent<CreatureShopItem>();
+		archers.creature = CreatureMetadata.Find("Archer");
+		archers.cost = 40;
+		archers.startAmount = 5;
+		SpellShopItem speed = Build.Object("Speed", shop).AddComponent<SpellShopItem>();
+		speed.spell = Spell.Find("Speed");
+		speed.cost = 150;
+		speed.iconSprite = "icon_spell_speed";
+
+		Battle(n5, "mission_1_1", 100);
+		Battle(n7, "mission_1_2", 300);
+
+		map.hero = Build.Object("hero", map).AddComponent<global::WorldMap.Hero>();
+		map.hero.node = n1;
+		map.script = Build.Object("script", map).AddComponent<MapScript>();
+		map.heroPopupPrototype = HeroPopup(map);
+		Build.Fill(map);
+		foreach (Popup popup in new Popup[] { map.heroPopupPrototype, map.shopPopupPrototype, map.unitInfoShortPopupPrototype, map.infoPopupPrototype })
+		{
+			popup.gameObject.SetActive(false);
+		}
+
+		map.shopPopupPrototype.itemPrototype.gameObject.SetActive(false);
+		map.tutorialMessageArrowPrototype.gameObject.SetActive(false);
+	}
+
+	private static Node Node(string name, Component map, float x)
+	{
+		Node node = Build.Add<Node>(name, map);
+		node.transform.position = new Vector3(x, 0, 0);
+		return node;
+	}
+
+	private static void Battle(Node node, string mission, float power)
+	{
+		BattleEvent battle = Build.Add<BattleEvent>("Battle", node);
+		battle.battle = mission;
+		battle.power = power;
+	}
+
+	/// <summary>The hero popup with a button per Book 1 item slot, and its items popup with four item rows.</summary>
+	private static HeroPopup HeroPopup(Component map)
+	{
+		HeroPopup popup = Build.Object("heroPopupPrototype", map).AddComponent<Braveland.Book1.UI.HeroPopup>();
+		List<HeroPopup.SlotButton> slots = new List<HeroPopup.SlotButton>();
+		foreach (PlayerItemSlot slot in new[] { PlayerItemSlot.Helmet, PlayerItemSlot.Weapon, PlayerItemSlot.Belt, PlayerItemSlot.Armor })
+		{
+			PPButtonBase button = Build.Add<PPButtonBase>(slot.ToString(), popup);
+			slots.Add(new HeroPopup.SlotButton { button = button, slot = slot, icon = Build.Add<PPSprite>("icon", button) });
+		}
+
+		typeof(HeroPopup).GetField("_slots", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, slots);
+		HeroItemsPopup items = Build.Object("itemsPopupPrototype", popup).AddComponent<Braveland.Book1.UI.HeroItemsPopup>();
+		items.itemContainers = new Transform[4];
+		for (int i = 0; i < items.itemContainers.Length; i++)
+		{
+			items.itemContainers[i] = Build.Object("item" + (i + 1), items).transform;
+			items.itemContainers[i].position = new Vector3(0, -100 * i, 0);
+		}
+
+		items.itemPrototype = Build.Add<HeroItemsPopupItem>("itemPrototype", items);
+		items.itemPrototype.attributes = new[] { Build.Add<HeroItemsPopupAttribute>("attribute", items.itemPrototype) };
+		items.itemPrototype.gameObject.SetActive(false);
+		Build.Fill(items).gameObject.SetActive(false);
+		return Build.Fill(popup);
+	}
+
+	/// <summary>A comics screen with three blank frames (inactive until shown) and its chat prototypes.</summary>
+	private static void Comics<T>(T screen) where T : ComicsScreen
+	{
+		Build.Fill(screen);
+		foreach (FieldInfo f in typeof(T).GetFields())
+		{
+			if (f.GetValue(screen) is PPTextureBundle frame)
+			{
+				frame.gameObject.AddComponent<PPOpacityController>();
+				frame.gameObject.SetActive(false);
+			}
+			else if (f.GetValue(screen) is ChatBase chat)
+			{
+				chat.gameObject.SetActive(false);
+			}
+		}
 	}
 }

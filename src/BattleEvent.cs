@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using Braveland.GameData;
 using LitJson;
+using PPTech;
 using UnityEngine;
 
 /// <summary>
@@ -23,6 +24,16 @@ public class BattleEvent : NodeEvent
 	[SerializeField]
 	protected PPSprite _battleIcon;
 
+	/// <summary>
+	/// The mission scene, such as "mission_1_2".
+	/// </summary>
+	public string battle;
+
+	/// <summary>
+	/// Power of the enemy army, as Player.ArmyPower counts it.
+	/// </summary>
+	public float power;
+
 	private Braveland.GameData.Player _player;
 
 	/// <summary>
@@ -34,19 +45,62 @@ public class BattleEvent : NodeEvent
 	}
 
 	/// <summary>
-	/// Starts the battle; written by a later issue.
+	/// Asks first when the enemy looks stronger than the army; a "no" steps the hero back. The
+	/// battle reports its result to this node and event.
 	/// </summary>
 	public override IEnumerator Fire()
 	{
-		throw new NotImplementedException();
+		if (ShouldSkipBattle())
+		{
+			yield break;
+		}
+
+		if (_promptIfDifficult && GetBattlePower() > Save.Current.Player.ArmyPower)
+		{
+			var popup = PromptPopup.Create(20, Localization.GetMessage("Popups.BattlePrompt"));
+			yield return popup.WaitForResult();
+			if (popup.result != PromptPopupResult.Yes)
+			{
+				stopExecution = true;
+				node.map.StepBack();
+				yield break;
+			}
+		}
+
+		ConfigureBattle();
+		BattleScene.missionNode = node.name;
+		BattleScene.missionEvent = name;
+		BattleScene.checkpoint = null;
+		Save.Current.Store();
+		BattleScene.StartBattle(battle);
+
+		// The map stays until the battle scene replaces it.
+		while (true)
+		{
+			yield return null;
+		}
 	}
 
 	/// <summary>
-	/// Takes the battle result; written by a later issue.
+	/// A won battle is done for good and reopens the once-per-battle dungeons, unless this event
+	/// keeps them (dungeons); a lost one steps the hero back off the node.
 	/// </summary>
 	public override IEnumerator ProcessNotification(JValue notification)
 	{
-		throw new NotImplementedException();
+		if (!notification.Bool("win"))
+		{
+			if (node.map.hero.node == node)
+			{
+				node.map.StepBack();
+			}
+		}
+		else if (shouldResetEvents)
+		{
+			isEnabled = false;
+			Save.Current.Variables.Data.Remove(DungeonEventsWaitKey);
+		}
+
+		return null;
 	}
 
 	/// <summary>
@@ -54,7 +108,7 @@ public class BattleEvent : NodeEvent
 	/// </summary>
 	protected virtual float GetBattlePower()
 	{
-		throw new NotImplementedException();
+		return power;
 	}
 
 	/// <summary>

@@ -1,4 +1,4 @@
-using System;
+using Braveland.GameData;
 using UnityEngine;
 
 /// <summary>
@@ -21,6 +21,11 @@ public class HeroItemsPopupItem : MonoBehaviour
 	/// </summary>
 	public PPOpacityController acceptedMark;
 
+	/// <summary>
+	/// Rows for the item's attribute bonuses; rows beyond them are hidden.
+	/// </summary>
+	public HeroItemsPopupAttribute[] attributes = new HeroItemsPopupAttribute[0];
+
 	public Item item { get; private set; }
 
 	/// <summary>
@@ -28,12 +33,9 @@ public class HeroItemsPopupItem : MonoBehaviour
 	/// </summary>
 	public bool isNew { get; private set; }
 
-	/// <summary>
-	/// Needs the item's price, which items do not have yet; written by a later issue.
-	/// </summary>
 	public int sellPrice
 	{
-		get { throw new NotImplementedException(); }
+		get { return (int)(item.price * Save.Current.Player.ItemsSellFactor); }
 	}
 
 	public void Configure(Item item, bool isNew)
@@ -42,6 +44,17 @@ public class HeroItemsPopupItem : MonoBehaviour
 		this.isNew = isNew;
 		itemButton.ComponentReference = this;
 		sellButton.ComponentReference = this;
+		itemImage.Play(item.className);
+		for (int i = 0; i < attributes.Length; i++)
+		{
+			bool shown = item.attributeBonuses != null && i < item.attributeBonuses.Length;
+			attributes[i].gameObject.SetActive(shown);
+			if (shown)
+			{
+				ItemAttributeBonus bonus = item.attributeBonuses[i];
+				attributes[i].Configure(Tables.Attributes[(int)bonus.attribute].Icon, "+" + bonus.value);
+			}
+		}
 	}
 
 	public void Accept(bool accepted)

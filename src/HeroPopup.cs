@@ -5,8 +5,8 @@ using Braveland.GameData;
 using UnityEngine;
 
 /// <summary>
-/// The hero screen: a button per item slot opens that slot's items popup. The hero's details and the
-/// army screen are written by a later issue.
+/// The hero screen: a button per item slot shows the slot's equipped item and opens that slot's items
+/// popup.
 /// </summary>
 public class HeroPopup : Popup
 {
@@ -16,6 +16,8 @@ public class HeroPopup : Popup
 		public PPButtonBase button;
 
 		public PlayerItemSlot slot;
+
+		public PPSprite icon;
 	}
 
 	public PPButtonBase okButton;
@@ -32,6 +34,11 @@ public class HeroPopup : Popup
 	/// </summary>
 	protected bool _locked;
 
+	protected override void OnConfigure()
+	{
+		ShowSlots();
+	}
+
 	protected override void OnOpen()
 	{
 		StartLogic();
@@ -43,7 +50,6 @@ public class HeroPopup : Popup
 	protected virtual void StartLogic()
 	{
 		okButton.Tap = OnOkTap;
-		armyButton.Tap = OnArmyTap;
 		foreach (SlotButton s in _slots)
 		{
 			s.button.Tap = OnSlotTap;
@@ -56,6 +62,17 @@ public class HeroPopup : Popup
 		{
 			yield return null;
 		}
+
+		ShowSlots();
+	}
+
+	private void ShowSlots()
+	{
+		foreach (SlotButton s in _slots)
+		{
+			Item item = Save.Current.Player.GetEquippedItem(s.slot);
+			s.icon.Play(item != null ? item.className : null);
+		}
 	}
 
 	private void OnOkTap(PPButtonBase button)
@@ -63,14 +80,6 @@ public class HeroPopup : Popup
 		if (!_locked)
 		{
 			Close(button);
-		}
-	}
-
-	private void OnArmyTap(PPButtonBase button)
-	{
-		if (!_locked)
-		{
-			throw new NotImplementedException();
 		}
 	}
 

@@ -21,6 +21,11 @@ public class Item : MonoBehaviour
 	public int minLevel;
 
 	/// <summary>
+	/// Gold the item is worth; selling it pays a share of this.
+	/// </summary>
+	public int price;
+
+	/// <summary>
 	/// Save-state key set while the item is equipped; blank for none.
 	/// </summary>
 	public string stateTag;

@@ -3,10 +3,17 @@ using LitJson;
 using UnityEngine;
 
 /// <summary>
-/// A map location. Whether it is enabled is kept in the save, with the scene's value as default.
+/// A map location, joined by roads to its links. Whether it is enabled is kept in the save, with the
+/// scene's value as default.
 /// </summary>
 public class Node : MonoBehaviour
 {
+	public Node[] links = new Node[0];
+
+	public PPButtonBase button;
+
+	public PPSprite spot;
+
 	[SerializeField]
 	private bool _enabled = true;
 

@@ -1,10 +1,12 @@
-using System;
 using System.Collections;
+using Braveland.GameData;
+using LitJson;
+using PPTech;
 using UnityEngine;
 
 /// <summary>
 /// The scene's world map: its nodes, the hero walking between them and the events on the nodes.
-/// The walk itself is written by a later issue.
+/// The hero's node and the one he came from are kept in the save's map data as "hero" and "from".
 /// </summary>
 public class WorldMap : MonoBehaviour
 {
@@ -40,7 +42,7 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	public static YieldInstruction WaitForNodeTap
 	{
-		get { throw new NotImplementedException(); }
+		get { return current.StartCoroutine(current.WaitTap()); }
 	}
 
 	public Node tappedNode { get; private set; }
@@ -50,9 +52,39 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	public Node gotoNode { get; set; }
 
+	private const float WalkTime = 0.5f;
+
+	private Node[] _nodes;
+
+	private bool _controlsEnabled = true;
+
+	private bool _busy;
+
+	private bool _waitingTap;
+
+	/// <summary>
+	/// Shows each node's state: its button on while enabled, its spot sprite from its first active
+	/// event; and each event whether it is active and whether the hero stands on its node.
+	/// </summary>
 	public void Refresh()
 	{
-		throw new NotImplementedException();
+		foreach (Node n in _nodes)
+		{
+			string sprite = null;
+			foreach (NodeEvent ev in n.GetComponentsInChildren<NodeEvent>())
+			{
+				bool active = n.isEnabled && ev.isEnabled;
+				ev.SetActive(active);
+				ev.SetHasHero(hero.node == n);
+				if (active && sprite == null)
+				{
+					sprite = ev.GetSpotSprite();
+				}
+			}
+
+			n.button.IsEnabled = n.isEnabled;
+			n.spot.Play(sprite ?? "spot_common");
+		}
 	}
 
 	/// <summary>
@@ -60,7 +92,11 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	public void StepBack()
 	{
-		throw new NotImplementedException();
+		Node from = FindNode(Save.Current.WorldMap.data.String("from"));
+		if (from != null)
+		{
+			PlaceHero(from, hero.node);
+		}
 	}
 
 	/// <summary>
@@ -68,7 +104,15 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	public void TapNode(Node node)
 	{
-		throw new NotImplementedException();
+		if (_waitingTap)
+		{
+			tappedNode = node;
+			_waitingTap = false;
+		}
+		else if (_controlsEnabled && !_busy && (node == hero.node || node.isEnabled && IsLinked(node)))
+		{
+			StartCoroutine(Visit(node));
+		}
 	}
 
 	/// <summary>
@@ -76,7 +120,7 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	public YieldInstruction ShowMessage(string text)
 	{
-		throw new NotImplementedException();
+		return StartCoroutine(WaitForPopup(AlertPopup.Create(20, Localization.GetMessage(text))));
 	}
 
 	public Popup MakeUnitShortInfo(CreatureMetadata creature)
@@ -103,7 +147,12 @@ public class WorldMap : MonoBehaviour
 	/// </summary>
 	protected void EnableMapControls(bool enabled)
 	{
-		throw new NotImplementedException();
+		_controlsEnabled = enabled;
+		heroMenuButton.ShouldReceiveInput = enabled;
+		foreach (Node n in _nodes)
+		{
+			n.button.ShouldReceiveInput = enabled;
+		}
 	}
 
 	/// <summary>
@@ -125,6 +174,158 @@ public class WorldMap : MonoBehaviour
 	private void Awake()
 	{
 		current = this;
+		_nodes = GetComponentsInChildren<Node>();
+		foreach (Node n in _nodes)
+		{
+			n.button.Tap = b => TapNode(n);
+		}
+
+		heroMenuButton.Tap = OnHeroMenuTap;
+	}
+
+	/// <summary>
+	/// Gives every event its stored record, processes the battle results noted for the events, and
+	/// lets an auto-activated event on the hero's node take up again.
+	/// </summary>
+	private IEnumerator Start()
+	{
+		_busy = true;
+		Loader loader = Loader.FinishLoading();
+		JObject data = Save.Current.WorldMap.data;
+		PlaceHero(FindNode(data.String("hero")) ?? hero.node, FindNode(data.String("from")));
+		NodeEvent[] events = GetComponentsInChildren<NodeEvent>();
+		foreach (NodeEvent ev in events)
+		{
+			ev.Configure(ev.config);
+		}
+
+		Refresh();
+		yield return loader.Hide();
+		foreach (NodeEvent ev in events)
+		{
+			JArray notifications = ev.config.Array("notifications");
+			if (notifications != null)
+			{
+				ev.configW.Remove("notifications");
+				foreach (JValue notification in notifications)
+				{
+					yield return Run(ev.ProcessNotification(notification));
+				}
+			}
+		}
+
+		yield return Run(OnAfterNotifyEvents());
+		Refresh();
+		Save.Current.Store();
+		yield return StartCoroutine(FireEvents(hero.node, true));
+		yield return StartCoroutine(Visit(gotoNode));
+	}
+
+	private Node FindNode(string nodeName)
+	{
+		return System.Array.Find(_nodes, n => n.name == nodeName);
+	}
+
+	private bool IsLinked(Node node)
+	{
+		return System.Array.IndexOf(node.links, hero.node) >= 0 || System.Array.IndexOf(hero.node.links, node) >= 0;
+	}
+
+	private void PlaceHero(Node node, Node from)
+	{
+		hero.node = node;
+		hero.transform.parent = node.transform;
+		hero.transform.position = node.transform.position;
+		Save.Current.WorldMap.data["hero"] = node.name;
+		Save.Current.WorldMap.data["from"] = from != null ? from.name : null;
+	}
+
+	/// <summary>
+	/// Walks the hero to the node unless he stands there, runs its events, then goes on to gotoNode.
+	/// </summary>
+	private IEnumerator Visit(Node node)
+	{
+		while (node != null)
+		{
+			_busy = true;
+			Vector3 start = hero.transform.position;
+			for (float time = 0; node != hero.node && time < WalkTime; time += Time.deltaTime)
+			{
+				hero.transform.position = start + time / WalkTime * (node.transform.position - start);
+				yield return null;
+			}
+
+			if (node != hero.node)
+			{
+				PlaceHero(node, hero.node);
+			}
+
+			Refresh();
+			Save.Current.Store();
+			gotoNode = null;
+			yield return StartCoroutine(FireEvents(node, false));
+			node = gotoNode;
+			gotoNode = null;
+		}
+
+		_busy = false;
+	}
+
+	/// <summary>
+	/// Fires the node's enabled events in order (only the auto-activated ones when asked); an event
+	/// that sets stopExecution ends the rest.
+	/// </summary>
+	private IEnumerator FireEvents(Node node, bool autoOnly)
+	{
+		foreach (NodeEvent ev in node.GetComponentsInChildren<NodeEvent>())
+		{
+			if (!ev.isEnabled || autoOnly && !ev.isAutoActivated)
+			{
+				continue;
+			}
+
+			ev.stopExecution = false;
+			yield return Run(ev.Fire());
+			yield return Run(OnAfterFireEvent(ev));
+			Refresh();
+			Save.Current.Store();
+			if (ev.stopExecution)
+			{
+				break;
+			}
+		}
+	}
+
+	private IEnumerator WaitTap()
+	{
+		tappedNode = null;
+		_waitingTap = true;
+		while (_waitingTap)
+		{
+			yield return null;
+		}
+	}
+
+	private IEnumerator WaitForPopup(Popup popup)
+	{
+		while (popup)
+		{
+			yield return null;
+		}
+	}
+
+	private YieldInstruction Run(IEnumerator routine)
+	{
+		return routine != null ? StartCoroutine(routine) : null;
+	}
+
+	private void OnHeroMenuTap(PPButtonBase button)
+	{
+		if (_controlsEnabled && !_busy)
+		{
+			HeroPopup popup = (HeroPopup)Instantiate(heroPopupPrototype, new Vector3(0.0f, 0.0f, 20.0f), Quaternion.identity);
+			popup.gameObject.SetActive(true);
+		}
 	}
 
 	private void OnDestroy()
