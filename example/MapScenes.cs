@@ -62,6 +62,7 @@ public static class MapScenes
 		map.hero.node = n1;
 		map.script = Build.Object("script", map).AddComponent<MapScript>();
 		map.heroPopupPrototype = HeroPopup(map);
+		map.tutorialMessageArrowPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageArrow>("TutorialArrow").gameObject).GetComponent<BattleTutorialMessageArrow>();
 		Build.Fill(map);
 		foreach (Popup popup in new Popup[] { map.heroPopupPrototype, map.shopPopupPrototype, map.unitInfoShortPopupPrototype, map.infoPopupPrototype })
 		{
@@ -69,7 +70,6 @@ public static class MapScenes
 		}
 
 		map.shopPopupPrototype.itemPrototype.gameObject.SetActive(false);
-		map.tutorialMessageArrowPrototype.gameObject.SetActive(false);
 	}
 
 	private static Node Node(string name, Component map, float x)
@@ -98,7 +98,7 @@ public static class MapScenes
 		}
 
 		typeof(HeroPopup).GetField("_slots", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, slots);
-		HeroItemsPopup items = Build.Object("itemsPopupPrototype", popup).AddComponent<Braveland.Book1.UI.HeroItemsPopup>();
+		HeroItemsPopup items = popup.itemsPopupPrototype = Build.Object("itemsPopupPrototype", popup).AddComponent<Braveland.Book1.UI.HeroItemsPopup>();
 		items.itemContainers = new Transform[4];
 		for (int i = 0; i < items.itemContainers.Length; i++)
 		{
@@ -108,6 +108,7 @@ public static class MapScenes
 
 		items.itemPrototype = Build.Add<HeroItemsPopupItem>("itemPrototype", items);
 		items.itemPrototype.attributes = new[] { Build.Add<HeroItemsPopupAttribute>("attribute", items.itemPrototype) };
+		items.itemPrototype.acceptedMark.opacity = 0;
 		items.itemPrototype.gameObject.SetActive(false);
 		Build.Fill(items).gameObject.SetActive(false);
 		return Build.Fill(popup);
