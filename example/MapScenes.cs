@@ -17,10 +17,11 @@ public static class MapScenes
 	/// <summary>The map's script: the coroutines that events name.</summary>
 	public class MapScript : MonoBehaviour
 	{
-		/// <summary>A message's onComplete: the hero finds a bow.</summary>
+		/// <summary>A message's onComplete: the hero finds a bow and some gold.</summary>
 		private IEnumerator FindBow(MessageEvent e)
 		{
 			Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponBow"), IsNew = true });
+			Save.Current.Player.AddGold(100);
 			yield break;
 		}
 	}
