@@ -45,9 +45,10 @@ public static class Prefabs
 			metadata.maxCreatures = maxCreatures;
 			metadata.coolness = coolness;
 			Creature creature = go.AddComponent<Creature>();
+			creature.sprite = Build.Add<PPSprite>("sprite", creature);
 			creature.attributes = new CreatureAttributes { maxHitPoints = hitPoints, speed = speed, initiative = speed, physicalDefense = level, magicalDefense = level };
 			creature.isShooter = shooter;
-			creature.moveSpeed = 1f;
+			creature.moveSpeed = 400f;
 			creature.defaultAction = Action(className + "Attack", minDamage, maxDamage, creature);
 			creature.specialActions = specialFlag == null ? new CreatureAction[0] : new[] { Action(className + "Special", maxDamage, maxDamage * 2, creature) };
 			if (specialFlag != null)
@@ -69,7 +70,7 @@ public static class Prefabs
 		return action;
 	}
 
-	/// <summary>A spell with its rage cost and, for the armor and speed spells, the part counting uses for achievements.</summary>
+	/// <summary>A spell with its rage cost, made-up effects and, for the armor and speed spells, the part counting uses for achievements.</summary>
 	public static void Spell(string className, int rageCost, System.Action<GameObject> achievement)
 	{
 		Host.RegisterPrefab(Path + "Spells/" + className, () =>
@@ -78,6 +79,9 @@ public static class Prefabs
 			Spell spell = go.AddComponent<Spell>();
 			spell.className = className;
 			spell.rageCost = rageCost;
+			spell.needsTarget = className != "Inspiration" && className != "FireRain";
+			spell.damage = className.StartsWith("Fire") ? 5 * rageCost : 0;
+			spell.bonus = new CreatureAttributes { speed = className == "Speed" ? 2 : 0, physicalDefense = className == "Armor" ? 3 : 0, damageFactor = className == "Inspiration" ? 1.2f : 1f };
 			if (achievement != null)
 			{
 				achievement(go);

@@ -29,7 +29,7 @@ public class AILogicState : BattleStateBase
 			yield return MoveToTileState.instance.Logic();
 			yield break;
 		}
-		if (scene.playerAction == BattleScenePlayerAction.EndTurn)
+		if (scene.playerAction == BattleScenePlayerAction.EndTurn || scene.skipPhase)
 		{
 			yield break;
 		}

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Waits for the user's choice for the current stack: a move, an action, help or the special
@@ -14,6 +15,11 @@ public class WaitingForPlayerActionState : BattleStateBase
 	CreatureStack _target;
 
 	/// <summary>
+	/// A spell chosen in the rage popup that waits for the user to tap its target; null for none.
+	/// </summary>
+	public Spell pendingSpell { get; private set; }
+
+	/// <summary>
 	/// Marks the stack's tile, the tiles it can reach and its targets, then waits until a tapped
 	/// tile gives a move or an attack, which it runs.
 	/// </summary>
@@ -25,7 +31,14 @@ public class WaitingForPlayerActionState : BattleStateBase
 		scene.specialButton.action = stack.creature.specialActions != null && stack.creature.specialActions.Length > 0 ? stack.creature.specialActions[0] : null;
 		ShowAccents(stack);
 		scene.playerAction = BattleScenePlayerAction.None;
+		pendingSpell = null;
 		yield return ProcessPhase(BattleTutorialPhase.SelectStart);
+		// A tutorial skips the turn of a stack it does not wait for, or ends it.
+		if (scene.skipPhase || scene.playerAction == BattleScenePlayerAction.EndTurn)
+		{
+			scene.ClearAccents();
+			yield break;
+		}
 		while (true)
 		{
 			yield return null;
@@ -52,6 +65,14 @@ public class WaitingForPlayerActionState : BattleStateBase
 			FieldTile tile = scene.GetTappedTile();
 			if (tile == null)
 			{
+				continue;
+			}
+			if (pendingSpell != null)
+			{
+				if (tile.creature != null)
+				{
+					CastSpell(tile.creature);
+				}
 				continue;
 			}
 			scene.targetTile = tile;
@@ -117,13 +138,62 @@ public class WaitingForPlayerActionState : BattleStateBase
 		scene.playerAction = BattleScenePlayerAction.None;
 	}
 
+	/// <summary>
+	/// A spell the player cannot pay keeps the popup open; one that needs no target is cast at once.
+	/// </summary>
 	public void OnPlayerSpellSelect(Spell spell)
 	{
-		scene.playerAction = BattleScenePlayerAction.Special;
+		if (ProcessPopupEnd() && spell && scene.currentPlayer.CheckSpellAvailable(spell))
+		{
+			ClosePopup();
+			pendingSpell = spell;
+			if (!spell.needsTarget)
+			{
+				CastSpell(null);
+			}
+		}
 	}
 
 	public void OnPlayerSpecialClose()
 	{
-		scene.playerAction = BattleScenePlayerAction.None;
+		if (ProcessPopupEnd())
+		{
+			ClosePopup();
+		}
+	}
+
+	/// <summary>
+	/// Casts the pending spell on the target and pays for it.
+	/// </summary>
+	public void CastSpell(CreatureStack target)
+	{
+		Spell spell = pendingSpell;
+		BattlePlayer player = scene.currentPlayer;
+		pendingSpell = null;
+		player.ConsumeSpell(spell);
+		spell.Cast(target);
+		spell.SendMessage("OnSpellConsume", SendMessageOptions.DontRequireReceiver);
+		player.RefreshSpecialButton();
+		scene.rageButton.UpdatePlayer(player);
+		Wait();
+	}
+
+	/// <summary>
+	/// False when the tutorial rejects what the popup reported; the popup then stays open.
+	/// </summary>
+	bool ProcessPopupEnd()
+	{
+		scene.skipPhase = false;
+		if (scene.tutorial != null)
+		{
+			scene.tutorial.ProcessPhase(scene, BattleTutorialPhase.SpecialPopupEnd);
+		}
+		return !scene.skipPhase;
+	}
+
+	void ClosePopup()
+	{
+		UnityEngine.Object.Destroy(((Braveland.Book1.BattlePlayer)scene.currentPlayer).currentRagePopup.gameObject);
+		Wait();
 	}
 }
