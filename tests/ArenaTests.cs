@@ -264,15 +264,16 @@ public class ArenaTests : System.IDisposable
 	public void HintShowsTheUnitsShortInfoAndLocksTheShopUntilClosed()
 	{
 		ArenaScreen screen = Arena();
-		CreatureMetadata creature = ((CreatureShopItem)screen.shop.slots[0].item).creature;
+		ArenaShopItemSlot slot = screen.shop.slots.First(s => s.item is CreatureShopItem c && c.creature.GetComponent<Creature>().specialActions.Length > 0);
+		CreatureMetadata creature = ((CreatureShopItem)slot.item).creature;
 
-		Assert.True(Build.Tap("ArenaScreen/shop/slotPrototype(Clone)/hintButton"));
+		Assert.True(slot.hintButton.Press());
 		Host.Frames(20);
 		GameObject popup = Build.Find("unitInfoShortPopup(Clone)");
 		Assert.Equal(creature.iconSprite, Sprite(popup, "_creatureIcon"));
 		Assert.Equal(creature.level, popup.GetComponentsInChildren<PPSprite>().Count(s => s.spriteName == "star"));
 		Assert.True(screen.shop.locked);
-		screen.shop.slots[0].buyButton.Press();
+		slot.buyButton.Press();
 		Assert.Equal(1500, Save.Current.Player.Gold);
 
 		Assert.True(Build.Tap("unitInfoShortPopup(Clone)/_abilityButton"));
