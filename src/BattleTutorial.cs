@@ -36,11 +36,6 @@ public class BattleTutorial
 		logic.StartCoroutine(Pump());
 	}
 
-	public bool isFinished
-	{
-		get { return _finished; }
-	}
-
 	IEnumerator Pump()
 	{
 		while (!_finished)
@@ -118,7 +113,7 @@ public class BattleTutorial
 	/// <summary>
 	/// The battle's action for a tutorial command.
 	/// </summary>
-	public static BattleScenePlayerAction GetAction(BattleTutorialCommand command)
+	static BattleScenePlayerAction GetAction(BattleTutorialCommand command)
 	{
 		switch (command)
 		{

@@ -18,13 +18,11 @@ public class Spell : ActionBase
 	public bool needsTarget = true;
 
 	/// <summary>
-	/// Dealt to each stack hit.
+	/// Dealt to each stack hit; a spell without damage adds its bonus to each stack's attributes
+	/// for the rest of the battle.
 	/// </summary>
 	public int damage;
 
-	/// <summary>
-	/// Added to each hit stack's attributes for the rest of the battle.
-	/// </summary>
 	public CreatureAttributes bonus = new CreatureAttributes();
 
 	public static Spell Find(string className)
@@ -63,11 +61,14 @@ public class Spell : ActionBase
 		AnimationSequence animationSequence = AnimationSequence.Acquire();
 		foreach (CreatureStack stack in targets)
 		{
-			stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary });
-			stack.RefreshIndication();
 			if (damage > 0)
 			{
 				scene.DealDamage(stack, damage, this, null, animationSequence);
+			}
+			else
+			{
+				stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary });
+				stack.RefreshIndication();
 			}
 		}
 		animationSequence.CheckFinished();

@@ -309,6 +309,41 @@ public class RageTests
 		Assert.Contains("DungeonWin difficulty=2 dungeon=4", log.ToString());
 	}
 
+	[Theory]
+	[InlineData("Armor", false)]
+	[InlineData("FireArrow", true)]
+	[InlineData("Inspiration", false)]
+	[InlineData("FireRain", true)]
+	public void SpellsHitTheTappedStackOrAWholeSideWithDamageOrABonus(string className, bool onEnemies)
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 7;
+		Spell spell = Spell.Find(className);
+		Save.Current.Player.AddSpell(spell);
+		BattleScene scene = Load("b1_mission_1_2");
+		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
+		RunUntil(() => scene.currentStack == peasant);
+		CreatureStack[] targets = (onEnemies ? scene.cpuPlayer : scene.userPlayer).aliveArmy.ToArray();
+		int[] health = targets.Select(t => t.count * t.GetEffectiveAttributes().maxHitPoints + t.hitPoints).ToArray();
+		Tap("Battle/RageButton");
+		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		if (spell.needsTarget)
+		{
+			Tap(Tile(targets[0].tile));
+		}
+		Assert.Equal(7 - spell.rageCost, ((RagePlayer)scene.userPlayer).rage);
+		for (int i = 0; i < (spell.needsTarget ? 1 : targets.Length); i++)
+		{
+			CreatureAttributes a = targets[i].GetEffectiveAttributes();
+			int change = targets[i].count * a.maxHitPoints + targets[i].hitPoints - health[i];
+			Assert.Equal(onEnemies ? -spell.damage : 0, change);
+			Assert.Equal(spell.bonus.physicalDefense + targets[i].creature.attributes.physicalDefense, a.physicalDefense);
+			Assert.Equal(spell.bonus.damageFactor, a.damageFactor);
+		}
+		Assert.Empty(Host.errors);
+	}
+
 	static RagePlayer CreatePlayer(int spiritLevel, out int spirit)
 	{
 		Book1Player save = new Book1Player(0, 0);
