@@ -148,7 +148,8 @@ public class RageTests
 		Assert.Same(peasant, scene.currentStack);
 
 		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
-		RunUntil(() => player.rage > 0 && scene.currentStack == peasant);
+		RunUntil(() => player.rage > 0);
+		Assert.Same(scene.cpuPlayer, scene.currentPlayer);
 		Assert.True(Shows("Battle/RageButton/counterText \"" + player.rage + "\""));
 		Assert.Empty(Host.errors);
 	}
