@@ -16,6 +16,9 @@ public static class Prefabs
 		Creature("Healer", 2, 40, 25, 1.4f, 20, 3, 2, 4, true, Flags.HealerSpecial_Arena);
 		Creature("Arbalester", 3, 60, 20, 1.8f, 30, 3, 6, 9, true, Flags.ArbalesterSpecial_Arena);
 		Creature("Knight", 3, 90, 15, 2f, 50, 6, 8, 12, false, Flags.KnightSpecial);
+		Creature("Monk", 4, 100, 12, 2.2f, 45, 4, 7, 11, false, Flags.MonkSpecial);
+		Creature("Mage", 4, 140, 10, 2.5f, 35, 3, 10, 14, true, Flags.MageSpecial);
+		Creature("Elementalist", 5, 150, 8, 3f, 60, 4, 12, 18, true, Flags.ElementalistSpecial);
 		Spell("Speed", 3, go => go.AddComponent<AchievementSpeedSpell>());
 		Spell("Armor", 3, go => go.AddComponent<AchievementArmorSpell>());
 		Spell("FireArrow", 4, null);
