@@ -50,22 +50,22 @@ public static class MissionScenes
 		{
 			BattleScene scene = Mission();
 			Build.Object("Tutorial").AddComponent<BattleTutorial4>().spell = Spell.Find("Speed");
-			BattleScenes.Enemy(scene, "Bandit", 6, new IntVector2(9, 3));
-			BattleScenes.Enemy(scene, "Wolf", 4, new IntVector2(9, 1));
+			BattleScenes.Enemy(scene, "Peon", 1, new IntVector2(4, 3));
+			BattleScenes.Enemy(scene, "Peon", 1, new IntVector2(4, 4));
 		});
 		Host.RegisterScene("b1_mission_3_9", () =>
 		{
 			BattleScene scene = Mission();
 			scene.onWin = "CompleteGame";
 			Build.Object("Script").AddComponent<Mission3_9Script>();
-			BattleScenes.Enemy(scene, "Knight", 2, new IntVector2(9, 3));
+			BattleScenes.Enemy(scene, "Bandit", 2, new IntVector2(9, 3));
 		});
 		Host.RegisterScene("b1_mission_5", () =>
 		{
 			BattleScene scene = Mission();
 			scene.onWin = "CompleteGame";
 			Build.Object("Script").AddComponent<Mission5DemoScript>();
-			BattleScenes.Enemy(scene, "Footman", 3, new IntVector2(9, 3));
+			BattleScenes.Enemy(scene, "Peon", 3, new IntVector2(9, 3));
 		});
 		Host.RegisterScene("demo_end", () => Build.Object("DemoEnd"));
 	}
