@@ -39,6 +39,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 			scene.ClearAccents();
 			yield break;
 		}
+		scene.rageButton.Enable();
 		while (true)
 		{
 			yield return null;
@@ -55,6 +56,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 			}
 			if (scene.rageButton.fireAction && scene.currentPlayer.hasSpecialButton)
 			{
+				scene.rageButton.Select();
 				IEnumerator special = scene.currentPlayer.ProcessSpecialButton(this);
 				if (special != null)
 				{
@@ -102,6 +104,8 @@ public class WaitingForPlayerActionState : BattleStateBase
 				break;
 			}
 		}
+		scene.rageButton.Unselect();
+		scene.rageButton.Disable();
 		scene.targetTile.border = FieldTileBorder.Hover;
 		if (scene.playerAction == BattleScenePlayerAction.Move)
 		{
@@ -166,6 +170,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 		if (ProcessPopupEnd())
 		{
 			ClosePopup();
+			scene.rageButton.Unselect();
 		}
 	}
 
@@ -181,6 +186,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 		spell.Cast(target);
 		spell.SendMessage("OnSpellConsume", SendMessageOptions.DontRequireReceiver);
 		player.RefreshSpecialButton();
+		scene.rageButton.Unselect();
 		scene.rageButton.UpdatePlayer(player);
 		Wait();
 	}

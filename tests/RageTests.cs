@@ -128,9 +128,11 @@ public class RageTests
 		Host.Frame();
 		Assert.True(Shows("RagePopup(Clone)/rageText \"3/16\""));
 		Assert.True(Shows("RagePopup(Clone)/Slot0 (button)"));
+		Assert.True(Shows("Battle/RageButton/frame [frame_big_choose]"));
 		Tap("RagePopup(Clone)/closeButton");
 		Host.Frame();
 		Assert.Null(Build.Find("RagePopup(Clone)"));
+		Assert.True(Shows("Battle/RageButton/frame [frame_big]"));
 
 		Tap("Battle/RageButton");
 		Host.Frame();
@@ -150,6 +152,7 @@ public class RageTests
 		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
 		RunUntil(() => player.rage > 0);
 		Assert.Same(scene.cpuPlayer, scene.currentPlayer);
+		Assert.True(Shows("Battle/RageButton (button, disabled)"));
 		Assert.True(Shows("Battle/RageButton/counterText \"" + player.rage + "\""));
 		Assert.Empty(Host.errors);
 	}
