@@ -99,7 +99,9 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	IEnumerator Run()
 	{
+		Loader loader = Loader.FinishLoading();
 		SetUp();
+		yield return loader.Hide();
 		while (userPlayer.aliveArmy.Count > 0 && cpuPlayer.aliveArmy.Count > 0 && !isExiting)
 		{
 			if (_queue.Count == 0)

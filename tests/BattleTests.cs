@@ -57,6 +57,11 @@ public class BattleTests
 	{
 		Application.LoadLevel(name);
 		Host.Frames(2);
+		while (BattleScene.current.currentStack == null && Object.FindObjectOfType(typeof(Loader)))
+		{
+			Host.Frame();
+		}
+		Host.Frame();
 		return BattleScene.current;
 	}
 
@@ -94,6 +99,7 @@ public class BattleTests
 	public void UserMovesAroundTheRockSpendingAPointATile()
 	{
 		BattleScene scene = Arena(2, Creature("Knight", 10, 2, 10, 9), 5, Creature("Goblin", 10, 1, 1, 1), 5);
+		Assert.Empty(Host.errors);
 		CreatureStack knights = scene.currentStack;
 		Assert.Equal((1, 3), (knights.tile.tileX, knights.tile.tileY));
 		Tap(scene.field.GetTileAtIndex(1, 3));
