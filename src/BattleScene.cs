@@ -134,6 +134,10 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		yield return Finish();
 	}
 
+	/// <summary>
+	/// The player slots build the user's stacks, the other builders and the stacks placed in the
+	/// scene by hand are the computer's.
+	/// </summary>
 	void SetUp()
 	{
 		userPlayer = Save.Current.Player.CreateBattlePlayer(gameObject);

@@ -217,7 +217,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void HelpModeOpensTheUnitInfoOfATappedStackAndEndsWhenItCloses()
+	public void HelpModeOpensTheInfoOfATappedStackOrIconAndEndsWhenItCloses()
 	{
 		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 10, 5), 5, Creature("Wolf", 10, 1, 1, 1), 5);
 		CreatureStack wolves = scene.cpuPlayer.aliveArmy.Single();
@@ -235,6 +235,17 @@ public class BattleTests
 		Host.Frames(20);
 		Assert.False(scene.helpButton.isSelected);
 		Assert.False(wolves.indication.helpButton.IsEnabled);
+		Assert.True(Build.Tap("Battle/HelpButton"));
+		Host.Frames(2);
+		Assert.True(Build.Tap("Battle/AbilityHelp"));
+		Host.Frames(20);
+		InfoPopup info = Object.FindObjectOfType(typeof(InfoPopup)) as InfoPopup;
+		Assert.Equal("Popups.NoAbility.Title", info.titleText.text);
+		Assert.Equal("ability_none", info.icon.spriteName);
+		info.Close(null);
+		Host.Frames(20);
+		Assert.False(scene.helpButton.isSelected);
+		Assert.False(scene.helpIconButtons[0].IsEnabled);
 		Assert.Empty(Host.errors);
 	}
 
