@@ -78,7 +78,8 @@ public static class BattleScenes
 		return stack;
 	}
 
-	/// <summary>The scene object with its field, buttons, prototypes and help icons.</summary>
+	/// <summary>The scene object with its field of pregenerated tiles named by row and index, buttons, prototypes and
+	/// help icons.</summary>
 	internal static BattleScene Battle(string sceneToReturn)
 	{
 		BattleScene scene = Build.Object("Battle").AddComponent<BattleScene>();
@@ -104,11 +105,17 @@ public static class BattleScenes
 			return tile.gameObject;
 		});
 		scene.field.Init(true);
-		scene.field.GenerateTilesForEditor(p => Object.Instantiate(p), (p, t, row, x) =>
+		for (int row = 0; row < scene.field.rows; row++)
 		{
-			((FieldTile)t).tileY = row;
-			((FieldTile)t).tileX = x;
-		});
+			for (int x = row / 2; x < row / 2 + scene.field.columns - (row + 1) % 2; x++)
+			{
+				FieldTile tile = ((GameObject)Object.Instantiate(scene.field.tilePrototype, scene.field.GetPositionAtIndex(x, row), Quaternion.identity)).GetComponent<FieldTile>();
+				tile.name = "Tile(" + row + ", " + x + ")";
+				tile.tileY = row;
+				tile.tileX = x;
+				tile.transform.parent = scene.field.transform;
+			}
+		}
 		scene.stackPrototype = Host.Prefab(() =>
 		{
 			CreatureStack stack = Build.Object("Stack").AddComponent<CreatureStack>();
