@@ -100,6 +100,7 @@ public static class Prefabs
 			item.className = className;
 			item.slot = slot;
 			item.minLevel = minLevel;
+			item.price = 100 * minLevel;
 			item.isTopClass = isTopClass;
 			item.attributeBonuses = new[] { new ItemAttributeBonus { attribute = attribute, value = bonus } };
 			if (effect != null)

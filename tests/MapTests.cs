@@ -1,0 +1,274 @@
+using System.IO;
+using Braveland.GameData;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class MapTests
+{
+	public MapTests()
+	{
+		Host.Reset();
+		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
+		ArenaSession.Clear();
+		Save.Reload();
+		Program.Register();
+		Save.Current.Player.NewGame();
+		Save.Current.Progress.disableTutorial = true;
+	}
+
+	private static JObject Data
+	{
+		get { return Save.Current.WorldMap.data; }
+	}
+
+	private static void LoadMap(string heroNode = null, string from = null)
+	{
+		if (heroNode != null)
+		{
+			Data["hero"] = heroNode;
+			Data["from"] = from;
+			Save.Current.WorldMap.SetEnabled("3", true);
+		}
+
+		Application.LoadLevel("b1_worldmap");
+		Host.Frames(60);
+	}
+
+	private static void Tap(string path, int frames = 40)
+	{
+		Assert.True(Build.Tap(path), path);
+		Host.Frames(frames);
+	}
+
+	private static string HeroNode()
+	{
+		return global::WorldMap.current.hero.transform.parent.name;
+	}
+
+	private static string Text(string path)
+	{
+		return Build.Find(path).GetComponent<TextMesh>().text;
+	}
+
+	/// <summary>Writes the queued save and reads it back from the data folder.</summary>
+	private static void Reload()
+	{
+		Host.Frame();
+		Save.Reload();
+	}
+
+	[Fact]
+	public void HeroWalksToALinkedNodeWhoseMessageUnlocksTheNextNodeOnceDismissed()
+	{
+		LoadMap();
+		Assert.Equal("1", HeroNode());
+		Assert.False(Build.Tap("Map/3/button"));
+		Assert.True(Build.Tap("Map/4/button"));
+		Host.Frames(20);
+		Assert.Equal("1", HeroNode());
+
+		Tap("Map/2/button");
+		Assert.Equal("2", HeroNode());
+		Assert.Equal("Map.Message.1", Text("AlertPopup(Clone)/textMesh"));
+		Assert.False(Build.Find("Map/3/button").GetComponent<PPButtonBase>().IsEnabled);
+
+		Tap("AlertPopup(Clone)/okButton");
+		Assert.Null(Build.Find("AlertPopup(Clone)"));
+		Assert.True(Build.Find("Map/3/button").GetComponent<PPButtonBase>().IsEnabled);
+		Assert.Equal(100, Save.Current.Player.Gold);
+		Assert.True(Save.Current.Player.Items.Exists(x => x.Item.className == "WeaponBow" && x.IsNew));
+
+		Reload();
+		Assert.Equal("2", Data.String("hero"));
+		Assert.Equal("1", Data.String("from"));
+		Assert.True(Data.Object("nodes").Object("3").Bool("enabled"));
+		Assert.False(Data.Object("nodes").Object("2").Object("events").Object("Message").Bool("enabled", true));
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void ForkWaitsForOneOfItsNodesDisablesTheOtherAndSendsTheHeroOn()
+	{
+		LoadMap("3", "2");
+		Tap("Map/7/button");
+		Tap("Map/2/button");
+		Assert.Equal("3", HeroNode());
+
+		Tap("Map/4/button");
+		Assert.Equal("4", HeroNode());
+		Assert.False(Build.Find("Map/5/button").GetComponent<PPButtonBase>().IsEnabled);
+		Assert.NotNull(Build.Find("shopPopupPrototype(Clone)"));
+
+		Reload();
+		Assert.False(Data.Object("nodes").Object("5").Bool("enabled", true));
+		Assert.False(Data.Object("nodes").Object("3").Object("events").Object("Fork").Bool("enabled", true));
+		Assert.Equal("4", Data.String("hero"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void ShopSellsForGoldWhileStockIsLeftAndKeepsTheStockInItsRecord()
+	{
+		Save.Current.Player.AddGold(100);
+		LoadMap("4", "3");
+		Assert.NotNull(Build.Find("shopPopupPrototype(Clone)"));
+		Assert.Equal("100", Build.Find("shopPopupPrototype(Clone)/goldText").GetComponent<PPTextMesh>().text);
+		Assert.False(Build.Tap("shopPopupPrototype(Clone)/Speed/buyButton"));
+
+		Tap("shopPopupPrototype(Clone)/Archer/buyButton");
+		Assert.Equal(60, Save.Current.Player.Gold);
+		Assert.Equal("4", Build.Find("shopPopupPrototype(Clone)/Archer/amountText").GetComponent<PPTextMesh>().text);
+		Assert.Contains(Save.Current.Player.AvailableArmy, a => a.Creature.className == "Archer" && a.Count == 1);
+		Assert.Equal(4, Data.Object("nodes").Object("4").Object("events").Object("Shop").Object("items").Object("Archer").Int("amount"));
+
+		Tap("shopPopupPrototype(Clone)/Archer/hintButton");
+		Assert.NotNull(Object.FindObjectOfType(typeof(UnitInfoShortPopup)));
+
+		Object.Destroy(Object.FindObjectOfType(typeof(UnitInfoShortPopup)));
+		Host.Frames(5);
+		Tap("shopPopupPrototype(Clone)/closeButton");
+		Assert.Null(Build.Find("shopPopupPrototype(Clone)"));
+		Assert.True(Build.Find("Map/4/Shop/accent").GetComponent<PPOpacityController>().opacity > 0);
+
+		Tap("Map/4/Shop/button");
+		Assert.Equal("4", Build.Find("shopPopupPrototype(Clone)/Archer/amountText").GetComponent<PPTextMesh>().text);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void StrongerBattleAsksFirstThenStartsTheMissionReportingToItsNodeAndEvent()
+	{
+		LoadMap("4", "3");
+		Tap("shopPopupPrototype(Clone)/closeButton");
+
+		Tap("Map/7/button");
+		Assert.Equal("7", HeroNode());
+		Tap("PromptPopup(Clone)/noButton");
+		Assert.Equal("4", HeroNode());
+
+		Tap("Map/7/button");
+		Assert.True(Build.Tap("PromptPopup(Clone)/yesButton"));
+		Host.Frames(3);
+		Assert.Equal("7", BattleScene.missionNode);
+		Assert.Equal("Battle", BattleScene.missionEvent);
+		Assert.Equal("7", Data.String("hero"));
+	}
+
+	[Theory]
+	[InlineData(true, "7")]
+	[InlineData(false, "4")]
+	public void BattleResultIsProcessedAtMapStart(bool win, string heroNode)
+	{
+		Save.Current.WorldMap.NotifyEvent("7", "Battle", new JObject { { "win", win } });
+		Save.Current.Variables.Data["dungeonEventsWait"] = true;
+		LoadMap("7", "4");
+		Assert.Equal(heroNode, HeroNode());
+		Reload();
+		Assert.Null(Data.Object("nodes").Object("7").Object("events").Object("Battle").Value("notifications"));
+		Assert.Equal(!win, Save.PeekSaveAtSlot(0).WorldMap.data.Object("nodes").Object("7").Object("events").Object("Battle").Bool("enabled", true));
+		Assert.Equal(!win, Save.Current.Variables.Data.Bool("dungeonEventsWait"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void HeroPopupEquipsUnequipsRefusesHighLevelItemsAndMarksThemSeen()
+	{
+		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponDagger"), IsNew = true });
+		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponBow"), IsNew = true });
+		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("HelmStrawHat") });
+		LoadMap();
+		Tap("Map/heroMenuButton");
+		Tap("heroPopupPrototype(Clone)/Weapon");
+		Assert.NotNull(Build.Find("itemsPopupPrototype(Clone)/item2/itemPrototype(Clone)"));
+		Assert.Null(Build.Find("itemsPopupPrototype(Clone)/item3/itemPrototype(Clone)"));
+		Assert.DoesNotContain(Save.Current.Player.Items, x => x.IsNew);
+
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
+		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
+		Tap("itemsPopupPrototype(Clone)/item2/itemPrototype(Clone)/itemButton");
+		Assert.Equal("Hero.MinLevelAlert 2", Text("AlertPopup(Clone)/textMesh"));
+		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
+		Tap("AlertPopup(Clone)/okButton");
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
+		Assert.Null(Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon));
+
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
+		Tap("itemsPopupPrototype(Clone)/okButton");
+		Assert.Equal("WeaponDagger", Build.Find("heroPopupPrototype(Clone)/Weapon/icon").GetComponent<PPSprite>().spriteName);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void SellingTheEquippedItemAsksEmptiesTheSlotAndPaysItsSellPrice()
+	{
+		Item dagger = Item.Find("WeaponDagger");
+		Save.Current.Player.Items.Add(new PlayerItem { Item = dagger });
+		Save.Current.Player.SetEquippedItem(PlayerItemSlot.Weapon, dagger);
+		LoadMap();
+		Tap("Map/heroMenuButton");
+		Tap("heroPopupPrototype(Clone)/Weapon");
+
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/sellButton");
+		Assert.Equal("Hero.SellPrompt", Text("PromptPopup(Clone)/textMesh"));
+		Tap("PromptPopup(Clone)/yesButton");
+		Assert.Empty(Save.Current.Player.Items);
+		Assert.Null(Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon));
+		Assert.Equal(50, Save.Current.Player.Gold);
+		Assert.Null(Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void ItemsWalkthroughPointsAtTheHeroButtonTheSlotAndTheNewItemOnce()
+	{
+		Save.Current.Progress.disableTutorial = false;
+		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponDagger"), IsNew = true });
+		LoadMap();
+		Assert.Equal("Tutorial.Items.1", Build.Find("TutorialArrow(Clone)/textMesh").GetComponent<PPTextMesh>().text);
+		Assert.False(Build.Tap("Map/2/button"));
+
+		Tap("Map/heroMenuButton");
+		Assert.Equal("Tutorial.Items.2", Build.Find("TutorialArrow(Clone)/textMesh").GetComponent<PPTextMesh>().text);
+		Assert.False(Build.Tap("heroPopupPrototype(Clone)/Helmet"));
+
+		Tap("heroPopupPrototype(Clone)/Weapon");
+		Assert.Equal("Tutorial.Items.3", Build.Find("TutorialArrow(Clone)/textMesh").GetComponent<PPTextMesh>().text);
+		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/okButton"));
+
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
+		Assert.Null(Build.Find("TutorialArrow(Clone)"));
+		Assert.Contains("items", Save.Current.Progress.completedTutorials);
+		Tap("itemsPopupPrototype(Clone)/okButton");
+		Tap("heroPopupPrototype(Clone)/okButton");
+		Tap("Map/2/button");
+		Assert.Equal("2", HeroNode());
+
+		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponBow"), IsNew = true });
+		LoadMap();
+		Assert.Null(Build.Find("TutorialArrow(Clone)"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Theory]
+	[InlineData("b1_comics", new[] { "Comics.Start.1", "Comics.Start.2", "Comics.Start.3" }, "b1_worldmap")]
+	[InlineData("b1_comics_end", new[] { "Comics.End.1", "Comics.End.2", "Comics.End.3", "Comics.End.4", "Comics.End.5" }, "b1_mainmenu")]
+	public void ComicsShowFramesAndLinesThenLeave(string scene, string[] lines, string next)
+	{
+		Application.LoadLevel(scene);
+		Host.Frames(40);
+		Assert.NotNull(Build.Find("ComicsScreen/frame1"));
+		foreach (string line in lines)
+		{
+			ChatBase chat = (ChatBase)Object.FindObjectOfType(typeof(ChatBase));
+			Assert.Equal(line, chat.textMesh.text);
+			Assert.True(chat.nextButton.Press());
+			Host.Frames(40);
+		}
+
+		Host.Frames(60);
+		Assert.Equal(next, Application.loadedLevelName);
+		Assert.Equal(next == "b1_mainmenu", Build.Find("MainMenu/BookAd") != null);
+		Assert.Empty(Host.errors);
+	}
+}
