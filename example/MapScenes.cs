@@ -47,6 +47,8 @@ public static class MapScenes
 		fork.nodes = new[] { new ForkEventNode { node = n4 }, new ForkEventNode { node = n5 } };
 
 		ShopEvent shop = Build.Add<ShopEvent>("Shop", n4);
+		shop.pulseTransform = shop.button.transform;
+		shop.pulseDistance = 10;
 		CreatureShopItem archers = Build.Object("Archer", shop).AddComponent<CreatureShopItem>();
 		archers.creature = CreatureMetadata.Find("Archer");
 		archers.cost = 40;

@@ -123,15 +123,23 @@ public class MapTests
 		Assert.Equal(4, Data.Object("nodes").Object("4").Object("events").Object("Shop").Object("items").Object("Archer").Int("amount"));
 
 		Tap("shopPopupPrototype(Clone)/Archer/hintButton");
-		Assert.NotNull(Object.FindObjectOfType(typeof(UnitInfoShortPopup)));
-
-		Object.Destroy(Object.FindObjectOfType(typeof(UnitInfoShortPopup)));
-		Host.Frames(5);
+		Assert.NotNull(Build.Find("unitInfoShortPopupPrototype(Clone)"));
+		Tap("unitInfoShortPopupPrototype(Clone)/_okButton");
+		Tap("shopPopupPrototype(Clone)/Speed/hintButton");
+		Assert.Equal("Spells.Speed.Title", Build.Find("infoPopupPrototype(Clone)").GetComponent<InfoPopup>().title);
+		Tap("infoPopupPrototype(Clone)/okButton");
 		Tap("shopPopupPrototype(Clone)/closeButton");
 		Assert.Null(Build.Find("shopPopupPrototype(Clone)"));
-		Assert.True(Build.Find("Map/4/Shop/accent").GetComponent<PPOpacityController>().opacity > 0);
+		Assert.Equal(1, Build.Find("Map/4/Shop/accent").GetComponent<PPOpacityController>().opacity);
+		Transform pulse = Build.Find("Map/4/Shop/button").transform;
+		float y = pulse.position.y;
+		Host.Frames(10);
+		Assert.NotEqual(y, pulse.position.y);
 
 		Tap("Map/4/Shop/button");
+		Assert.Equal("4", Build.Find("shopPopupPrototype(Clone)/Archer/amountText").GetComponent<PPTextMesh>().text);
+		Reload();
+		LoadMap();
 		Assert.Equal("4", Build.Find("shopPopupPrototype(Clone)/Archer/amountText").GetComponent<PPTextMesh>().text);
 		Assert.Empty(Host.errors);
 	}
