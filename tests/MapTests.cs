@@ -259,17 +259,19 @@ public class MapTests
 	}
 
 	[Theory]
-	[InlineData("b1_comics", new[] { "Comics.Start.1", "Comics.Start.2", "Comics.Start.3" }, "b1_worldmap")]
-	[InlineData("b1_comics_end", new[] { "Comics.End.1", "Comics.End.2", "Comics.End.3", "Comics.End.4", "Comics.End.5" }, "b1_mainmenu")]
-	public void ComicsShowFramesAndLinesThenLeave(string scene, string[] lines, string next)
+	[InlineData("b1_comics", "Comics.Start.1 frame1 Music/Theme,Comics.Start.2 frame2 Music/Battle,Comics.Start.3 frame3 Music/Battle", "b1_worldmap")]
+	[InlineData("b1_comics_end", "Comics.End.1 frame1 Music/Theme,Comics.End.2 frame1 Music/Theme,Comics.End.3 frame1 Music/Theme,Comics.End.4 frame1 Music/Theme,Comics.End.5 frame2 Music/Theme", "b1_mainmenu")]
+	public void ComicsShowEachLineOnItsFrameWithItsMusicThenLeave(string scene, string lines, string next)
 	{
 		Application.LoadLevel(scene);
 		Host.Frames(40);
-		Assert.NotNull(Build.Find("ComicsScreen/frame1"));
-		foreach (string line in lines)
+		foreach (string line in lines.Split(','))
 		{
+			string[] parts = line.Split(' ');
 			ChatBase chat = (ChatBase)Object.FindObjectOfType(typeof(ChatBase));
-			Assert.Equal(line, chat.textMesh.text);
+			Assert.Equal(parts[0], chat.textMesh.text);
+			Assert.NotNull(Build.Find("ComicsScreen/" + parts[1]));
+			Assert.Equal(parts[2], GlobalSingleton<PPSoundManager>.current.music);
 			Assert.True(chat.nextButton.Press());
 			Host.Frames(40);
 		}
