@@ -58,14 +58,14 @@ public static class MissionScenes
 			BattleScene scene = Mission();
 			scene.onWin = "CompleteGame";
 			Build.Object("Script").AddComponent<Mission3_9Script>();
-			BattleScenes.Enemy(scene, "Bandit", 2, new IntVector2(9, 3));
+			BattleScenes.Enemy(scene, "Peon", 1, new IntVector2(9, 3));
 		});
 		Host.RegisterScene("b1_mission_5", () =>
 		{
 			BattleScene scene = Mission();
 			scene.onWin = "CompleteGame";
 			Build.Object("Script").AddComponent<Mission5DemoScript>();
-			BattleScenes.Enemy(scene, "Peon", 3, new IntVector2(9, 3));
+			BattleScenes.Enemy(scene, "Peon", 1, new IntVector2(9, 3));
 		});
 		Host.RegisterScene("demo_end", () => Build.Object("DemoEnd"));
 	}
