@@ -56,7 +56,8 @@ public class Spell : ActionBase
 		}
 		else
 		{
-			targets.AddRange((damage > 0 == (player == scene.userPlayer) ? scene.cpuPlayer : scene.userPlayer).aliveArmy);
+			BattlePlayer other = player == scene.userPlayer ? scene.cpuPlayer : scene.userPlayer;
+			targets.AddRange((damage > 0 ? other : player).aliveArmy);
 		}
 		AnimationSequence animationSequence = AnimationSequence.Acquire();
 		foreach (CreatureStack stack in targets)

@@ -70,6 +70,12 @@ public class RageTests
 		return Build.Show().Contains(line + "\n");
 	}
 
+	/// <summary>Hit points of the whole stack.</summary>
+	static int Health(CreatureStack stack)
+	{
+		return stack.count * stack.GetEffectiveAttributes().maxHitPoints + stack.hitPoints;
+	}
+
 	static string Tile(FieldTile tile)
 	{
 		return "Field/" + tile.name;
@@ -85,28 +91,24 @@ public class RageTests
 		RunUntil(() => Build.Find("TutorialMessageWait(Clone)") != null);
 		Assert.Same(tutorial.wolfTarget, tutorial.wolf.stack.tile);
 		Assert.Same(peasant, scene.currentStack);
-		for (int i = 0; i < 3; i++)
+		for (int i = 1; i <= 3; i++)
 		{
-			Tap("TutorialMessageWait(Clone)/button");
-			RunUntil(() => Build.Find(i < 2 ? "TutorialMessageWait(Clone)" : "TutorialMessageArrow(Clone)") != null);
+			Dismiss("Tutorial.Mission1Alt." + i);
 		}
+		Arrow("Tutorial.Mission1Alt.4");
 		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
 		Host.Frames(5);
 		Assert.NotSame(scene.field.GetTileAtIndex(3, 3), peasant.tile);
 		Tap(Tile(tutorial.peasantTarget));
-		RunUntil(() => peasant.tile == tutorial.peasantTarget && Build.Find("TutorialMessageWait(Clone)") != null);
-		Tap("TutorialMessageWait(Clone)/button");
-		RunUntil(() => Build.Find("TutorialMessageArrow(Clone)") != null);
+		RunUntil(() => peasant.tile == tutorial.peasantTarget);
+		Dismiss("Tutorial.Mission1Alt.5");
+		Arrow("Tutorial.Mission1Alt.6");
 		CreatureStack wolf = tutorial.wolf.stack;
-		int health = wolf.count * 100 + wolf.hitPoints;
+		int health = Health(wolf);
 		Tap(Tile(tutorial.wolfTarget));
-		RunUntil(() => wolf.count * 100 + wolf.hitPoints < health);
-		foreach (string key in new[] { "Tutorial.Mission1Alt.7", "Tutorial.Mission1Alt.8" })
-		{
-			RunUntil(() => Shows("TutorialMessageWait(Clone)/textMesh \"" + key + "\""));
-			Tap("TutorialMessageWait(Clone)/button");
-			Host.Frame();
-		}
+		RunUntil(() => Health(wolf) < health);
+		Dismiss("Tutorial.Mission1Alt.7");
+		Dismiss("Tutorial.Mission1Alt.8");
 		Host.Frames(5);
 		Assert.Null(Build.Find("TutorialMessageWait(Clone)"));
 		Assert.Empty(Host.errors);
@@ -184,13 +186,13 @@ public class RageTests
 		}
 		Arrow("Tutorial.Mission2Alt.5");
 		Assert.Same(tutorial.wolfTarget, wolf.tile);
-		int banditHealth = bandit.count * 100 + bandit.hitPoints;
+		int banditHealth = Health(bandit);
 		Tap(Tile(bandit.tile));
 		Host.Frames(30);
-		Assert.Equal(banditHealth, bandit.count * 100 + bandit.hitPoints);
-		int wolfHealth = wolf.count * 100 + wolf.hitPoints;
+		Assert.Equal(banditHealth, Health(bandit));
+		int wolfHealth = Health(wolf);
 		Tap(Tile(wolf.tile));
-		RunUntil(() => wolf.count * 100 + wolf.hitPoints < wolfHealth);
+		RunUntil(() => Health(wolf) < wolfHealth);
 		Host.Frames(5);
 		Assert.Null(Build.Find("TutorialMessageArrow(Clone)"));
 		Assert.Empty(Host.errors);
@@ -208,9 +210,9 @@ public class RageTests
 		Tap("Battle/SpecialButton");
 		Arrow("Tutorial.Mission3Alt.3");
 		CreatureStack peon = tutorial.peon.stack;
-		int health = peon.count * 100 + peon.hitPoints;
+		int health = Health(peon);
 		Tap(Tile(peon.tile));
-		RunUntil(() => peon.count * 100 + peon.hitPoints < health);
+		RunUntil(() => Health(peon) < health);
 		Dismiss("Tutorial.Mission3Alt.4");
 		Assert.Empty(Host.errors);
 	}
@@ -328,7 +330,7 @@ public class RageTests
 		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
 		RunUntil(() => scene.currentStack == peasant);
 		CreatureStack[] targets = (onEnemies ? scene.cpuPlayer : scene.userPlayer).aliveArmy.ToArray();
-		int[] health = targets.Select(t => t.count * t.GetEffectiveAttributes().maxHitPoints + t.hitPoints).ToArray();
+		int[] health = targets.Select(Health).ToArray();
 		Tap("Battle/RageButton");
 		Host.Frame();
 		Tap("RagePopup(Clone)/Slot0");
@@ -340,7 +342,7 @@ public class RageTests
 		for (int i = 0; i < (spell.needsTarget ? 1 : targets.Length); i++)
 		{
 			CreatureAttributes a = targets[i].GetEffectiveAttributes();
-			int change = targets[i].count * a.maxHitPoints + targets[i].hitPoints - health[i];
+			int change = Health(targets[i]) - health[i];
 			Assert.Equal(onEnemies ? -spell.damage : 0, change);
 			Assert.Equal(spell.bonus.physicalDefense + targets[i].creature.attributes.physicalDefense, a.physicalDefense);
 			Assert.Equal(spell.bonus.damageFactor, a.damageFactor);
