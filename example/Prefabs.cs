@@ -24,13 +24,13 @@ public static class Prefabs
 		Spell("FireArrow", 4, null);
 		Spell("Inspiration", 5, null);
 		Spell("FireRain", 7, null);
-		Item("HelmStrawHat", PlayerItemSlot.Helmet, 1, false, go => go.AddComponent<HelmStrawHatEffect>().value = 2, PlayerAttribute.Leadership, 10);
-		Item("WeaponDagger", PlayerItemSlot.Weapon, 1, false, go => go.AddComponent<WeaponDaggerEffect>().value = 10, PlayerAttribute.Attack, 1);
-		Item("WeaponBow", PlayerItemSlot.Weapon, 2, false, go => go.AddComponent<WeaponBowEffect>().value = 15, PlayerAttribute.Attack, 1);
-		Item("WeaponSandSword", PlayerItemSlot.Weapon, 4, true, go => go.AddComponent<WeaponSandSwordEffect>().value = 20, PlayerAttribute.Attack, 2);
-		Item("BeltBandit", PlayerItemSlot.Belt, 2, false, go => go.AddComponent<BeltBanditEffect>().value = 2, PlayerAttribute.Endurance, 1);
-		Item("BeltMonk", PlayerItemSlot.Belt, 3, true, go => go.AddComponent<BeltMonkEffect>().value = 2, PlayerAttribute.Spirit, 1);
-		Item("ArmorLeather", PlayerItemSlot.Armor, 2, false, null, PlayerAttribute.Endurance, 1);
+		Item("HelmStrawHat", PlayerItemSlot.Helmet, 1, 100, false, go => go.AddComponent<HelmStrawHatEffect>().value = 2, PlayerAttribute.Leadership, 10);
+		Item("WeaponDagger", PlayerItemSlot.Weapon, 1, 150, false, go => go.AddComponent<WeaponDaggerEffect>().value = 10, PlayerAttribute.Attack, 1);
+		Item("WeaponBow", PlayerItemSlot.Weapon, 2, 300, false, go => go.AddComponent<WeaponBowEffect>().value = 15, PlayerAttribute.Attack, 1);
+		Item("WeaponSandSword", PlayerItemSlot.Weapon, 4, 800, true, go => go.AddComponent<WeaponSandSwordEffect>().value = 20, PlayerAttribute.Attack, 2);
+		Item("BeltBandit", PlayerItemSlot.Belt, 2, 250, false, go => go.AddComponent<BeltBanditEffect>().value = 2, PlayerAttribute.Endurance, 1);
+		Item("BeltMonk", PlayerItemSlot.Belt, 3, 600, true, go => go.AddComponent<BeltMonkEffect>().value = 2, PlayerAttribute.Spirit, 1);
+		Item("ArmorLeather", PlayerItemSlot.Armor, 2, 350, false, null, PlayerAttribute.Endurance, 1);
 	}
 
 	/// <summary>A creature kind: metadata with made-up stats, its creature with a default action and, when a flag
@@ -93,8 +93,8 @@ public static class Prefabs
 		});
 	}
 
-	/// <summary>An item for a slot from a minimum level, with its Book 1 effect and one attribute bonus.</summary>
-	public static void Item(string className, PlayerItemSlot slot, int minLevel, bool isTopClass, System.Action<GameObject> effect, PlayerAttribute attribute, int bonus)
+	/// <summary>An item for a slot from a minimum level, with its price, its Book 1 effect and one attribute bonus.</summary>
+	public static void Item(string className, PlayerItemSlot slot, int minLevel, int price, bool isTopClass, System.Action<GameObject> effect, PlayerAttribute attribute, int bonus)
 	{
 		Host.RegisterPrefab(Path + "Items/" + className, () =>
 		{
@@ -103,6 +103,7 @@ public static class Prefabs
 			item.className = className;
 			item.slot = slot;
 			item.minLevel = minLevel;
+			item.price = price;
 			item.isTopClass = isTopClass;
 			item.attributeBonuses = new[] { new ItemAttributeBonus { attribute = attribute, value = bonus } };
 			if (effect != null)
