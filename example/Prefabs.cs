@@ -25,7 +25,7 @@ public static class Prefabs
 		Spell("Inspiration", 5, null);
 		Spell("FireRain", 7, null);
 		Item("HelmStrawHat", PlayerItemSlot.Helmet, 1, 100, false, go => go.AddComponent<HelmStrawHatEffect>().value = 2, PlayerAttribute.Leadership, 10);
-		Item("WeaponDagger", PlayerItemSlot.Weapon, 1, 150, false, go => go.AddComponent<WeaponDaggerEffect>().value = 10, PlayerAttribute.Attack, 1);
+		Item("WeaponDagger", PlayerItemSlot.Weapon, 1, 100, false, go => go.AddComponent<WeaponDaggerEffect>().value = 10, PlayerAttribute.Attack, 1);
 		Item("WeaponBow", PlayerItemSlot.Weapon, 2, 300, false, go => go.AddComponent<WeaponBowEffect>().value = 15, PlayerAttribute.Attack, 1);
 		Item("WeaponSandSword", PlayerItemSlot.Weapon, 4, 800, true, go => go.AddComponent<WeaponSandSwordEffect>().value = 20, PlayerAttribute.Attack, 2);
 		Item("BeltBandit", PlayerItemSlot.Belt, 2, 250, false, go => go.AddComponent<BeltBanditEffect>().value = 2, PlayerAttribute.Endurance, 1);
