@@ -1,4 +1,5 @@
 // The host's part: the arena screen with its shop offers and enemy list, and the arena finish screen.
+using System.Collections.Generic;
 using System.Reflection;
 using Braveland.Book1.UI;
 using Braveland.GameData;
@@ -6,24 +7,22 @@ using UnityEngine;
 
 public static class ArenaScenes
 {
-	/// <summary>Creatures on sale with the price of a unit; the last one is the promoted offer.</summary>
+	/// <summary>Creatures on sale with the price of a unit: the first five and the last, promoted one make the first
+	/// wave's pool; enemies are drawn from all of them.</summary>
 	public static readonly (string name, int cost)[] Creatures =
 	{
-		("Peasant", 15), ("Scout", 30), ("Footman", 40), ("Archer", 45), ("Healer", 60),
-		("Knight", 90), ("Arbalester", 80), ("Monk", 100), ("Mage", 140), ("Elementalist", 150)
+		("Peasant", 15), ("Archer", 30), ("Scout", 35), ("Footman", 50), ("Healer", 60),
+		("Arbalester", 90), ("Knight", 130), ("Monk", 170), ("Mage", 200), ("Elementalist", 280)
 	};
 
-	public static readonly (string creature, string flag)[] Abilities =
-	{
-		("Archer", Flags.ArcherSpecial), ("Scout", Flags.ScoutSpecial), ("Footman", Flags.FootmanSpecial),
-		("Knight", Flags.KnightSpecial), ("Healer", Flags.HealerSpecial_Arena), ("Arbalester", Flags.ArbalesterSpecial_Arena),
-		("Monk", Flags.MonkSpecial), ("Mage", Flags.MageSpecial), ("Elementalist", Flags.ElementalistSpecial)
-	};
-
+	/// <summary>The first two are the first spells on sale, the first three those of the next spell wave, and so on.</summary>
 	public static readonly string[] Spells = { "FireArrow", "Speed", "Armor", "Inspiration", "FireRain" };
 
 	public static void Register()
 	{
+		Prefabs.Creature("Monk", 4, 120, 12, 2.2f, 60, 4, 8, 14, false, Flags.MonkSpecial);
+		Prefabs.Creature("Mage", 4, 150, 10, 2.5f, 45, 3, 12, 18, true, Flags.MageSpecial);
+		Prefabs.Creature("Elementalist", 5, 200, 8, 3f, 80, 4, 15, 25, true, Flags.ElementalistSpecial);
 		Host.RegisterScene(ArenaScreen.sceneName, BuildArena);
 		Host.RegisterScene(ArenaFinishScreen.sceneName, BuildFinish);
 	}
@@ -47,27 +46,27 @@ public static class ArenaScenes
 		LevelUp(screen.levelUpPopup);
 
 		screen.availableCreatures = new CreatureShopItem[Creatures.Length];
+		screen.availableEnemies = new CreatureMetadata[Creatures.Length];
+		List<CreatureAbilityShopItem> abilities = new List<CreatureAbilityShopItem>();
 		GameObject holder = Build.Object("Creatures", screen);
+		GameObject abilityHolder = Build.Object("Abilities", screen);
 		for (int i = 0; i < Creatures.Length; i++)
 		{
-			CreatureShopItem item = Build.Object(Creatures[i].name, holder.transform).AddComponent<CreatureShopItem>();
-			item.creature = CreatureMetadata.Find(Creatures[i].name);
+			CreatureMetadata creature = screen.availableEnemies[i] = CreatureMetadata.Find(Creatures[i].name);
+			CreatureShopItem item = screen.availableCreatures[i] = Build.Object(Creatures[i].name, holder.transform).AddComponent<CreatureShopItem>();
+			item.creature = creature;
 			item.cost = Creatures[i].cost;
-			screen.availableCreatures[i] = item;
+			UnlockCreatureSpecialAction unlock = creature.GetComponent<UnlockCreatureSpecialAction>();
+			if (unlock != null)
+			{
+				CreatureAbilityShopItem ability = Build.Object(unlock.flagName, abilityHolder.transform).AddComponent<CreatureAbilityShopItem>();
+				ability.creature = creature.creature;
+				ability.flagName = unlock.flagName;
+				ability.cost = 100 + 2 * item.cost;
+				abilities.Add(ability);
+			}
 		}
-		screen.availableEnemies = System.Array.ConvertAll(Creatures, c => CreatureMetadata.Find(c.name));
-
-		screen.availableAbilities = new CreatureAbilityShopItem[Abilities.Length];
-		holder = Build.Object("Abilities", screen);
-		for (int i = 0; i < Abilities.Length; i++)
-		{
-			CreatureAbilityShopItem item = Build.Object(Abilities[i].flag, holder.transform).AddComponent<CreatureAbilityShopItem>();
-			CreatureMetadata creature = CreatureMetadata.Find(Abilities[i].creature);
-			item.creature = creature != null ? creature.creature : null;
-			item.flagName = Abilities[i].flag;
-			item.cost = 250;
-			screen.availableAbilities[i] = item;
-		}
+		screen.availableAbilities = abilities.ToArray();
 
 		screen.availableSpells = new SpellShopItem[Spells.Length];
 		holder = Build.Object("Spells", screen);

@@ -21,7 +21,6 @@ public class ArenaTests : System.IDisposable
 		ArenaSession.Clear();
 		typeof(ArenaSession).GetField("arenaEnabled", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
 		Program.Register();
-		Prefabs();
 		foreach (string scene in new[] { "empty", "b1_mainmenu", "arena_battle_1", "arena_battle_2", "arena_battle_3", "arena_battle_4", "arena_battle_5", "arena_battle_6" })
 		{
 			Host.RegisterScene(scene, () => { });
@@ -34,37 +33,6 @@ public class ArenaTests : System.IDisposable
 		Application.LoadLevel("empty");
 		Host.Frame();
 		ArenaSession.Clear();
-	}
-
-	/// <summary>Creature and spell prefabs the arena scene uses, where the example does not hold them yet.</summary>
-	private static void Prefabs()
-	{
-		for (int i = 0; i < ArenaScenes.Creatures.Length; i++)
-		{
-			string name = ArenaScenes.Creatures[i].name;
-			int level = 1 + i / 2;
-			if (Resources.Load("Book 1/Creatures/" + name) == null)
-			{
-				Host.RegisterPrefab("Book 1/Creatures/" + name, () =>
-				{
-					CreatureMetadata m = Creature(name, level, name == "Archer");
-					m.iconSpriteBundle = Build.Add<PPSpriteBundle>("icons", m);
-					m.iconSprite = name;
-					CreatureAction a = Build.Add<CreatureAction>("special", m);
-					a.className = name + "Special";
-					a.isLocked = true;
-					m.creature.specialActions = new[] { a };
-					return m.gameObject;
-				});
-			}
-		}
-		foreach (string name in ArenaScenes.Spells)
-		{
-			if (Resources.Load("Book 1/Spells/" + name) == null)
-			{
-				Host.RegisterPrefab("Book 1/Spells/" + name, () => Spell(name).gameObject);
-			}
-		}
 	}
 
 	private static CreatureMetadata Creature(string name, int level, bool shooter)
