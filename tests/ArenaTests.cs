@@ -293,6 +293,46 @@ public class ArenaTests : System.IDisposable
 		Assert.StartsWith("arena_battle_", LevelAfter(60));
 	}
 
+	[Fact]
+	public void AWonWaveComesBackToTheArenaWithALevelUpAndAnExitedOneEndsTheRun()
+	{
+		ArenaSession session = ArenaSession.StartNew();
+		session.Save.Player.AddCreatures(CreatureMetadata.Find("Archer"), 40);
+		session.Save.Variables.Data["enemies"] = new JArray { new JObject { { "name", "Peasant" }, { "count", 1 } } };
+		Leave(session);
+		Arena();
+		session = ArenaSession.Current;
+		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
+		Assert.StartsWith("arena_battle_", LevelAfter(60));
+		for (int i = 0; i < 300 && Application.loadedLevelName != "arena"; i++)
+		{
+			if (BattleScene.current != null && BattleScene.current.cpuPlayer != null)
+			{
+				foreach (CreatureStack enemy in BattleScene.current.cpuPlayer.aliveArmy)
+				{
+					Build.Tap("Field/" + enemy.tile.name);
+				}
+			}
+			Host.Frame();
+		}
+		Assert.Equal("arena", Application.loadedLevelName);
+		Host.Frames(100);
+		Assert.Equal(1, ArenaSession.Current.Wave);
+		LevelUpPopup popup;
+		while ((popup = (LevelUpPopup)Object.FindObjectOfType(typeof(LevelUpPopup))) != null)
+		{
+			Assert.True(popup.ability1.GetComponent<PPButtonBase>().Press());
+			Host.Frames(30);
+		}
+		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
+		Assert.StartsWith("arena_battle_", LevelAfter(60));
+		Host.Frames(5);
+		Assert.True(Build.Tap("Battle/ExitButton"));
+		Assert.Equal("arena_finish", LevelAfter(60));
+		Assert.Equal(ArenaSessionState.Lost, session.State);
+		Assert.Empty(Host.errors);
+	}
+
 	// Job 5: the finish screen ranks the run, keeps the bonus, places the records, reports and shares.
 	[Theory]
 	[InlineData(false, 3)]
