@@ -21,10 +21,7 @@ public class ArenaTests : System.IDisposable
 		ArenaSession.Clear();
 		typeof(ArenaSession).GetField("arenaEnabled", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
 		Program.Register();
-		foreach (string scene in new[] { "empty", "b1_mainmenu", "arena_battle_1", "arena_battle_2", "arena_battle_3", "arena_battle_4", "arena_battle_5", "arena_battle_6" })
-		{
-			Host.RegisterScene(scene, () => { });
-		}
+		Host.RegisterScene("empty", () => { });
 	}
 
 	/// <summary>Leaves the arena scenes while the save manager lives: their OnDestroy stops the session through it.</summary>
