@@ -20,9 +20,6 @@ public static class ArenaScenes
 
 	public static void Register()
 	{
-		Prefabs.Creature("Monk", 4, 120, 12, 2.2f, 60, 4, 8, 14, false, Flags.MonkSpecial);
-		Prefabs.Creature("Mage", 4, 150, 10, 2.5f, 45, 3, 12, 18, true, Flags.MageSpecial);
-		Prefabs.Creature("Elementalist", 5, 200, 8, 3f, 80, 4, 15, 25, true, Flags.ElementalistSpecial);
 		Host.RegisterScene(ArenaScreen.sceneName, BuildArena);
 		Host.RegisterScene(ArenaFinishScreen.sceneName, BuildFinish);
 	}
