@@ -67,10 +67,12 @@ public static class ArenaScenes
 
 		screen.availableSpells = new SpellShopItem[Spells.Length];
 		holder = Build.Object("Spells", screen);
+		PPSpriteBundle icons = holder.AddComponent<PPSpriteBundle>();
 		for (int i = 0; i < Spells.Length; i++)
 		{
 			SpellShopItem item = Build.Object(Spells[i], holder.transform).AddComponent<SpellShopItem>();
 			item.spell = Spell.Find(Spells[i]);
+			item.iconBundle = icons;
 			item.iconSprite = "spell_" + Spells[i];
 			item.cost = 300 + 50 * i;
 			screen.availableSpells[i] = item;

@@ -218,6 +218,7 @@ public class ArenaTests : System.IDisposable
 		screen = Arena();
 		ArenaShopItemSlot spell = screen.shop.slots.Single(s => s.item is SpellShopItem);
 		string name = ((SpellShopItem)spell.item).spell.className;
+		Assert.Equal("spell_" + name, spell.image.spriteName);
 		Assert.True(spell.buyButton.Press());
 		Host.Frame();
 		Assert.Equal(name, Save.Current.Player.Spells[0].Spell.className);
