@@ -213,6 +213,15 @@ public class ArenaTests : System.IDisposable
 		Host.Frame();
 		Assert.True(ArenaSession.Current.Save.Variables.Data.Bool(Flags.ArcherSpecial));
 		Assert.False(ability.buyButton.IsEnabled);
+		Assert.True(ability.hintButton.Press());
+		Host.Frames(20);
+		Assert.Equal("Actions.ArcherSpecial.Title", Build.Find("InfoPopup(Clone)/titleText").GetComponent<TextMesh>().text);
+		Assert.True(Build.Tap("InfoPopup(Clone)/okButton"));
+		((IShopItemsContainer)screen).MakeUnitInfoPopup(CreatureMetadata.Find("Archer"));
+		Host.Frames(20);
+		Assert.True(Build.Tap("unitInfoShortPopup(Clone)/_abilityButton"));
+		Host.Frames(20);
+		Assert.Equal("Actions.ArcherSpecial.Text", Build.Find("_infoPopupPrototype(Clone)/descriptionText").GetComponent<TextMesh>().text);
 
 		ArenaSession.Current.Win(0);
 		screen = Arena();
