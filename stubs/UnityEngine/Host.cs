@@ -147,11 +147,14 @@ namespace UnityEngine
 		/// screen size, Social.Active and errors. The data folder and the Random seed stay.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in roots)
+			while (_live.Count > 0)
 			{
-				DestroyNow(go);
+				// What OnDestroy creates (a singleton brought back) goes too.
+				foreach (GameObject go in roots)
+				{
+					DestroyNow(go);
+				}
 			}
-			_live.Clear();
 			_doomed.Clear();
 			_routines.Clear();
 			_scenes.Clear();
