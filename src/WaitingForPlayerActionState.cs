@@ -39,6 +39,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 			scene.ClearAccents();
 			yield break;
 		}
+		scene.rageButton.Enable();
 		while (true)
 		{
 			yield return null;
@@ -55,11 +56,19 @@ public class WaitingForPlayerActionState : BattleStateBase
 			}
 			if (scene.rageButton.fireAction && scene.currentPlayer.hasSpecialButton)
 			{
+				scene.rageButton.Select();
 				IEnumerator special = scene.currentPlayer.ProcessSpecialButton(this);
 				if (special != null)
 				{
 					yield return special;
 				}
+				continue;
+			}
+			// Choosing the stack's special action is a selection a tutorial may wait for.
+			if (scene.specialButton.fireAction && scene.specialButton.action != null && !scene.specialButton.action.isLocked)
+			{
+				scene.playerAction = BattleScenePlayerAction.Special;
+				yield return ProcessPhase(BattleTutorialPhase.SelectEnd);
 				continue;
 			}
 			FieldTile tile = scene.GetTappedTile();
@@ -95,6 +104,8 @@ public class WaitingForPlayerActionState : BattleStateBase
 				break;
 			}
 		}
+		scene.rageButton.Unselect();
+		scene.rageButton.Disable();
 		scene.targetTile.border = FieldTileBorder.Hover;
 		if (scene.playerAction == BattleScenePlayerAction.Move)
 		{
@@ -159,6 +170,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 		if (ProcessPopupEnd())
 		{
 			ClosePopup();
+			scene.rageButton.Unselect();
 		}
 	}
 
@@ -174,6 +186,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 		spell.Cast(target);
 		spell.SendMessage("OnSpellConsume", SendMessageOptions.DontRequireReceiver);
 		player.RefreshSpecialButton();
+		scene.rageButton.Unselect();
 		scene.rageButton.UpdatePlayer(player);
 		Wait();
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Braveland.GameData;
 using UnityEngine;
 using Xunit;
@@ -15,8 +16,30 @@ public class RageTests
 		Host.Seed(1);
 		ArenaSession.Clear();
 		Save.Reload();
+		Achievements.Current.FromElementary(null);
 		Program.Register();
 		Host.RegisterScene("b1_worldmap", () => Build.Object("Map"));
+		Host.RegisterScene("b1_comics_end", () => Build.Object("ComicsEnd"));
+	}
+
+	/// <summary>Loads the mission with peasants against enemies that die at once, and ends the user's turn.</summary>
+	static void Win(string mission, Action<BattleScene> beforeStart = null)
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		Application.LoadLevel(mission);
+		Host.Frame();
+		BattleScene scene = BattleScene.current;
+		if (beforeStart != null)
+		{
+			beforeStart(scene);
+		}
+		Host.Frame();
+		foreach (CreatureStack enemy in scene.cpuPlayer.aliveArmy.ToArray())
+		{
+			scene.DealDamage(enemy, 999, null, null, AnimationSequence.Acquire());
+		}
+		Tap(Tile(scene.field.GetTileAtIndex(2, 3)));
+		RunUntil(() => Application.loadedLevelName != mission);
 	}
 
 	static BattleScene Load(string name)
@@ -105,9 +128,11 @@ public class RageTests
 		Host.Frame();
 		Assert.True(Shows("RagePopup(Clone)/rageText \"3/16\""));
 		Assert.True(Shows("RagePopup(Clone)/Slot0 (button)"));
+		Assert.True(Shows("Battle/RageButton/frame [frame_big_choose]"));
 		Tap("RagePopup(Clone)/closeButton");
 		Host.Frame();
 		Assert.Null(Build.Find("RagePopup(Clone)"));
+		Assert.True(Shows("Battle/RageButton/frame [frame_big]"));
 
 		Tap("Battle/RageButton");
 		Host.Frame();
@@ -125,8 +150,201 @@ public class RageTests
 		Assert.Same(peasant, scene.currentStack);
 
 		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
-		RunUntil(() => player.rage > 0 && scene.currentStack == peasant);
+		RunUntil(() => player.rage > 0);
+		Assert.Same(scene.cpuPlayer, scene.currentPlayer);
+		Assert.True(Shows("Battle/RageButton (button, disabled)"));
 		Assert.True(Shows("Battle/RageButton/counterText \"" + player.rage + "\""));
+		Assert.Empty(Host.errors);
+	}
+
+	/// <summary>Taps the waiting message away once it shows the text.</summary>
+	static void Dismiss(string key)
+	{
+		RunUntil(() => Shows("TutorialMessageWait(Clone)/textMesh \"" + key + "\""));
+		Tap("TutorialMessageWait(Clone)/button");
+		Host.Frame();
+	}
+
+	static void Arrow(string key)
+	{
+		RunUntil(() => Shows("TutorialMessageArrow(Clone)/textMesh \"" + key + "\""));
+	}
+
+	[Fact]
+	public void Tutorial2PointsOutTheEnemiesAndAcceptsOnlyTheShotAtTheWolf()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 10);
+		BattleScene scene = Load("b1_mission_1_3");
+		Braveland.Book1.BattleTutorial2 tutorial = (Braveland.Book1.BattleTutorial2)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial2));
+		CreatureStack wolf = tutorial.wolf.stack;
+		CreatureStack bandit = tutorial.bandit.stack;
+		for (int i = 1; i <= 4; i++)
+		{
+			Dismiss("Tutorial.Mission2Alt." + i);
+		}
+		Arrow("Tutorial.Mission2Alt.5");
+		Assert.Same(tutorial.wolfTarget, wolf.tile);
+		int banditHealth = bandit.count * 100 + bandit.hitPoints;
+		Tap(Tile(bandit.tile));
+		Host.Frames(30);
+		Assert.Equal(banditHealth, bandit.count * 100 + bandit.hitPoints);
+		int wolfHealth = wolf.count * 100 + wolf.hitPoints;
+		Tap(Tile(wolf.tile));
+		RunUntil(() => wolf.count * 100 + wolf.hitPoints < wolfHealth);
+		Host.Frames(5);
+		Assert.Null(Build.Find("TutorialMessageArrow(Clone)"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void Tutorial3TeachesTheArchersUnlockedSpecialActionThenTheShot()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 10);
+		Save.Current.Variables.Data["ArcherSpecialEnabled"] = true;
+		BattleScene scene = Load("b1_mission_1_4");
+		Braveland.Book1.BattleTutorial3 tutorial = (Braveland.Book1.BattleTutorial3)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial3));
+		Dismiss("Tutorial.Mission3Alt.1");
+		Arrow("Tutorial.Mission3Alt.2");
+		Tap("Battle/SpecialButton");
+		Arrow("Tutorial.Mission3Alt.3");
+		CreatureStack peon = tutorial.peon.stack;
+		int health = peon.count * 100 + peon.hitPoints;
+		Tap(Tile(peon.tile));
+		RunUntil(() => peon.count * 100 + peon.hitPoints < health);
+		Dismiss("Tutorial.Mission3Alt.4");
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void Tutorial4WaitsForRageThenForTheRagePopupAndTheTaughtSpell()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 3;
+		Save.Current.Player.AddSpell(Spell.Find("Armor"));
+		Save.Current.Player.AddSpell(Spell.Find("Speed"));
+		BattleScene scene = Load("b1_mission_1_5");
+		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
+		RunUntil(() => Shows("TutorialMessage(Clone)/textMesh \"Tutorial.Mission4.1\""));
+		RunUntil(() => Build.Find("TutorialMessage(Clone)") == null, 120);
+		Tap(Tile(scene.field.GetTileAtIndex(2, 3)));
+		Arrow("Tutorial.Mission4.2");
+		FieldTile tile = peasant.tile;
+		Tap(Tile(scene.field.GetTileAtIndex(tile.tileX + 1, tile.tileY)));
+		Host.Frames(30);
+		Assert.Same(tile, peasant.tile);
+		Tap("Battle/RageButton");
+		Arrow("Tutorial.Mission4.3");
+		Tap("RagePopup(Clone)/closeButton");
+		Tap("RagePopup(Clone)/Slot0");
+		Host.Frame();
+		Assert.NotNull(Build.Find("RagePopup(Clone)"));
+		Assert.NotNull(Build.Find("TutorialMessageArrow(Clone)"));
+		Tap("RagePopup(Clone)/Slot1");
+		Host.Frame();
+		Assert.Null(Build.Find("RagePopup(Clone)"));
+		Assert.Null(Build.Find("TutorialMessageArrow(Clone)"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Theory]
+	[InlineData("b1_mission_1_1", "Archer", false)]
+	[InlineData("b1_mission_1_3", "Peasant", false)]
+	[InlineData("b1_mission_1_4", "Archer", false)]
+	[InlineData("b1_mission_1_5", "Peasant", false)]
+	[InlineData("b1_mission_1_5", "Peasant", true)]
+	public void TutorialsSkipThemselvesWithoutTheirCreatureUnlockedActionOrSpell(string mission, string creature, bool tutorialsDisabled)
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find(creature), 10);
+		Save.Current.Player.AddSpell(Spell.Find(tutorialsDisabled ? "Speed" : "Armor"));
+		Save.Current.Progress.disableTutorial = tutorialsDisabled;
+		BattleScene scene = Load(mission);
+		RunUntil(() => scene.currentPlayer == scene.userPlayer);
+		Host.Frames(150);
+		Assert.DoesNotContain("TutorialMessage", Build.Show());
+		Assert.Empty(Host.errors);
+	}
+
+	[Theory]
+	[InlineData(0, "sigurd_dead")]
+	[InlineData(1, "sigurd_dead champion")]
+	[InlineData(2, "sigurd_dead champion legend")]
+	public void WinningMission3_9CompletesTheGameByTheLowestDifficultyPlayed(int minDifficulty, string achievements)
+	{
+		Save.Current.Progress.InitializeDifficulty(minDifficulty);
+		Save.Current.Progress.difficulty = 2;
+		Win("b1_mission_3_9");
+		Assert.Equal(achievements, string.Join(" ", Achievements.Current.data.Select(a => a.id)));
+		Assert.Equal(1, PlayerPrefs.GetInt("HasCompletedGame"));
+		Assert.Equal("b1_comics_end", Application.loadedLevelName);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void WinningTheDemosMission5EndsTheDemo()
+	{
+		Win("b1_mission_5");
+		Assert.Equal("demo_end", Application.loadedLevelName);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void DungeonScriptScalesTheDefaultResultByTheDifficultyAndLogsTheWin()
+	{
+		Save.Current.Progress.difficulty = 2;
+		DungeonSession.dungeonIndex = 4;
+		int gold = Save.Current.Player.Gold;
+		Win("b1_mission_1_2");
+		int xp = BattleResult.xp;
+		int reward = Save.Current.Player.Gold - gold;
+		gold = Save.Current.Player.Gold;
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			Win("b1_mission_1_2", scene => Build.Object("Dungeon").AddComponent<DungeonBattleScript>());
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		Assert.Equal((int)(0.1f * xp), BattleResult.xp);
+		Assert.Equal(gold + (int)(0.4f * reward), Save.Current.Player.Gold);
+		Assert.Contains("DungeonWin difficulty=2 dungeon=4", log.ToString());
+	}
+
+	[Theory]
+	[InlineData("Armor", false)]
+	[InlineData("FireArrow", true)]
+	[InlineData("Inspiration", false)]
+	[InlineData("FireRain", true)]
+	public void SpellsHitTheTappedStackOrAWholeSideWithDamageOrABonus(string className, bool onEnemies)
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 7;
+		Spell spell = Spell.Find(className);
+		Save.Current.Player.AddSpell(spell);
+		BattleScene scene = Load("b1_mission_1_2");
+		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
+		RunUntil(() => scene.currentStack == peasant);
+		CreatureStack[] targets = (onEnemies ? scene.cpuPlayer : scene.userPlayer).aliveArmy.ToArray();
+		int[] health = targets.Select(t => t.count * t.GetEffectiveAttributes().maxHitPoints + t.hitPoints).ToArray();
+		Tap("Battle/RageButton");
+		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		if (spell.needsTarget)
+		{
+			Tap(Tile(targets[0].tile));
+		}
+		Assert.Equal(7 - spell.rageCost, ((RagePlayer)scene.userPlayer).rage);
+		for (int i = 0; i < (spell.needsTarget ? 1 : targets.Length); i++)
+		{
+			CreatureAttributes a = targets[i].GetEffectiveAttributes();
+			int change = targets[i].count * a.maxHitPoints + targets[i].hitPoints - health[i];
+			Assert.Equal(onEnemies ? -spell.damage : 0, change);
+			Assert.Equal(spell.bonus.physicalDefense + targets[i].creature.attributes.physicalDefense, a.physicalDefense);
+			Assert.Equal(spell.bonus.damageFactor, a.damageFactor);
+		}
 		Assert.Empty(Host.errors);
 	}
 
