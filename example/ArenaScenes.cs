@@ -1,6 +1,5 @@
 // The host's part: the arena screen with its shop offers and enemy list, and the arena finish screen.
 using System.Collections.Generic;
-using System.Reflection;
 using Braveland.Book1.UI;
 using Braveland.GameData;
 using UnityEngine;
@@ -128,16 +127,16 @@ public static class ArenaScenes
 	private static void UnitInfo(UnitInfoShortPopup popup)
 	{
 		popup.gameObject.SetActive(false);
-		Set(popup, "_stars", Build.Object("_stars", popup).transform);
-		Set(popup, "_starsSpacing", 30f);
-		Set(popup, "_unlockedAbilityBackground", "ability_unlocked");
-		GameObject star = (GameObject)Get(popup, "_starPrototype");
+		Build.Set(popup, "_stars", Build.Object("_stars", popup).transform);
+		Build.Set(popup, "_starsSpacing", 30f);
+		Build.Set(popup, "_unlockedAbilityBackground", "ability_unlocked");
+		GameObject star = Build.Get<GameObject>(popup, "_starPrototype");
 		star.AddComponent<PPSprite>().startSprite = "star";
 		star.SetActive(false);
-		((PPOpacityController)Get(popup, "_ablilityOpacity")).opacity = 0;
-		((PPButtonBase)Get(popup, "_abilityButton")).IsEnabled = false;
-		((PPSprite)Get(popup, "_abilityBackground")).startSprite = "ability_locked";
-		((InfoPopup)Get(popup, "_infoPopupPrototype")).gameObject.SetActive(false);
+		Build.Get<PPOpacityController>(popup, "_ablilityOpacity").opacity = 0;
+		Build.Get<PPButtonBase>(popup, "_abilityButton").IsEnabled = false;
+		Build.Get<PPSprite>(popup, "_abilityBackground").startSprite = "ability_locked";
+		Build.Get<InfoPopup>(popup, "_infoPopupPrototype").gameObject.SetActive(false);
 	}
 
 	private static void LevelUp(LevelUpPopup popup)
@@ -145,15 +144,5 @@ public static class ArenaScenes
 		popup.gameObject.SetActive(false);
 		popup.ability1.gameObject.AddComponent<PPButtonBase>();
 		popup.ability2.gameObject.AddComponent<PPButtonBase>();
-	}
-
-	private static object Get(object target, string field)
-	{
-		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
-	private static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

@@ -1,7 +1,6 @@
 // The host's part: the arena battle scenes and a Book 1 mission battle, each a field of tiles, the stacks'
 // places, the battle buttons and the scripts.
 using System.Linq;
-using System.Reflection;
 using PPTech;
 using UnityEngine;
 
@@ -131,11 +130,11 @@ public static class BattleScenes
 		scene.unitInfoFullPopupPrototype = Host.Prefab(() =>
 		{
 			UnitInfoFullPopup popup = Build.Add<UnitInfoFullPopup>("UnitInfoFullPopup");
-			Set(popup, typeof(UnitInfoShortPopup), "_stars", Build.Object("Stars", popup).transform);
-			Set(popup, typeof(UnitInfoFullPopup), "_effectsContainer", Build.Object("Effects", popup).transform);
-			Set(popup, typeof(UnitInfoFullPopup), "_attributeButtons", Attributes.Select(a => Attribute(popup, a)).ToArray());
-			Get<Component>(popup, "_tooltipPrototype").gameObject.SetActive(false);
-			Get<Component>(popup, "_effectsPrototype").gameObject.SetActive(false);
+			Build.Set(popup, "_stars", Build.Object("Stars", popup).transform);
+			Build.Set(popup, "_effectsContainer", Build.Object("Effects", popup).transform);
+			Build.Set(popup, "_attributeButtons", Attributes.Select(a => Attribute(popup, a)).ToArray());
+			Build.Get<Component>(popup, "_tooltipPrototype").gameObject.SetActive(false);
+			Build.Get<Component>(popup, "_effectsPrototype").gameObject.SetActive(false);
 			return popup.gameObject;
 		}).GetComponent<UnitInfoFullPopup>();
 		scene.infoPopupPrototype = Host.Prefab(() => Build.Add<InfoPopup>("InfoPopup").gameObject).GetComponent<InfoPopup>();
@@ -167,16 +166,6 @@ public static class BattleScenes
 		PPButtonBase button = Build.Add<PPButtonBase>(attribute + "Button", popup);
 		button.Tag = "Attributes." + attribute;
 		return button;
-	}
-
-	private static void Set(object o, System.Type type, string name, object value)
-	{
-		type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
-	}
-
-	private static T Get<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 	}
 
 	/// <summary>A place on the left or right edge, slots 5 3 1 0 2 4 6 from the top row down.</summary>

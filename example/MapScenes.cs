@@ -41,7 +41,7 @@ public static class MapScenes
 		message.text = "Map.Message.1";
 		message.onComplete = "FindBow";
 		message.enableNodes = new[] { n3 };
-		Set(n3, typeof(Node), "_enabled", false);
+		Build.Set(n3, "_enabled", false);
 
 		ForkEvent fork = Build.Add<ForkEvent>("Fork", n3);
 		fork.nodes = new[] { new ForkEventNode { node = n4 }, new ForkEventNode { node = n5 } };
@@ -67,18 +67,13 @@ public static class MapScenes
 		map.heroPopupPrototype = HeroPopup(map);
 		map.tutorialMessageArrowPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageArrow>("TutorialArrow").gameObject).GetComponent<BattleTutorialMessageArrow>();
 		Build.Fill(map);
-		Set(map.unitInfoShortPopupPrototype, typeof(UnitInfoShortPopup), "_stars", Build.Object("stars", map.unitInfoShortPopupPrototype).transform);
+		Build.Set(map.unitInfoShortPopupPrototype, "_stars", Build.Object("stars", map.unitInfoShortPopupPrototype).transform);
 		foreach (Popup popup in new Popup[] { map.heroPopupPrototype, map.shopPopupPrototype, map.unitInfoShortPopupPrototype, map.infoPopupPrototype })
 		{
 			popup.gameObject.SetActive(false);
 		}
 
 		map.shopPopupPrototype.itemPrototype.gameObject.SetActive(false);
-	}
-
-	private static void Set(object target, System.Type type, string field, object value)
-	{
-		type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	private static Node Node(string name, Component map, float x)
@@ -106,7 +101,7 @@ public static class MapScenes
 			slots.Add(new HeroPopup.SlotButton { button = button, slot = slot, icon = Build.Add<PPSprite>("icon", button) });
 		}
 
-		Set(popup, typeof(HeroPopup), "_slots", slots);
+		Build.Set(popup, "_slots", slots);
 		HeroItemsPopup items = popup.itemsPopupPrototype = Build.Object("itemsPopupPrototype", popup).AddComponent<Braveland.Book1.UI.HeroItemsPopup>();
 		items.itemContainers = new Transform[4];
 		for (int i = 0; i < items.itemContainers.Length; i++)
