@@ -21,11 +21,7 @@ public class ArenaTests : System.IDisposable
 		ArenaSession.Clear();
 		typeof(ArenaSession).GetField("arenaEnabled", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
 		Program.Register();
-		Prefabs();
-		foreach (string scene in new[] { "empty", "b1_mainmenu", "arena_battle_1", "arena_battle_2", "arena_battle_3", "arena_battle_4", "arena_battle_5", "arena_battle_6" })
-		{
-			Host.RegisterScene(scene, () => { });
-		}
+		Host.RegisterScene("empty", () => { });
 	}
 
 	/// <summary>Leaves the arena scenes while the save manager lives: their OnDestroy stops the session through it.</summary>
@@ -34,37 +30,6 @@ public class ArenaTests : System.IDisposable
 		Application.LoadLevel("empty");
 		Host.Frame();
 		ArenaSession.Clear();
-	}
-
-	/// <summary>Creature and spell prefabs the arena scene uses, where the example does not hold them yet.</summary>
-	private static void Prefabs()
-	{
-		for (int i = 0; i < ArenaScenes.Creatures.Length; i++)
-		{
-			string name = ArenaScenes.Creatures[i].name;
-			int level = 1 + i / 2;
-			if (Resources.Load("Book 1/Creatures/" + name) == null)
-			{
-				Host.RegisterPrefab("Book 1/Creatures/" + name, () =>
-				{
-					CreatureMetadata m = Creature(name, level, name == "Archer");
-					m.iconSpriteBundle = Build.Add<PPSpriteBundle>("icons", m);
-					m.iconSprite = name;
-					CreatureAction a = Build.Add<CreatureAction>("special", m);
-					a.className = name + "Special";
-					a.isLocked = true;
-					m.creature.specialActions = new[] { a };
-					return m.gameObject;
-				});
-			}
-		}
-		foreach (string name in ArenaScenes.Spells)
-		{
-			if (Resources.Load("Book 1/Spells/" + name) == null)
-			{
-				Host.RegisterPrefab("Book 1/Spells/" + name, () => Spell(name).gameObject);
-			}
-		}
 	}
 
 	private static CreatureMetadata Creature(string name, int level, bool shooter)
@@ -248,11 +213,21 @@ public class ArenaTests : System.IDisposable
 		Host.Frame();
 		Assert.True(ArenaSession.Current.Save.Variables.Data.Bool(Flags.ArcherSpecial));
 		Assert.False(ability.buyButton.IsEnabled);
+		Assert.True(ability.hintButton.Press());
+		Host.Frames(20);
+		Assert.Equal("Actions.ArcherSpecial.Title", Build.Find("InfoPopup(Clone)/titleText").GetComponent<TextMesh>().text);
+		Assert.True(Build.Tap("InfoPopup(Clone)/okButton"));
+		((IShopItemsContainer)screen).MakeUnitInfoPopup(CreatureMetadata.Find("Archer"));
+		Host.Frames(20);
+		Assert.True(Build.Tap("unitInfoShortPopup(Clone)/_abilityButton"));
+		Host.Frames(20);
+		Assert.Equal("Actions.ArcherSpecial.Text", Build.Find("_infoPopupPrototype(Clone)/descriptionText").GetComponent<TextMesh>().text);
 
 		ArenaSession.Current.Win(0);
 		screen = Arena();
 		ArenaShopItemSlot spell = screen.shop.slots.Single(s => s.item is SpellShopItem);
 		string name = ((SpellShopItem)spell.item).spell.className;
+		Assert.Equal("spell_" + name, spell.image.spriteName);
 		Assert.True(spell.buyButton.Press());
 		Host.Frame();
 		Assert.Equal(name, Save.Current.Player.Spells[0].Spell.className);
@@ -323,6 +298,46 @@ public class ArenaTests : System.IDisposable
 		Host.Frame();
 		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
 		Assert.StartsWith("arena_battle_", LevelAfter(60));
+	}
+
+	[Fact]
+	public void AWonWaveComesBackToTheArenaWithALevelUpAndAnExitedOneEndsTheRun()
+	{
+		ArenaSession session = ArenaSession.StartNew();
+		session.Save.Player.AddCreatures(CreatureMetadata.Find("Archer"), 40);
+		session.Save.Variables.Data["enemies"] = new JArray { new JObject { { "name", "Peasant" }, { "count", 1 } } };
+		Leave(session);
+		Arena();
+		session = ArenaSession.Current;
+		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
+		Assert.StartsWith("arena_battle_", LevelAfter(60));
+		for (int i = 0; i < 300 && Application.loadedLevelName != "arena"; i++)
+		{
+			if (BattleScene.current != null && BattleScene.current.cpuPlayer != null)
+			{
+				foreach (CreatureStack enemy in BattleScene.current.cpuPlayer.aliveArmy)
+				{
+					Build.Tap("Field/" + enemy.tile.name);
+				}
+			}
+			Host.Frame();
+		}
+		Assert.Equal("arena", Application.loadedLevelName);
+		Host.Frames(100);
+		Assert.Equal(1, ArenaSession.Current.Wave);
+		LevelUpPopup popup;
+		while ((popup = (LevelUpPopup)Object.FindObjectOfType(typeof(LevelUpPopup))) != null)
+		{
+			Assert.True(popup.ability1.GetComponent<PPButtonBase>().Press());
+			Host.Frames(30);
+		}
+		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
+		Assert.StartsWith("arena_battle_", LevelAfter(60));
+		Host.Frames(5);
+		Assert.True(Build.Tap("Battle/ExitButton"));
+		Assert.Equal("arena_finish", LevelAfter(60));
+		Assert.Equal(ArenaSessionState.Lost, session.State);
+		Assert.Empty(Host.errors);
 	}
 
 	// Job 5: the finish screen ranks the run, keeps the bonus, places the records, reports and shares.
