@@ -400,9 +400,9 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	/// <summary>
 	/// The current stack moves next to the target when it is no shooter, then strikes it if it still
-	/// can; the turn ends either way.
+	/// can, with the chosen action or else its default one; the turn ends either way.
 	/// </summary>
-	public IEnumerator AttackLogic(CreatureStack target, List<FieldTile> reach)
+	public IEnumerator AttackLogic(CreatureStack target, List<FieldTile> reach, CreatureAction action = null)
 	{
 		if (!currentStack.creature.isShooter)
 		{
@@ -418,7 +418,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		}
 		currentStack.creature.Look(target.transform.position.x < currentStack.transform.position.x);
 		AnimationSequence animationSequence = AnimationSequence.Acquire();
-		Attack(currentStack, target, currentStack.creature.defaultAction, animationSequence);
+		Attack(currentStack, target, action != null ? action : currentStack.creature.defaultAction, animationSequence);
 		while (!animationSequence.CheckFinished())
 		{
 			yield return null;

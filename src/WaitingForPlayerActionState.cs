@@ -13,6 +13,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 	readonly List<FieldTile> _reach = new List<FieldTile>();
 	readonly List<CreatureStack> _targets = new List<CreatureStack>();
 	CreatureStack _target;
+	CreatureAction _action;
 
 	/// <summary>
 	/// A spell chosen in the rage popup that waits for the user to tap its target; null for none.
@@ -32,6 +33,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 		ShowAccents(stack);
 		scene.playerAction = BattleScenePlayerAction.None;
 		pendingSpell = null;
+		_action = null;
 		yield return ProcessPhase(BattleTutorialPhase.SelectStart);
 		// A tutorial skips the turn of a stack it does not wait for, or ends it.
 		if (scene.skipPhase || scene.playerAction == BattleScenePlayerAction.EndTurn)
@@ -68,6 +70,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 			if (scene.specialButton.fireAction && scene.specialButton.action != null && !scene.specialButton.action.isLocked)
 			{
 				scene.playerAction = BattleScenePlayerAction.Special;
+				_action = scene.specialButton.action;
 				yield return ProcessPhase(BattleTutorialPhase.SelectEnd);
 				continue;
 			}
@@ -113,7 +116,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 		}
 		else if (scene.playerAction == BattleScenePlayerAction.Attack)
 		{
-			yield return scene.AttackLogic(_target, _reach);
+			yield return scene.AttackLogic(_target, _reach, _action);
 		}
 		scene.ClearAccents();
 	}

@@ -24,7 +24,7 @@ public class BattleTests
 		Host.RegisterScene("b1_mainmenu", () => Build.Object("Menu"));
 	}
 
-	static CreatureMetadata Creature(string className, int hitPoints, int damage, int speed, int initiative, bool shooter = false)
+	static CreatureMetadata Creature(string className, int hitPoints, int damage, int speed, int initiative, bool shooter = false, int special = 0)
 	{
 		Host.RegisterPrefab("Book 1/Creatures/" + className, () =>
 		{
@@ -39,6 +39,11 @@ public class BattleTests
 			creature.defaultAction.damage = new ActionDamage { minValue = damage, maxValue = damage };
 			creature.isShooter = shooter;
 			creature.moveSpeed = 2000f;
+			if (special > 0)
+			{
+				creature.specialActions = new[] { Build.Add<CreatureAction>("Special", creature) };
+				creature.specialActions[0].damage = new ActionDamage { minValue = special, maxValue = special };
+			}
 			return metadata.gameObject;
 		});
 		return CreatureMetadata.Find(className);
@@ -135,6 +140,19 @@ public class BattleTests
 		Assert.Equal(1, ArenaSession.Current.Wave);
 		Assert.Equal(gold + 60 + 50, Save.Current.Player.Gold);
 		Assert.Equal(10, Save.Current.Player.GetEquippedArmy(0).Count);
+	}
+
+	[Fact]
+	public void ChosenSpecialActionStrikesInsteadOfTheDefaultOne()
+	{
+		BattleScene scene = Arena(1, Creature("Archer", 10, 10, 3, 9, true, 20), 10, Creature("Goblin", 10, 1, 1, 1), 30);
+		CreatureStack goblins = scene.cpuPlayer.aliveArmy.Single();
+		Assert.True(Build.Tap("Battle/SpecialButton"));
+		Host.Frame();
+		Assert.True(Build.Tap("Field/" + goblins.tile.name));
+		Host.Frames(3);
+		Assert.Equal(10, goblins.count);
+		Assert.Empty(Host.errors);
 	}
 
 	[Fact]
