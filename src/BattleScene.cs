@@ -193,6 +193,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		scripts.AddRange(FindObjectsOfType(typeof(BattleSceneScript)).Cast<BattleSceneScript>().OrderByDescending(s => s.priority));
 		userPlayer.Initialize(rageButton);
 		cpuPlayer.Initialize(rageButton);
+		rageButton.Disable();
 		if (userPlayer.hasSpecialButton)
 		{
 			rageButton.Show();
