@@ -17,11 +17,12 @@ public static class MapScenes
 	/// <summary>The map's script: the coroutines that events name.</summary>
 	public class MapScript : MonoBehaviour
 	{
-		/// <summary>A message's onComplete: the hero finds a bow and some gold.</summary>
+		/// <summary>A message's onComplete: the hero finds a bow and some gold, and peasants join him.</summary>
 		private IEnumerator FindBow(MessageEvent e)
 		{
 			Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponBow"), IsNew = true });
 			Save.Current.Player.AddGold(100);
+			Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 10);
 			yield break;
 		}
 	}
@@ -53,6 +54,10 @@ public static class MapScenes
 		archers.creature = CreatureMetadata.Find("Archer");
 		archers.cost = 40;
 		archers.startAmount = 5;
+		CreatureAbilityShopItem archery = Build.Object("ArcherSpecial", shop).AddComponent<CreatureAbilityShopItem>();
+		archery.creature = CreatureMetadata.Find("Archer").creature;
+		archery.flagName = Flags.ArcherSpecial;
+		archery.cost = 60;
 		SpellShopItem speed = Build.Object("Speed", shop).AddComponent<SpellShopItem>();
 		speed.spell = Spell.Find("Speed");
 		speed.cost = 150;
