@@ -151,6 +151,7 @@ public static class BattleScenes
 		scene.rageButton = Build.Add<RageButton>("RageButton", scene);
 		scene.rageButton.generateRageAnimation = Host.Prefab(() => Build.Add<Braveland.Book1.RageCounterAnimation>("RageCounter").gameObject).GetComponent<AnimationBase>();
 		scene.rageButton.counterText.gameObject.AddComponent<PPTextMesh>();
+		scene.rageButton.counterText.text = "0";
 		scene.specialButton = Build.Add<SpecialActionButton>("SpecialButton", scene);
 		scene.exitButton = Build.Add<PPSpriteButton>("ExitButton", scene);
 		scene.uiSpriteBundle = Build.Add<PPSpriteBundle>("UI", scene);
