@@ -255,6 +255,7 @@ public class ArenaTests : System.IDisposable
 		Host.Frames(20);
 		Assert.Equal("Popups.AbilityLocked.Title", Build.Find("_infoPopupPrototype(Clone)/titleText").GetComponent<TextMesh>().text);
 		Assert.True(Build.Tap("_infoPopupPrototype(Clone)/okButton"));
+		Host.Frames(20);
 		Assert.True(Build.Tap("unitInfoShortPopup(Clone)/_okButton"));
 		Host.Frames(20);
 		Assert.Null(Build.Find("unitInfoShortPopup(Clone)"));

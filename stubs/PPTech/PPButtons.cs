@@ -1,5 +1,6 @@
 // Stand-in for the toolkit's buttons: Press() taps a button the way a touch does, running Tap with the
-// button and raising fireAction until the frame's LateUpdate, unless it is disabled or ignores input.
+// button and raising fireAction until the frame's LateUpdate, unless it is disabled, ignores input or lies
+// under a touch layer (a popup's) made after it.
 using System;
 using UnityEngine;
 
@@ -47,10 +48,30 @@ public class PPButtonBase : MonoBehaviour
 		}
 	}
 
+	/// <summary>True when a touch layer of a root object made after this button's root catches the touches.</summary>
+	private bool Covered()
+	{
+		Transform root = Root(transform);
+		foreach (PPTouchLayer layer in FindObjectsOfType(typeof(PPTouchLayer)))
+		{
+			Transform other = Root(layer.transform);
+			if (other != root && other.gameObject.GetInstanceID() > root.gameObject.GetInstanceID())
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private static Transform Root(Transform t)
+	{
+		return t.parent == null ? t : Root(t.parent);
+	}
+
 	/// <summary>Taps the button; false when it ignores the tap.</summary>
 	public bool Press()
 	{
-		if (!ShouldReceiveInput || !_isEnabled)
+		if (!ShouldReceiveInput || !_isEnabled || Covered())
 		{
 			return false;
 		}
