@@ -10,13 +10,11 @@ public class AILogicState : BattleStateBase
 {
 	public static AILogicState instance = new AILogicState();
 
-	bool _newCreature;
 	readonly List<FieldTile> _reach = new List<FieldTile>();
 	readonly List<CreatureStack> _targets = new List<CreatureStack>();
 
 	public override IEnumerator Logic()
 	{
-		_newCreature = false;
 		CreatureStack stack = scene.currentStack;
 		scene.playerAction = BattleScenePlayerAction.None;
 		scene.skipPhase = false;
@@ -54,10 +52,10 @@ public class AILogicState : BattleStateBase
 	}
 
 	/// <summary>
-	/// Drops the rest of the plan for the current creature.
+	/// A walk stopped short on a stopping tile. The rest of the plan is the attack, which
+	/// BattleScene.AttackLogic already drops when the walk did not end next to the target.
 	/// </summary>
 	public void NewCreature()
 	{
-		_newCreature = true;
 	}
 }

@@ -391,7 +391,7 @@ public class SavesTests
 		GameObject copy = (GameObject)Object.Instantiate(Spell.Find(spell).gameObject);
 		for (int i = 1; i <= 12; i++)
 		{
-			copy.SendMessage("OnSpellConsume");
+			copy.SendMessage("OnSpellConsume", SendMessageOptions.RequireReceiver);
 			Assert.Equal(Math.Min(i, 10) / 10f, Progress(achievement), 3);
 		}
 		Assert.Equal(10, spell == "Armor" ? Save.Current.Progress.armorUsed : Save.Current.Progress.speedUsed);

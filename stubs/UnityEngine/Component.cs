@@ -38,24 +38,9 @@ namespace UnityEngine
 			return _gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			_gameObject.SendMessage(methodName, value, options);
-		}
-
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			_gameObject.SendMessage(methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			_gameObject.BroadcastMessage(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			_gameObject.BroadcastMessage(methodName, options);
 		}
 	}
 

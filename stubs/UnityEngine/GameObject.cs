@@ -12,10 +12,6 @@ namespace UnityEngine
 		internal bool _keep;
 		private readonly Transform _transform;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -114,59 +110,10 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Calls the named method (any accessibility, 0 or 1 parameter) on every MonoBehaviour of this object.</summary>
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			Host.Send(this, methodName, value, options, false);
-		}
-
+		/// <summary>Calls the named method (any accessibility, no parameter) on every MonoBehaviour of this object.</summary>
 		public void SendMessage(string methodName, SendMessageOptions options)
 		{
-			Host.Send(this, methodName, null, options, false);
-		}
-
-		/// <summary>SendMessage on this object and its active descendants.</summary>
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			Host.Send(this, methodName, value, options, true);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			Host.Send(this, methodName, null, options, true);
-		}
-
-		/// <summary>Finds a live active object by name, or by a path "A/B/C" of names (a leading "/" starts at a root).</summary>
-		public static GameObject Find(string name)
-		{
-			string[] parts = name.Split('/');
-			int first = name.StartsWith("/") ? 1 : 0;
-			foreach (GameObject go in Host._live)
-			{
-				if (go.name != parts[first] || !go.activeInHierarchy || first == 1 && !(go._transform._parent is null))
-				{
-					continue;
-				}
-				GameObject found = go;
-				for (int i = first + 1; !(found is null) && i < parts.Length; i++)
-				{
-					GameObject next = null;
-					foreach (Transform child in found._transform._children)
-					{
-						if (child._gameObject._active && child._gameObject.name == parts[i])
-						{
-							next = child._gameObject;
-							break;
-						}
-					}
-					found = next;
-				}
-				if (!(found is null))
-				{
-					return found;
-				}
-			}
-			return null;
+			Host.Send(this, methodName, options);
 		}
 	}
 }

@@ -390,37 +390,22 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Send(GameObject go, string name, object value, SendMessageOptions options, bool broadcast)
-		{
-			if (!SendTo(go, name, value, broadcast) && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + name + " has no receiver!");
-			}
-		}
-
-		private static bool SendTo(GameObject go, string name, object value, bool broadcast)
+		internal static void Send(GameObject go, string name, SendMessageOptions options)
 		{
 			bool received = false;
 			foreach (Component c in go._components.ToArray())
 			{
-				MethodInfo m = c is MonoBehaviour b ? Method(b.GetType(), name, true) : null;
+				MethodInfo m = c is MonoBehaviour b ? Method(b.GetType(), name, false) : null;
 				if (m != null)
 				{
 					received = true;
-					Invoke((MonoBehaviour)c, m, value);
+					Invoke((MonoBehaviour)c, m, null);
 				}
 			}
-			if (broadcast)
+			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
-				foreach (Transform child in go.transform._children.ToArray())
-				{
-					if (child._gameObject.activeInHierarchy)
-					{
-						received |= SendTo(child._gameObject, name, value, true);
-					}
-				}
+				Debug.LogError("SendMessage " + name + " has no receiver!");
 			}
-			return received;
 		}
 
 		internal static Coroutine Run(MonoBehaviour owner, IEnumerator routine, string name)

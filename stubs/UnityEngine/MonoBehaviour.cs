@@ -40,11 +40,6 @@ namespace UnityEngine
 		{
 			Host.Stop(this, methodName);
 		}
-
-		public void StopAllCoroutines()
-		{
-			Host.Stop(this, null);
-		}
 	}
 
 	public class YieldInstruction

@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using LitJson;
-using UnityEngine;
 
 namespace Braveland.GameData
 {
@@ -23,7 +21,7 @@ namespace Braveland.GameData
 		}
 
 		/// <summary>
-		/// A missing or unreadable record reads as null.
+		/// A missing record reads as null.
 		/// </summary>
 		public override JValue Read(string name)
 		{
@@ -33,20 +31,11 @@ namespace Braveland.GameData
 				return null;
 			}
 
-			try
-			{
-				return JValue.Parse(File.ReadAllText(path));
-			}
-			catch (Exception e)
-			{
-				Debug.LogWarning("Unreadable save record " + name + ": " + e.Message);
-				return null;
-			}
+			return JValue.Parse(File.ReadAllText(path));
 		}
 
 		/// <summary>
-		/// Null deletes the record. The text goes to a temporary file first, so an interrupted write
-		/// leaves the previous record whole.
+		/// Null deletes the record.
 		/// </summary>
 		public override void Write(string name, JValue data)
 		{
@@ -57,9 +46,7 @@ namespace Braveland.GameData
 				return;
 			}
 
-			string temp = path + ".tmp";
-			File.WriteAllText(temp, JValue.ToJson(data));
-			File.Move(temp, path, true);
+			File.WriteAllText(path, JValue.ToJson(data));
 		}
 
 		private string GetPath(string name)
