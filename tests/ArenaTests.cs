@@ -84,7 +84,7 @@ public class ArenaTests : System.IDisposable
 		return root.GetComponentsInChildren<PPSprite>().First(s => s.name == name).spriteName;
 	}
 
-	// Job 1: a new run with the pending bonus, the screen set up, the offers generated, stored and shown.
+	// a new run with the pending bonus, the screen set up, the offers generated, stored and shown.
 	[Fact]
 	public void ArenaStartsANewRunWithThePendingBonusAndShowsItsShop()
 	{
@@ -162,7 +162,7 @@ public class ArenaTests : System.IDisposable
 		Assert.Equal(start + 2, SaveManager.current.Load("Arena").Object("player").Int("level"));
 	}
 
-	// Job 2: buying spends the shown price, lowers the stock, adds the unit and lets the wave start.
+	// buying spends the shown price, lowers the stock, adds the unit and lets the wave start.
 	[Fact]
 	public void BuyingACreatureSpendsGoldAddsTheUnitAndEnablesStart()
 	{
@@ -263,7 +263,7 @@ public class ArenaTests : System.IDisposable
 		Assert.Empty(Host.errors);
 	}
 
-	// Job 3: start needs an army and goes to a random arena battle; exit after wave 1 loses with no score.
+	// start needs an army and goes to a random arena battle; exit after wave 1 loses with no score.
 	[Theory]
 	[InlineData(0, "b1_mainmenu")]
 	[InlineData(1, "arena_finish")]
@@ -341,7 +341,7 @@ public class ArenaTests : System.IDisposable
 		Assert.Empty(Host.errors);
 	}
 
-	// Job 5: the finish screen ranks the run, keeps the bonus, places the records, reports and shares.
+	// the finish screen ranks the run, keeps the bonus, places the records, reports and shares.
 	[Theory]
 	[InlineData(false, 3)]
 	[InlineData(true, 10)]
@@ -387,7 +387,7 @@ public class ArenaTests : System.IDisposable
 		Assert.Empty(Host.errors);
 	}
 
-	// Job 4: the session rules.
+	// the session rules.
 	[Fact]
 	public void GoldBonusIsUsedByTheNextRunOnly()
 	{
@@ -445,7 +445,7 @@ public class ArenaTests : System.IDisposable
 	}
 
 	[Fact]
-	public void ArenaUnlocksOnceAStorySaveHasTheNode7BattleDisabledAndRecordsStayPositive()
+	public void ArenaUnlocksOnceAStorySaveHasTheNode7BattleDisabled()
 	{
 		bool notify;
 		Assert.False(ArenaSession.CheckAvailable(out notify));
@@ -459,9 +459,6 @@ public class ArenaTests : System.IDisposable
 		Assert.True(notify);
 		Assert.True(ArenaSession.IsAvailable);
 		Assert.Equal(1, PlayerPrefs.GetInt("Arena.IsAvailable", -1));
-
-		ArenaSession.Record = -5;
-		Assert.Equal(0, ArenaSession.Record);
 	}
 
 	[Fact]

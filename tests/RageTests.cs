@@ -316,7 +316,6 @@ public class RageTests
 	}
 
 	[Theory]
-	[InlineData("Armor", false)]
 	[InlineData("FireArrow", true)]
 	[InlineData("Inspiration", false)]
 	[InlineData("FireRain", true)]

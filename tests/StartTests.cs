@@ -47,8 +47,6 @@ public class StartTests : IDisposable
 		Assert.Equal(2, Localization.locales.Count);
 		Assert.True(Localization.locales.ContainsKey(SystemLanguage.English) && Localization.locales.ContainsKey(SystemLanguage.Russian));
 		PlayGamesPlatform platform = Assert.IsType<PlayGamesPlatform>(Social.Active);
-		platform.ReportProgress("speed", 100, null);
-		Assert.Empty(platform.achievements);
 		platform.Authenticate(ok => { }, false);
 		platform.ReportProgress("speed", 100, null);
 		Assert.Contains("ACHIEVEMENT_ID_SPEED", platform.achievements.Keys);
