@@ -12,8 +12,8 @@ public class Spell : ActionBase
 	public int rageCost;
 
 	/// <summary>
-	/// A spell without a target is cast at once on a whole side: the enemies when it deals
-	/// damage, else the caster's own stacks.
+	/// A spell is cast on the enemies when it deals damage, else on the caster's own stacks: on
+	/// the stack the user taps, or at once on that whole side when it needs no target.
 	/// </summary>
 	public bool needsTarget = true;
 

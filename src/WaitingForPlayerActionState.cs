@@ -81,7 +81,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 			}
 			if (pendingSpell != null)
 			{
-				if (tile.creature != null)
+				if (tile.creature != null && (tile.creature.player != scene.currentPlayer) == (pendingSpell.damage > 0))
 				{
 					CastSpell(tile.creature);
 				}
@@ -188,6 +188,10 @@ public class WaitingForPlayerActionState : BattleStateBase
 		player.ConsumeSpell(spell);
 		spell.Cast(target);
 		spell.SendMessage("OnSpellConsume", SendMessageOptions.DontRequireReceiver);
+		// A bonus such as speed changes what the acting stack can reach.
+		scene.FindReach(scene.currentStack, _reach);
+		scene.FindTargets(_reach, _targets);
+		ShowAccents(scene.currentStack);
 		player.RefreshSpecialButton();
 		scene.rageButton.Unselect();
 		scene.rageButton.UpdatePlayer(player);

@@ -349,6 +349,27 @@ public class RageTests
 		Assert.Empty(Host.errors);
 	}
 
+	[Fact]
+	public void TargetedSpellTakesOnlyItsSideAndSpeedWidensTheReach()
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 7;
+		Save.Current.Player.AddSpell(Spell.Find("Speed"));
+		BattleScene scene = Load("b1_mission_1_2");
+		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
+		RunUntil(() => scene.currentStack == peasant);
+		int reach = scene.field.tiles.Cast<FieldTile>().Count(t => t != null && t.accent == FieldTileAccent.Move);
+		Tap("Battle/RageButton");
+		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		Tap(Tile(scene.cpuPlayer.aliveArmy[0].tile));
+		Assert.Equal(7, ((RagePlayer)scene.userPlayer).rage);
+		Tap(Tile(peasant.tile));
+		Assert.Equal(7 - Spell.Find("Speed").rageCost, ((RagePlayer)scene.userPlayer).rage);
+		Assert.True(scene.field.tiles.Cast<FieldTile>().Count(t => t != null && t.accent == FieldTileAccent.Move) > reach);
+		Assert.Empty(Host.errors);
+	}
+
 	static RagePlayer CreatePlayer(int spiritLevel, out int spirit)
 	{
 		Book1Player save = new Book1Player(0, 0);
