@@ -124,7 +124,8 @@ public static class ArenaScenes
 		return ((GameObject)Resources.Load("Book 1/Prefabs/" + name)).GetComponent<T>();
 	}
 
-	private static void UnitInfo(UnitInfoShortPopup popup)
+	/// <summary>A unit info popup's stars, ability parts and hidden prototypes (the battle's and the map's popups too).</summary>
+	internal static void UnitInfo(UnitInfoShortPopup popup)
 	{
 		popup.gameObject.SetActive(false);
 		Build.Set(popup, "_stars", Build.Object("_stars", popup).transform);

@@ -130,7 +130,7 @@ public static class BattleScenes
 		scene.unitInfoFullPopupPrototype = Host.Prefab(() =>
 		{
 			UnitInfoFullPopup popup = Build.Add<UnitInfoFullPopup>("UnitInfoFullPopup");
-			Build.Set(popup, "_stars", Build.Object("Stars", popup).transform);
+			ArenaScenes.UnitInfo(popup);
 			Build.Set(popup, "_effectsContainer", Build.Object("Effects", popup).transform);
 			Build.Set(popup, "_attributeButtons", Attributes.Select(a => Attribute(popup, a)).ToArray());
 			Build.Get<Component>(popup, "_tooltipPrototype").gameObject.SetActive(false);

@@ -72,7 +72,7 @@ public static class MapScenes
 		map.heroPopupPrototype = HeroPopup(map);
 		map.tutorialMessageArrowPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageArrow>("TutorialArrow").gameObject).GetComponent<BattleTutorialMessageArrow>();
 		Build.Fill(map);
-		Build.Set(map.unitInfoShortPopupPrototype, "_stars", Build.Object("stars", map.unitInfoShortPopupPrototype).transform);
+		ArenaScenes.UnitInfo(map.unitInfoShortPopupPrototype);
 		foreach (Popup popup in new Popup[] { map.heroPopupPrototype, map.shopPopupPrototype, map.unitInfoShortPopupPrototype, map.infoPopupPrototype })
 		{
 			popup.gameObject.SetActive(false);
