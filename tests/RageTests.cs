@@ -114,16 +114,23 @@ public class RageTests
 		Assert.Empty(Host.errors);
 	}
 
+	/// <summary>The mission battle at the peasants' first turn, the hero knowing the spell at that Spirit level.</summary>
+	static BattleScene SpellBattle(string className, int spiritLevel)
+	{
+		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
+		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = spiritLevel;
+		Save.Current.Player.AddSpell(Spell.Find(className));
+		BattleScene scene = Load("b1_mission_1_2");
+		RunUntil(() => scene.currentStack == scene.userPlayer.aliveArmy[0]);
+		return scene;
+	}
+
 	[Fact]
 	public void RageButtonOpensThePopupAndTheChosenSpellIsCastOnTheTappedStackAndPaid()
 	{
-		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
-		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 3;
-		Save.Current.Player.AddSpell(Spell.Find("Armor"));
-		BattleScene scene = Load("b1_mission_1_2");
+		BattleScene scene = SpellBattle("Armor", 3);
 		RagePlayer player = (RagePlayer)scene.userPlayer;
 		CreatureStack peasant = player.aliveArmy[0];
-		RunUntil(() => scene.currentStack == peasant);
 		Assert.True(Shows("Battle/RageButton/counterText \"3\""));
 
 		Tap("Battle/RageButton");
@@ -321,13 +328,8 @@ public class RageTests
 	[InlineData("FireRain", true)]
 	public void SpellsHitTheTappedStackOrAWholeSideWithDamageOrABonus(string className, bool onEnemies)
 	{
-		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
-		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 7;
 		Spell spell = Spell.Find(className);
-		Save.Current.Player.AddSpell(spell);
-		BattleScene scene = Load("b1_mission_1_2");
-		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
-		RunUntil(() => scene.currentStack == peasant);
+		BattleScene scene = SpellBattle(className, 7);
 		CreatureStack[] targets = (onEnemies ? scene.cpuPlayer : scene.userPlayer).aliveArmy.ToArray();
 		int[] health = targets.Select(Health).ToArray();
 		Tap("Battle/RageButton");
@@ -352,12 +354,8 @@ public class RageTests
 	[Fact]
 	public void TargetedSpellTakesOnlyItsSideAndSpeedWidensTheReach()
 	{
-		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
-		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 7;
-		Save.Current.Player.AddSpell(Spell.Find("Speed"));
-		BattleScene scene = Load("b1_mission_1_2");
+		BattleScene scene = SpellBattle("Speed", 7);
 		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
-		RunUntil(() => scene.currentStack == peasant);
 		int reach = scene.field.tiles.Cast<FieldTile>().Count(t => t != null && t.accent == FieldTileAccent.Move);
 		Tap("Battle/RageButton");
 		Host.Frame();
