@@ -548,13 +548,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	public InfoPopup ShowInfo(string title, string text, PPSpriteBundle bundle, string sprite)
 	{
-		InfoPopup popup = (InfoPopup)Instantiate(infoPopupPrototype, new Vector3(0f, 0f, 10f), Quaternion.identity);
-		popup.title = title;
-		popup.description = text;
-		popup.iconSpriteBundle = bundle;
-		popup.iconSprite = sprite;
-		popup.gameObject.SetActive(true);
-		return popup;
+		return InfoPopup.Show(infoPopupPrototype, title, text, bundle, sprite);
 	}
 
 	/// <summary>

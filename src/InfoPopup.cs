@@ -32,6 +32,20 @@ public class InfoPopup : Popup
 	[NonSerialized]
 	public string iconSprite;
 
+	/// <summary>
+	/// A copy of the prototype at (0, 0, 10), activated with these texts and icon.
+	/// </summary>
+	public static InfoPopup Show(InfoPopup prototype, string title, string description, PPSpriteBundle iconSpriteBundle, string iconSprite)
+	{
+		InfoPopup popup = (InfoPopup)Instantiate(prototype, new Vector3(0f, 0f, 10f), Quaternion.identity);
+		popup.title = title;
+		popup.description = description;
+		popup.iconSpriteBundle = iconSpriteBundle;
+		popup.iconSprite = iconSprite;
+		popup.gameObject.SetActive(true);
+		return popup;
+	}
+
 	protected override void OnConfigure()
 	{
 		titleText.text = title;

@@ -133,13 +133,7 @@ public class WorldMap : MonoBehaviour
 
 	public InfoPopup MakeInfo(string title, string description, PPSpriteBundle iconSpriteBundle, string iconSprite)
 	{
-		InfoPopup popup = (InfoPopup)Instantiate(infoPopupPrototype, new Vector3(0, 0, 10), Quaternion.identity);
-		popup.title = title;
-		popup.description = description;
-		popup.iconSpriteBundle = iconSpriteBundle;
-		popup.iconSprite = iconSprite;
-		popup.gameObject.SetActive(true);
-		return popup;
+		return InfoPopup.Show(infoPopupPrototype, title, description, iconSpriteBundle, iconSprite);
 	}
 
 	/// <summary>
