@@ -27,9 +27,7 @@ public static class BattleScenes
 		scene.rewardGold = 50;
 		for (int slot = 0; slot < 7; slot++)
 		{
-			CreatureStackPlayerSlot player = Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot);
-			player.slotNumber = slot;
-			Place(scene.field, player, Edge(slot, false));
+			PlayerSlot(scene.field, slot);
 			CreatureStackArenaEnemySlot enemy = Build.Add<CreatureStackArenaEnemySlot>("EnemySlot" + slot);
 			enemy.slotNumber = slot;
 			Place(scene.field, enemy, Edge(slot, true));
@@ -48,9 +46,7 @@ public static class BattleScenes
 		scene.rewardGold = 100;
 		for (int slot = 0; slot < 7; slot++)
 		{
-			CreatureStackPlayerSlot player = Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot);
-			player.slotNumber = slot;
-			Place(scene.field, player, Edge(slot, false));
+			PlayerSlot(scene.field, slot);
 		}
 		Enemy(scene, "Scout", 6, new IntVector2(10, 3));
 		Enemy(scene, "Footman", 4, new IntVector2(9, 1));
@@ -176,8 +172,15 @@ public static class BattleScenes
 		return new IntVector2(row / 2 + (right ? (row % 2 == 0 ? 9 : 10) : 0), row);
 	}
 
-	internal static void Place(Field field, Component c, IntVector2 index)
+	/// <summary>The place of the save's army slot on the field's left edge.</summary>
+	internal static void PlayerSlot(Field field, int slot)
+	{
+		Place(field, Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot), Edge(slot, false)).slotNumber = slot;
+	}
+
+	internal static T Place<T>(Field field, T c, IntVector2 index) where T : Component
 	{
 		c.transform.position = field.GetPositionAtIndex(index.x, index.y);
+		return c;
 	}
 }

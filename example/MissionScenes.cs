@@ -82,9 +82,7 @@ public static class MissionScenes
 		BattleScene scene = BattleScenes.Battle("worldmap");
 		for (int slot = 0; slot < 7; slot++)
 		{
-			CreatureStackPlayerSlot player = Build.Add<CreatureStackPlayerSlot>("PlayerSlot" + slot);
-			player.slotNumber = slot;
-			BattleScenes.Place(scene.field, player, BattleScenes.Edge(slot, false));
+			BattleScenes.PlayerSlot(scene.field, slot);
 		}
 		return scene;
 	}
