@@ -552,10 +552,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	}
 
 	/// <summary>
-	/// Value of the player's losses times factor.
-	/// </summary>
-	/// <summary>
-	/// Value of the player's losses times factor.
+	/// Value of the player's losses times factor, rounded down to a multiple of step and at least min.
 	/// </summary>
 	public int CalculateKillCost(BattlePlayer player, float factor, int step, int min)
 	{

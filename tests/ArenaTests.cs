@@ -493,8 +493,10 @@ public class ArenaTests : System.IDisposable
 	{
 		CreatureShopItem[] creatures = Enumerable.Range(1, 7).Select(l => { CreatureShopItem i = Item<CreatureShopItem>("C" + l); i.creature = Creature("C" + l, 1 + l / 3, false); return i; }).ToArray();
 		int leadership = ArenaSession.StartNew().Save.Player.GetAttributeValue(PlayerAttribute.Leadership);
+		int promoted = 0;
 		for (int run = 0; run < 6; run++)
 		{
+			Host.Seed(run);
 			List<ShopItem> offers = new List<ShopItem>();
 			ArenaSession.StartNew().FillShopItems(offers, creatures, new CreatureAbilityShopItem[0], new SpellShopItem[0]);
 			Assert.Equal(3, offers.Distinct().Count());
@@ -503,8 +505,13 @@ public class ArenaTests : System.IDisposable
 			{
 				Assert.Equal(creatures[6], offers[2]);
 			}
+			else if (offers.Contains(creatures[6]))
+			{
+				promoted++;
+			}
 			Assert.All(offers.Cast<CreatureShopItem>(), i => Assert.Equal(leadership / i.creature.leadership, i.startAmount));
 		}
+		Assert.InRange(promoted, 1, 4);
 	}
 
 	[Fact]

@@ -183,6 +183,20 @@ public class BattleTests
 		Assert.Equal("b1_mainmenu", Application.loadedLevelName);
 	}
 
+	[Fact]
+	public void ComputerAttacksTheNearestUserStack()
+	{
+		ArenaSession.StartNew().EnemyArmy.Add(new PlayerArmy { Creature = Creature("Orc", 50, 20, 20, 5), Count = 1 });
+		Save.Current.Player.AddCreatures(Creature("Knight", 10, 1, 10, 9), 5);
+		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 1, 1, 1), 5);
+		BattleScene scene = Load("arena_battle_1");
+		CreatureStack knights = scene.currentStack, peasants = scene.userPlayer.aliveArmy.Single(s => s != knights);
+		Tap(scene.field.GetTileAtIndex(9, 3));
+		Host.Frames(30);
+		Assert.Equal((3, 5), (knights.count, peasants.count));
+		Assert.Empty(Host.errors);
+	}
+
 	[Theory]
 	[InlineData(24, 0, 1, 6)]
 	[InlineData(12, 50, 3, 4)]
@@ -199,9 +213,8 @@ public class BattleTests
 	}
 
 	[Theory]
-	[InlineData(1f, 1, 0, 40)]
-	[InlineData(2f, 10, 0, 80)]
 	[InlineData(0.42f, 1, 0, 16)]
+	[InlineData(0.42f, 10, 0, 10)]
 	[InlineData(0.01f, 10, 5, 5)]
 	public void KillCostIsTheValueOfLossesTimesFactorInSteps(float factor, int step, int min, int cost)
 	{

@@ -149,11 +149,13 @@ public class MapTests
 	{
 		LoadMap("4", "3");
 		Tap("shopPopupPrototype(Clone)/closeButton");
+		Build.Add<MessageEvent>("After", Build.Find("Map/7").transform).text = "after";
 
 		Tap("Map/7/button");
 		Assert.Equal("7", HeroNode());
 		Tap("PromptPopup(Clone)/noButton");
 		Assert.Equal("4", HeroNode());
+		Assert.Null(Build.Find("AlertPopup(Clone)"));
 
 		Tap("Map/7/button");
 		Assert.True(Build.Tap("PromptPopup(Clone)/yesButton"));

@@ -314,13 +314,18 @@ public class SavesTests
 		for (int i = 0; i < 3; i++)
 		{
 			Assert.True(player.AddSpell(Spell.Find(names[i])));
+			Assert.Equal(i < 2 ? (i + 1) / 3f : 1f, Progress("skill_2"), 3);
 		}
 		Assert.True(player.AddSpell(Spell.Find("Speed")));
 		Assert.Null(player.Spells[3]);
-		Assert.Equal(new[] { 1f, 1f, 0.6f }, new[] { Progress("skill_1"), Progress("skill_2"), Progress("skill_3") });
+		Assert.Equal(new[] { 1f, 0.6f }, new[] { Progress("skill_1"), Progress("skill_3") });
 		player.AddSpell(Spell.Find(names[3]));
 		player.AddSpell(Spell.Find(names[4]));
-		Assert.False(player.AddSpell(Build.Add<Spell>("Other")));
+		SpellShopItem offer = Build.Add<SpellShopItem>("Offer");
+		offer.spell = Build.Add<Spell>("Other");
+		offer.spell.className = "Other";
+		Assert.False(offer.isAvailable);
+		Assert.False(player.AddSpell(offer.spell));
 		Assert.Equal(1f, Progress("skill_3"));
 	}
 
@@ -380,6 +385,7 @@ public class SavesTests
 		Assert.Equal(new[] { "chest_3" }, Array.ConvertAll(stored.data, a => a.id));
 		Assert.Equal(0.5f, stored.data[0].progress);
 		Assert.False(stored.AddAchievement("chest_3", 0.25f));
+		Assert.False(stored.AddAchievement("chest_3", 0.5f));
 		Assert.True(stored.AddAchievement("chest_3", 1f));
 	}
 

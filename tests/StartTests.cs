@@ -47,8 +47,8 @@ public class StartTests : IDisposable
 		Assert.Equal(2, Localization.locales.Count);
 		Assert.True(Localization.locales.ContainsKey(SystemLanguage.English) && Localization.locales.ContainsKey(SystemLanguage.Russian));
 		PlayGamesPlatform platform = Assert.IsType<PlayGamesPlatform>(Social.Active);
-		platform.Authenticate(ok => { }, false);
-		platform.ReportProgress("speed", 100, null);
+		AchievementManager.Authenticate(false);
+		AchievementManager.ReportAchievement("speed");
 		Assert.Contains("ACHIEVEMENT_ID_SPEED", platform.achievements.Keys);
 		Host.Frame();
 		Assert.NotNull(Build.Find("LoaderMain(Clone)"));
