@@ -79,6 +79,7 @@ public class HeroPopup : Popup
 	{
 		if (!_locked)
 		{
+			Save.Current.Store();
 			Close(button);
 		}
 	}

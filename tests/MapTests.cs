@@ -204,6 +204,9 @@ public class MapTests
 		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
 		Tap("itemsPopupPrototype(Clone)/okButton");
 		Assert.Equal("WeaponDagger", Build.Find("heroPopupPrototype(Clone)/Weapon/icon").GetComponent<PPSprite>().spriteName);
+		Tap("heroPopupPrototype(Clone)/okButton");
+		Reload();
+		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
 		Assert.Empty(Host.errors);
 	}
 
