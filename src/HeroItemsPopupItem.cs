@@ -22,6 +22,11 @@ public class HeroItemsPopupItem : MonoBehaviour
 	public PPOpacityController acceptedMark;
 
 	/// <summary>
+	/// Shown while the item is new.
+	/// </summary>
+	public PPOpacityController newMark;
+
+	/// <summary>
 	/// Rows for the item's attribute bonuses; rows beyond them are hidden.
 	/// </summary>
 	public HeroItemsPopupAttribute[] attributes = new HeroItemsPopupAttribute[0];
@@ -45,6 +50,7 @@ public class HeroItemsPopupItem : MonoBehaviour
 		itemButton.ComponentReference = this;
 		sellButton.ComponentReference = this;
 		itemImage.Play(item.className);
+		newMark.opacity = isNew ? 1 : 0;
 		for (int i = 0; i < attributes.Length; i++)
 		{
 			bool shown = item.attributeBonuses != null && i < item.attributeBonuses.Length;

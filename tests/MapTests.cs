@@ -51,6 +51,11 @@ public class MapTests
 		return Build.Find(path).GetComponent<TextMesh>().text;
 	}
 
+	private static float NewMark(string row)
+	{
+		return Build.Find("itemsPopupPrototype(Clone)/" + row + "/itemPrototype(Clone)/newMark").GetComponent<PPOpacityController>().opacity;
+	}
+
 	/// <summary>Writes the queued save and reads it back from the data folder.</summary>
 	private static void Reload()
 	{
@@ -190,6 +195,7 @@ public class MapTests
 		Tap("heroPopupPrototype(Clone)/Weapon");
 		Assert.NotNull(Build.Find("itemsPopupPrototype(Clone)/item2/itemPrototype(Clone)"));
 		Assert.Null(Build.Find("itemsPopupPrototype(Clone)/item3/itemPrototype(Clone)"));
+		Assert.Equal(1, NewMark("item2"));
 		Assert.DoesNotContain(Save.Current.Player.Items, x => x.IsNew);
 
 		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
@@ -204,6 +210,9 @@ public class MapTests
 		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
 		Tap("itemsPopupPrototype(Clone)/okButton");
 		Assert.Equal("WeaponDagger", Build.Find("heroPopupPrototype(Clone)/Weapon/icon").GetComponent<PPSprite>().spriteName);
+		Tap("heroPopupPrototype(Clone)/Weapon");
+		Assert.Equal(0, NewMark("item2"));
+		Tap("itemsPopupPrototype(Clone)/okButton");
 		Tap("heroPopupPrototype(Clone)/okButton");
 		Reload();
 		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
