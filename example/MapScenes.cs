@@ -95,7 +95,7 @@ public static class MapScenes
 		battle.power = power;
 	}
 
-	/// <summary>The hero popup with a button per Book 1 item slot, and its items popup with four item rows.</summary>
+	/// <summary>The hero popup with a button per Book 1 item slot, and its items popup with four item rows scrolled by its up and down buttons.</summary>
 	private static HeroPopup HeroPopup(Component map)
 	{
 		HeroPopup popup = Build.Object("heroPopupPrototype", map).AddComponent<Braveland.Book1.UI.HeroPopup>();
@@ -107,7 +107,8 @@ public static class MapScenes
 		}
 
 		Build.Set(popup, "_slots", slots);
-		HeroItemsPopup items = popup.itemsPopupPrototype = Build.Object("itemsPopupPrototype", popup).AddComponent<Braveland.Book1.UI.HeroItemsPopup>();
+		ExtendedItemsPopup items = Build.Object("itemsPopupPrototype", popup).AddComponent<Braveland.Book1.UI.HeroItemsPopup>();
+		popup.itemsPopupPrototype = items;
 		items.itemContainers = new Transform[4];
 		for (int i = 0; i < items.itemContainers.Length; i++)
 		{
@@ -115,11 +116,14 @@ public static class MapScenes
 			items.itemContainers[i].position = new Vector3(0, -100 * i, 0);
 		}
 
+		items.itemsParent = Build.Object("itemsParent", items).transform;
 		items.itemPrototype = Build.Add<HeroItemsPopupItem>("itemPrototype", items);
 		items.itemPrototype.attributes = new[] { Build.Add<HeroItemsPopupAttribute>("attribute", items.itemPrototype) };
 		items.itemPrototype.acceptedMark.opacity = 0;
 		items.itemPrototype.gameObject.SetActive(false);
 		Build.Fill(items).gameObject.SetActive(false);
+		items.upButton.Index = -1;
+		items.downButton.Index = 1;
 		return Build.Fill(popup);
 	}
 

@@ -240,6 +240,26 @@ public class MapTests
 	}
 
 	[Fact]
+	public void ItemsPopupScrollsTheSlotsItemsThroughItsRows()
+	{
+		foreach (string weapon in new[] { "WeaponDagger", "WeaponBow", "WeaponSandSword", "WeaponDagger", "WeaponBow" })
+		{
+			Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find(weapon) });
+		}
+
+		LoadMap();
+		Tap("Map/heroMenuButton");
+		Tap("heroPopupPrototype(Clone)/Weapon");
+		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/upButton"));
+		Tap("itemsPopupPrototype(Clone)/downButton");
+		Assert.Equal("WeaponBow", Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemImage").GetComponent<PPSprite>().spriteName);
+		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/downButton"));
+		Tap("itemsPopupPrototype(Clone)/upButton");
+		Assert.Equal("WeaponDagger", Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemImage").GetComponent<PPSprite>().spriteName);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void ItemsWalkthroughPointsAtTheHeroButtonTheSlotAndTheNewItemOnce()
 	{
 		Save.Current.Progress.disableTutorial = false;

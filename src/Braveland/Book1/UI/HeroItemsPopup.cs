@@ -8,7 +8,7 @@ namespace Braveland.Book1.UI
   /// Third step of the items walkthrough: with the hero menu and slot already shown, points at the
   /// new item inside the slot's list.
   /// </summary>
-  public class HeroItemsPopup: global::HeroItemsPopup
+  public class HeroItemsPopup: global::ExtendedItemsPopup
   {
     protected override void OnOpen()
     {
