@@ -93,6 +93,10 @@ public static class MapScenes
 		BattleEvent battle = Build.Add<BattleEvent>("Battle", node);
 		battle.battle = mission;
 		battle.power = power;
+		PPSprite icon = Build.Get<PPSprite>(battle, "_battleIcon");
+		Object.DestroyImmediate(icon.opacityController.gameObject);
+		icon.transform.parent = battle.visuals.transform;
+		icon.opacityController = battle.visuals;
 	}
 
 	/// <summary>The hero popup with a button per Book 1 item slot, and its items popup with four item rows scrolled by its up and down buttons.</summary>

@@ -177,6 +177,7 @@ public class MapTests
 		Save.Current.Variables.Data["dungeonEventsWait"] = true;
 		LoadMap("7", "4");
 		Assert.Equal(heroNode, HeroNode());
+		Assert.Equal(win ? 0 : 1, Build.Find("Map/7/Battle/visuals/_battleIcon").GetComponent<PPSprite>().opacityController.totalOpacity);
 		Reload();
 		Assert.Null(Data.Object("nodes").Object("7").Object("events").Object("Battle").Value("notifications"));
 		Assert.Equal(!win, Save.PeekSaveAtSlot(0).WorldMap.data.Object("nodes").Object("7").Object("events").Object("Battle").Bool("enabled", true));
