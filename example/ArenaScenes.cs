@@ -140,7 +140,7 @@ public static class ArenaScenes
 		Build.Get<InfoPopup>(popup, "_infoPopupPrototype").gameObject.SetActive(false);
 	}
 
-	private static void LevelUp(LevelUpPopup popup)
+	public static void LevelUp(LevelUpPopup popup)
 	{
 		popup.gameObject.SetActive(false);
 		popup.ability1.gameObject.AddComponent<PPButtonBase>();

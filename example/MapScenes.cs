@@ -73,6 +73,7 @@ public static class MapScenes
 		map.tutorialMessageArrowPrototype = Host.Prefab(() => Build.Add<BattleTutorialMessageArrow>("TutorialArrow").gameObject).GetComponent<BattleTutorialMessageArrow>();
 		Build.Fill(map);
 		ArenaScenes.UnitInfo(map.unitInfoShortPopupPrototype);
+		ArenaScenes.LevelUp(map.levelUpPopup);
 		foreach (Popup popup in new Popup[] { map.heroPopupPrototype, map.shopPopupPrototype, map.unitInfoShortPopupPrototype, map.infoPopupPrototype })
 		{
 			popup.gameObject.SetActive(false);

@@ -261,6 +261,25 @@ public class MapTests
 	}
 
 	[Fact]
+	public void LevelUpPopupsComeOnTheMapOneForEachLevelWithItsControlsOff()
+	{
+		Braveland.GameData.Player player = Save.Current.Player;
+		player.AddXP(player.LevelTable[player.Level + 1].XP);
+		LoadMap();
+		for (int level = 2; level <= 3; level++)
+		{
+			Assert.False(Build.Tap("Map/heroMenuButton"));
+			Tap("levelUpPopup(Clone)/ability1");
+			Assert.Equal(level, Save.PeekSaveAtSlot(0).Player.Level);
+		}
+
+		Assert.Null(Build.Find("levelUpPopup(Clone)"));
+		Tap("Map/2/button");
+		Assert.Equal("2", HeroNode());
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void ItemsWalkthroughPointsAtTheHeroButtonTheSlotAndTheNewItemOnce()
 	{
 		Save.Current.Progress.disableTutorial = false;

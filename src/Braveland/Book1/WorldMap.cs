@@ -8,6 +8,7 @@ namespace Braveland.Book1
   public class WorldMap: global::WorldMap
   {
     public BattleTutorialMessageArrow tutorialMessageArrowPrototype;
+    public UI.LevelUpPopup levelUpPopup;
 
     public bool itemsTutorial { get; set; }
     public new static WorldMap current { get { return (WorldMap) global::WorldMap.current; } }
@@ -24,6 +25,20 @@ namespace Braveland.Book1
     {
       Save save = Save.Current;
       GameData.Player player = GameData.Player.Current;
+      // Shows one level-up popup at a time while the XP allows another level, with the map's
+      // controls off until the last one has closed.
+      if (player.ShouldLevelUp() > 0)
+      {
+        EnableMapControls(false);
+        while (player.ShouldLevelUp() > 0)
+        {
+          var popup = (UI.LevelUpPopup) Instantiate(levelUpPopup, new Vector3(0.0f, 0.0f, 10.0f), Quaternion.identity);
+          popup.gameObject.SetActive(true);
+          while (popup)
+            yield return null;
+        }
+        EnableMapControls(true);
+      }
       // Starts the items walkthrough only once, while tutorials are on and a new item exists.
       if (save.Progress.disableTutorial == false && save.Progress.completedTutorials.Contains("items") == false)
       {
