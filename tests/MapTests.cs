@@ -51,6 +51,11 @@ public class MapTests
 		return Build.Find(path).GetComponent<TextMesh>().text;
 	}
 
+	private static float NewMark(string row)
+	{
+		return Build.Find("itemsPopupPrototype(Clone)/" + row + "/itemPrototype(Clone)/newMark").GetComponent<PPOpacityController>().opacity;
+	}
+
 	/// <summary>Writes the queued save and reads it back from the data folder.</summary>
 	private static void Reload()
 	{
@@ -174,6 +179,7 @@ public class MapTests
 		Save.Current.Variables.Data["dungeonEventsWait"] = true;
 		LoadMap("7", "4");
 		Assert.Equal(heroNode, HeroNode());
+		Assert.Equal(win ? 0 : 1, Build.Find("Map/7/Battle/visuals/_battleIcon").GetComponent<PPSprite>().opacityController.totalOpacity);
 		Reload();
 		Assert.Null(Data.Object("nodes").Object("7").Object("events").Object("Battle").Value("notifications"));
 		Assert.Equal(!win, Save.PeekSaveAtSlot(0).WorldMap.data.Object("nodes").Object("7").Object("events").Object("Battle").Bool("enabled", true));
@@ -192,6 +198,7 @@ public class MapTests
 		Tap("heroPopupPrototype(Clone)/Weapon");
 		Assert.NotNull(Build.Find("itemsPopupPrototype(Clone)/item2/itemPrototype(Clone)"));
 		Assert.Null(Build.Find("itemsPopupPrototype(Clone)/item3/itemPrototype(Clone)"));
+		Assert.Equal(1, NewMark("item2"));
 		Assert.DoesNotContain(Save.Current.Player.Items, x => x.IsNew);
 
 		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
@@ -206,6 +213,12 @@ public class MapTests
 		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
 		Tap("itemsPopupPrototype(Clone)/okButton");
 		Assert.Equal("WeaponDagger", Build.Find("heroPopupPrototype(Clone)/Weapon/icon").GetComponent<PPSprite>().spriteName);
+		Tap("heroPopupPrototype(Clone)/Weapon");
+		Assert.Equal(0, NewMark("item2"));
+		Tap("itemsPopupPrototype(Clone)/okButton");
+		Tap("heroPopupPrototype(Clone)/okButton");
+		Reload();
+		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
 		Assert.Empty(Host.errors);
 	}
 
@@ -226,6 +239,45 @@ public class MapTests
 		Assert.Null(Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon));
 		Assert.Equal(50, Save.Current.Player.Gold);
 		Assert.Null(Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)"));
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void ItemsPopupScrollsTheSlotsItemsThroughItsRows()
+	{
+		foreach (string weapon in new[] { "WeaponDagger", "WeaponBow", "WeaponSandSword", "WeaponDagger", "WeaponBow" })
+		{
+			Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find(weapon) });
+		}
+
+		LoadMap();
+		Tap("Map/heroMenuButton");
+		Tap("heroPopupPrototype(Clone)/Weapon");
+		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/upButton"));
+		Tap("itemsPopupPrototype(Clone)/downButton");
+		Assert.Equal("WeaponBow", Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemImage").GetComponent<PPSprite>().spriteName);
+		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/downButton"));
+		Tap("itemsPopupPrototype(Clone)/upButton");
+		Assert.Equal("WeaponDagger", Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemImage").GetComponent<PPSprite>().spriteName);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
+	public void LevelUpPopupsComeOnTheMapOneForEachLevelWithItsControlsOff()
+	{
+		Braveland.GameData.Player player = Save.Current.Player;
+		player.AddXP(player.LevelTable[player.Level + 1].XP);
+		LoadMap();
+		for (int level = 2; level <= 3; level++)
+		{
+			Assert.False(Build.Tap("Map/heroMenuButton"));
+			Tap("levelUpPopup(Clone)/ability1");
+			Assert.Equal(level, Save.PeekSaveAtSlot(0).Player.Level);
+		}
+
+		Assert.Null(Build.Find("levelUpPopup(Clone)"));
+		Tap("Map/2/button");
+		Assert.Equal("2", HeroNode());
 		Assert.Empty(Host.errors);
 	}
 
