@@ -7,8 +7,6 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 	/// <summary>The music resource playing, null when stopped.</summary>
 	public string music;
 
-	public bool musicLoop;
-
 	public float musicVolumePersistent = 1f;
 
 	public float soundVolume = 1f;
@@ -21,7 +19,6 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 	public void PlayMusic(string name, bool loop)
 	{
 		music = name;
-		musicLoop = loop;
 	}
 
 	public void StopMusic()
@@ -31,7 +28,7 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 
 	public PPSound RequestSound(string alias)
 	{
-		return new PPSound(alias);
+		return new PPSound();
 	}
 
 	/// <summary>Accepts any handle, also null.</summary>
@@ -46,12 +43,6 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 
 public class PPSound
 {
-	public readonly string alias;
-
-	public PPSound(string alias)
-	{
-		this.alias = alias;
-	}
 }
 
 public class PPSoundAliasAttribute : PropertyAttribute

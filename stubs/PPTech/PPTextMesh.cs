@@ -31,11 +31,11 @@ public class PPTextMesh : MonoBehaviour
 
 	/// <summary>Bounds of the current text, kept up to date: a character is characterSize wide and
 	/// a line characterSize high, the left edge at the object's x.</summary>
-	public new Renderer renderer
+	public Renderer renderer
 	{
 		get
 		{
-			Renderer r = base.renderer;
+			Renderer r = GetComponent<Renderer>();
 			if (r == null)
 			{
 				r = gameObject.AddComponent<Renderer>();

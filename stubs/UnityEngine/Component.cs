@@ -14,8 +14,7 @@ namespace UnityEngine
 		/// <summary>The GameObject's name.</summary>
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-
+		/// <summary>Kept for the code's fields that hide it (Loader.camera).</summary>
 		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		public T GetComponent<T>()
@@ -28,14 +27,15 @@ namespace UnityEngine
 			return _gameObject.GetComponents<T>();
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive = false)
+		public T GetComponentInChildren<T>()
 		{
-			return _gameObject.GetComponentInChildren<T>(includeInactive);
+			T[] found = _gameObject.GetComponentsInChildren<T>();
+			return found.Length > 0 ? found[0] : default(T);
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
-			return _gameObject.GetComponentsInChildren<T>(includeInactive);
+			return _gameObject.GetComponentsInChildren<T>();
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)

@@ -68,28 +68,22 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
-			Collect(found, true, false);
+			Collect(found, false);
 			return found.ToArray();
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			T[] found = GetComponentsInChildren<T>(includeInactive);
-			return found.Length > 0 ? found[0] : default(T);
-		}
-
-		/// <summary>This object and its descendants in hierarchy order; inactive objects are skipped unless asked for.</summary>
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		/// <summary>This object and its descendants in hierarchy order; inactive objects are skipped.</summary>
+		public T[] GetComponentsInChildren<T>()
 		{
 			List<T> found = new List<T>();
-			if (includeInactive || activeInHierarchy)
+			if (activeInHierarchy)
 			{
-				Collect(found, includeInactive, true);
+				Collect(found, true);
 			}
 			return found.ToArray();
 		}
 
-		private void Collect<T>(List<T> found, bool includeInactive, bool deep)
+		private void Collect<T>(List<T> found, bool deep)
 		{
 			foreach (Component c in _components)
 			{
@@ -102,9 +96,9 @@ namespace UnityEngine
 			{
 				foreach (Transform child in _transform._children)
 				{
-					if (includeInactive || child._gameObject._active)
+					if (child._gameObject._active)
 					{
-						child._gameObject.Collect(found, includeInactive, true);
+						child._gameObject.Collect(found, true);
 					}
 				}
 			}

@@ -19,11 +19,6 @@ namespace UnityEngine
 			return new Vector2(v.x, v.y);
 		}
 
-		public static implicit operator Vector3(Vector2 v)
-		{
-			return new Vector3(v.x, v.y, 0);
-		}
-
 	}
 
 	public struct Vector3
@@ -98,14 +93,10 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>Rotation is always identity, so a quaternion keeps no parts.</summary>
 	public struct Quaternion
 	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-
-		public static Quaternion identity { get { return new Quaternion { w = 1 }; } }
+		public static Quaternion identity { get { return new Quaternion(); } }
 	}
 
 	public struct Rect
@@ -132,26 +123,14 @@ namespace UnityEngine
 		public float yMax { get { return y + height; } }
 	}
 
+	/// <summary>Nothing reads a colour's channels (gizmos draw nothing), so a colour keeps none.</summary>
 	public struct Color
 	{
-		public float r;
-		public float g;
-		public float b;
-		public float a;
+		public static Color red { get { return new Color(); } }
 
-		private Color(float r, float g, float b, float a = 1)
-		{
-			this.r = r;
-			this.g = g;
-			this.b = b;
-			this.a = a;
-		}
+		public static Color blue { get { return new Color(); } }
 
-		public static Color red { get { return new Color(1, 0, 0); } }
-
-		public static Color blue { get { return new Color(0, 0, 1); } }
-
-		public static Color black { get { return new Color(0, 0, 0); } }
+		public static Color black { get { return new Color(); } }
 	}
 
 	public struct Bounds

@@ -21,11 +21,6 @@ namespace UnityEngine
 			return _id;
 		}
 
-		public override string ToString()
-		{
-			return name + " (" + GetType().Name + ")";
-		}
-
 		private static bool IsNull(Object o)
 		{
 			return o is null || o._destroyed;

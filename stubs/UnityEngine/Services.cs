@@ -69,18 +69,13 @@ namespace UnityEngine
 
 		public static string loadedLevelName { get { return Host._loaded < Host._scenes.Count ? Host._scenes[Host._loaded].Key : ""; } }
 
-		/// <summary>Set by the host, else $BRAVELAND_DATA, else ~/.braveland; created on use.</summary>
+		/// <summary>The data folder the host set (Host.dataPath); created on use.</summary>
 		public static string persistentDataPath
 		{
 			get
 			{
-				string path = _dataPath ?? Environment.GetEnvironmentVariable("BRAVELAND_DATA");
-				if (string.IsNullOrEmpty(path))
-				{
-					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".braveland");
-				}
-				Directory.CreateDirectory(path);
-				return path;
+				Directory.CreateDirectory(_dataPath);
+				return _dataPath;
 			}
 		}
 	}
@@ -203,13 +198,12 @@ namespace UnityEngine
 
 	public enum Space
 	{
-		World,
 		Self
 	}
 
 	public enum TextAnchor
 	{
-		UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+		MiddleCenter
 	}
 
 	public enum TextureFormat
