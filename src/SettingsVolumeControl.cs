@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A stepped slider 0..maxValue; the less and more buttons move it one step and raise onChanged.
+/// A stepped slider 0..maxValue; while onChanged is connected, the less and more buttons move it one
+/// step and raise onChanged (a popup connects it only once it has faded in).
 /// </summary>
 public class SettingsVolumeControl : MonoBehaviour
 {
@@ -51,9 +52,13 @@ public class SettingsVolumeControl : MonoBehaviour
 
 	private void Step(int delta)
 	{
+		if (onChanged == null)
+		{
+			return;
+		}
 		int old = _value;
 		value = _value + delta;
-		if (_value != old && onChanged != null)
+		if (_value != old)
 		{
 			onChanged();
 		}

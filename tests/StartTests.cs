@@ -210,7 +210,9 @@ public class StartTests : IDisposable
 		sounds.musicVolumePersistent = music;
 		sounds.soundVolume = sound;
 		Object.Instantiate(Resources.Load("Book 1/Prefabs/SettingsVolumePopup"));
-		Host.Frames(12);
+		Host.Frame();
+		Build.Tap("SettingsVolumePopup(Clone)/_musicControl/lessButton");
+		Host.Frames(11);
 		SettingsVolumeControl musicControl = Build.Find("SettingsVolumePopup(Clone)/_musicControl").GetComponent<SettingsVolumeControl>();
 		Assert.Equal(musicSteps, musicControl.value);
 		Assert.Equal(soundSteps, Build.Find("SettingsVolumePopup(Clone)/_soundControl").GetComponent<SettingsVolumeControl>().value);
@@ -226,6 +228,7 @@ public class StartTests : IDisposable
 		}
 		Assert.Equal(1f, sounds.musicVolumePersistent);
 		Assert.Equal(0f, sounds.soundVolume);
+		Assert.Equal(0, PlayerPrefs.GetInt("PPSoundManager.soundVolume", 100));
 		Assert.True(Build.Tap("SettingsVolumePopup(Clone)/_closeButton"));
 		Host.Frames(12);
 		Assert.Null(Build.Find("SettingsVolumePopup(Clone)"));

@@ -1,5 +1,6 @@
 // Stand-in for the toolkit's sound and texture managers: nothing is played or loaded; they keep the
-// music playing and the volumes, and report that nothing is loading.
+// music playing and the volumes (in PlayerPrefs, so they last between runs), and report that nothing
+// is loading.
 using UnityEngine;
 
 public class PPSoundManager : GlobalSingleton<PPSoundManager>
@@ -7,9 +8,19 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 	/// <summary>The music resource playing, null when stopped.</summary>
 	public string music;
 
-	public float musicVolumePersistent = 1f;
+	/// <summary>0..1, kept in PlayerPrefs in whole percent; full until set.</summary>
+	public float musicVolumePersistent
+	{
+		get { return PlayerPrefs.GetInt("PPSoundManager.musicVolume", 100) / 100f; }
+		set { PlayerPrefs.SetInt("PPSoundManager.musicVolume", Mathf.RoundToInt(100 * value)); }
+	}
 
-	public float soundVolume = 1f;
+	/// <summary>Kept like musicVolumePersistent.</summary>
+	public float soundVolume
+	{
+		get { return PlayerPrefs.GetInt("PPSoundManager.soundVolume", 100) / 100f; }
+		set { PlayerPrefs.SetInt("PPSoundManager.soundVolume", Mathf.RoundToInt(100 * value)); }
+	}
 
 	public bool isLoading
 	{
