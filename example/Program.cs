@@ -13,7 +13,7 @@ public static class Program
 		Application.LoadLevel(0);
 		Host.Frame();
 		string line;
-		while ((line = Console.ReadLine()) != null)
+		while (!Host.quitRequested && (line = Console.ReadLine()) != null)
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, 2);
 			string argument = words.Length > 1 ? words[1].Trim() : "";

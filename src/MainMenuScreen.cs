@@ -32,6 +32,7 @@ public class MainMenuScreen : MonoBehaviour
 		Loader loader = Loader.FinishLoading();
 		panel.gameObject.SetActive(true);
 		panel.startButton.Tap = OnStartTap;
+		panel.exitButton.Tap = delegate { Application.Quit(); };
 		EnablePanelSpecial(panel);
 		yield return loader.Hide();
 		yield return StartCoroutine(StartSpecial());

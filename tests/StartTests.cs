@@ -170,6 +170,15 @@ public class StartTests : IDisposable
 	}
 
 	[Fact]
+	public void ExitButtonQuits()
+	{
+		ArenaSession.IsAvailable = false;
+		OpenMenu();
+		Assert.True(Build.Tap("MainMenu/panel/exitButton"));
+		Assert.True(Host.quitRequested);
+	}
+
+	[Fact]
 	public void SettingsButtonOpensThePopupItsButtonCloses()
 	{
 		ArenaSession.IsAvailable = false;

@@ -31,6 +31,9 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by game code that the engine called (they are also printed).</summary>
 		public static readonly List<Exception> errors = new List<Exception>();
 
+		/// <summary>Set by Application.Quit: the host ends its run.</summary>
+		public static bool quitRequested { get; internal set; }
+
 		/// <summary>Adds a scene to the build order; LoadLevel runs the builder.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
@@ -144,7 +147,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Destroys every live object (OnDestroy sent) and forgets scenes, prefabs, coroutines, time, pending load,
-		/// screen size, Social.Active and errors. The data folder and the Random seed stay.</summary>
+		/// screen size, Social.Active, errors and a quit request. The data folder and the Random seed stay.</summary>
 		public static void Reset()
 		{
 			while (_live.Count > 0)
@@ -168,6 +171,7 @@ namespace UnityEngine
 			SetScreen(1024, 768);
 			Social.Active = null;
 			errors.Clear();
+			quitRequested = false;
 		}
 
 		private static void Load()

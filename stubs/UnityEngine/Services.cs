@@ -69,6 +69,12 @@ namespace UnityEngine
 
 		public static string loadedLevelName { get { return Host._loaded < Host._scenes.Count ? Host._scenes[Host._loaded].Key : ""; } }
 
+		/// <summary>Asks the host to end its run.</summary>
+		public static void Quit()
+		{
+			Host.quitRequested = true;
+		}
+
 		/// <summary>The data folder the host set (Host.dataPath); created on use.</summary>
 		public static string persistentDataPath
 		{
