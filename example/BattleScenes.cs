@@ -73,8 +73,8 @@ public static class BattleScenes
 		return stack;
 	}
 
-	/// <summary>The scene object with its field of pregenerated tiles named by row and index, buttons, prototypes and
-	/// help icons.</summary>
+	/// <summary>The scene object with its field of tiles pregenerated the editor's way (named by row and index),
+	/// buttons, prototypes and help icons.</summary>
 	internal static BattleScene Battle(string sceneToReturn)
 	{
 		BattleScene scene = Build.Object("Battle").AddComponent<BattleScene>();
@@ -100,17 +100,11 @@ public static class BattleScenes
 			return tile.gameObject;
 		});
 		scene.field.Init(true);
-		for (int row = 0; row < scene.field.rows; row++)
+		scene.field.GenerateTilesForEditor(prefab => Object.Instantiate(prefab), (prototype, tile, row, x) =>
 		{
-			for (int x = row / 2; x < row / 2 + scene.field.columns - (row + 1) % 2; x++)
-			{
-				FieldTile tile = ((GameObject)Object.Instantiate(scene.field.tilePrototype, scene.field.GetPositionAtIndex(x, row), Quaternion.identity)).GetComponent<FieldTile>();
-				tile.name = "Tile(" + row + ", " + x + ")";
-				tile.tileY = row;
-				tile.tileX = x;
-				tile.transform.parent = scene.field.transform;
-			}
-		}
+			((FieldTile)tile).tileY = row;
+			((FieldTile)tile).tileX = x;
+		});
 		scene.stackPrototype = Host.Prefab(() =>
 		{
 			CreatureStack stack = Build.Object("Stack").AddComponent<CreatureStack>();
