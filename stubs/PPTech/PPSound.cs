@@ -1,5 +1,6 @@
 // Stand-in for the toolkit's sound and texture managers: nothing is played or loaded; they keep the
-// music playing and the volumes, and report that nothing is loading.
+// music playing and the volumes (in PlayerPrefs, so they last between runs), and report that nothing
+// is loading.
 using UnityEngine;
 
 public class PPSoundManager : GlobalSingleton<PPSoundManager>
@@ -7,11 +8,19 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 	/// <summary>The music resource playing, null when stopped.</summary>
 	public string music;
 
-	public bool musicLoop;
+	/// <summary>0..1, kept in PlayerPrefs in whole percent; full until set.</summary>
+	public float musicVolumePersistent
+	{
+		get { return PlayerPrefs.GetInt("PPSoundManager.musicVolume", 100) / 100f; }
+		set { PlayerPrefs.SetInt("PPSoundManager.musicVolume", Mathf.RoundToInt(100 * value)); }
+	}
 
-	public float musicVolumePersistent = 1f;
-
-	public float soundVolume = 1f;
+	/// <summary>Kept like musicVolumePersistent.</summary>
+	public float soundVolume
+	{
+		get { return PlayerPrefs.GetInt("PPSoundManager.soundVolume", 100) / 100f; }
+		set { PlayerPrefs.SetInt("PPSoundManager.soundVolume", Mathf.RoundToInt(100 * value)); }
+	}
 
 	public bool isLoading
 	{
@@ -21,7 +30,6 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 	public void PlayMusic(string name, bool loop)
 	{
 		music = name;
-		musicLoop = loop;
 	}
 
 	public void StopMusic()
@@ -31,7 +39,7 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 
 	public PPSound RequestSound(string alias)
 	{
-		return new PPSound(alias);
+		return new PPSound();
 	}
 
 	/// <summary>Accepts any handle, also null.</summary>
@@ -46,12 +54,6 @@ public class PPSoundManager : GlobalSingleton<PPSoundManager>
 
 public class PPSound
 {
-	public readonly string alias;
-
-	public PPSound(string alias)
-	{
-		this.alias = alias;
-	}
 }
 
 public class PPSoundAliasAttribute : PropertyAttribute
