@@ -131,6 +131,16 @@ public class CreatureStack : FieldObject, IBattleSceneActor
 	{
 		CreatureAttributes attributes = new CreatureAttributes();
 		attributes.Assign(creature.attributes);
+		ApplyEffectsToAttributes(attributes, CreatureStackEffectType.All);
+		return attributes;
+	}
+
+	/// <summary>
+	/// Applies, in place, the bonuses of the user's equipped items and the effects whose type is
+	/// among types.
+	/// </summary>
+	public void ApplyEffectsToAttributes(CreatureAttributes attributes, CreatureStackEffectType types)
+	{
 		Player user = Save.Current.Player;
 		for (int i = 0; i < user.ItemSlots.Length; i++)
 		{
@@ -147,15 +157,6 @@ public class CreatureStack : FieldObject, IBattleSceneActor
 				}
 			}
 		}
-		ApplyEffectsToAttributes(attributes, CreatureStackEffectType.All);
-		return attributes;
-	}
-
-	/// <summary>
-	/// Applies, in place, the effects whose type is among types.
-	/// </summary>
-	public void ApplyEffectsToAttributes(CreatureAttributes attributes, CreatureStackEffectType types)
-	{
 		for (int i = 0; i < effects.Count; i++)
 		{
 			if ((effects[i].type & types) != 0)

@@ -322,6 +322,9 @@ public class BattleTests
 		Assert.Equal(0, enemy.GetEffectiveAttributes().physicalDefense);
 		Assert.Equal("arrow_green", user.indication.effect.spriteName);
 		Assert.True(string.IsNullOrEmpty(enemy.indication.effect.spriteName));
+		scene.ShowUnitInfoFull(user.creature.metadata);
+		Host.Frame();
+		Assert.Equal("20%", Build.Find("UnitInfoFullPopup(Clone)/_physDefText").GetComponent<PPTextMesh>().text);
 	}
 
 	class TestLootEffect : LootEffect
