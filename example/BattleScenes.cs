@@ -125,12 +125,18 @@ public static class BattleScenes
 		scene.flyOutPrototype.distance = 60;
 		scene.unitInfoFullPopupPrototype = Host.Prefab(() =>
 		{
-			UnitInfoFullPopup popup = Build.Add<UnitInfoFullPopup>("UnitInfoFullPopup");
+			UnitInfoFullPopup popup = Build.Object("UnitInfoFullPopup").AddComponent<UnitInfoFullPopup>();
+			Build.Set(popup, "_effectsPrototype", Host.Prefab(() =>
+			{
+				UnitInfoFullPopupEffect effect = Build.Add<UnitInfoFullPopupEffect>("Effect");
+				effect.button.ComponentReference = effect;
+				return effect.gameObject;
+			}).GetComponent<UnitInfoFullPopupEffect>());
+			Build.Fill(popup);
 			ArenaScenes.UnitInfo(popup);
 			Build.Set(popup, "_effectsContainer", Build.Object("Effects", popup).transform);
 			Build.Set(popup, "_attributeButtons", Attributes.Select(a => Attribute(popup, a)).ToArray());
 			Build.Get<Component>(popup, "_tooltipPrototype").gameObject.SetActive(false);
-			Build.Get<Component>(popup, "_effectsPrototype").gameObject.SetActive(false);
 			return popup.gameObject;
 		}).GetComponent<UnitInfoFullPopup>();
 		scene.infoPopupPrototype = Host.Prefab(() => Build.Add<InfoPopup>("InfoPopup").gameObject).GetComponent<InfoPopup>();

@@ -68,7 +68,7 @@ public class Spell : ActionBase
 			}
 			else
 			{
-				stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary });
+				stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary, className = className });
 				stack.RefreshIndication();
 			}
 		}
@@ -79,6 +79,22 @@ public class Spell : ActionBase
 	class SpellEffect : CreatureStackEffect
 	{
 		public CreatureAttributes bonus;
+		public string className;
+
+		public override bool hasDescription
+		{
+			get { return true; }
+		}
+
+		/// <summary>
+		/// The spell's texts, keyed "Spells.className.Title" and ".Text" as in its offers' hints, and
+		/// the sprite its rage popup slot plays.
+		/// </summary>
+		public override CreatureStackEffectDescription GetDescription()
+		{
+			string path = "Spells." + className;
+			return new CreatureStackEffectDescription() { title = PPTech.Localization.GetMessage(path + ".Title"), text = PPTech.Localization.GetMessage(path + ".Text"), iconSprite = className };
+		}
 
 		public override void AffectAttributes(CreatureStack stack, CreatureAttributes attributes)
 		{

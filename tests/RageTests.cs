@@ -365,6 +365,11 @@ public class RageTests
 		Tap(Tile(peasant.tile));
 		Assert.Equal(7 - Spell.Find("Speed").rageCost, ((RagePlayer)scene.userPlayer).rage);
 		Assert.True(scene.field.tiles.Cast<FieldTile>().Count(t => t != null && t.accent == FieldTileAccent.Move) > reach);
+		scene.ShowUnitInfoFull(peasant.creature.metadata);
+		Host.Frames(30);
+		Tap("UnitInfoFullPopup(Clone)/Effects/Effect(Clone)/button");
+		Assert.True(Shows("UnitInfoFullPopup(Clone)/Effects/Effect(Clone)/icon [Speed]"));
+		Assert.True(Shows("_tooltipPrototype(Clone)/textMesh \"Spells.Speed.Title.\\nSpells.Speed.Text\""));
 		Assert.Empty(Host.errors);
 	}
 
