@@ -39,7 +39,8 @@ public static class BattleScenes
 		Build.Add<ArenaBattleScript>("Script");
 	}
 
-	/// <summary>The user's army from the save against two hand-placed stacks, with a loot on the way.</summary>
+	/// <summary>The user's army from the save against two hand-placed stacks, with a chest of a defence or speed bonus on
+	/// the way.</summary>
 	private static void Mission()
 	{
 		BattleScene scene = Battle("worldmap");
@@ -52,7 +53,13 @@ public static class BattleScenes
 		Enemy(scene, "Footman", 4, new IntVector2(9, 1));
 		Place(scene.field, Build.Add<Obstacle>("Rock", scene.field), new IntVector2(5, 3));
 		LootRandomEffect loot = Build.Add<LootRandomEffect>("Chest", scene.field);
-		loot.effects = new LootEffect[0];
+		LootBonusEffect defense = loot.gameObject.AddComponent<LootBonusEffect>();
+		defense.successPercent = 60;
+		defense.bonus.physicalDefense = 5;
+		LootBonusEffect speed = loot.gameObject.AddComponent<LootBonusEffect>();
+		speed.successPercent = 40;
+		speed.bonus.speed = 1;
+		loot.effects = new LootEffect[] { defense, speed };
 		Place(scene.field, loot, new IntVector2(4, 4));
 	}
 

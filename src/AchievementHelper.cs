@@ -27,6 +27,18 @@ public static class AchievementHelper
 	}
 
 	/// <summary>
+	/// Chests picked count towards chest (one) and chest_3 (three).
+	/// </summary>
+	public static void PickChest()
+	{
+		Progress progress = Save.Current.Progress;
+		progress.chestsPicked++;
+		Save.Current.Store();
+		AchievementManager.ReportAchievement("chest", 1f);
+		AchievementManager.ReportAchievement("chest_3", progress.chestsPicked >= 3 ? 1f : progress.chestsPicked / 3f);
+	}
+
+	/// <summary>
 	/// No book lists a dungeon achievement, so there is nothing to report.
 	/// </summary>
 	public static void EnterDungeon(int dungeonIndex)

@@ -11,7 +11,8 @@ public abstract class LootEffect : MonoBehaviour
 }
 
 /// <summary>
-/// A pick-up that stops the walk onto it, applies its effects to the walker and disappears.
+/// A pick-up that stops the walk onto it, applies its effects to the walker and disappears; the
+/// user's stacks count it as a chest.
 /// </summary>
 public class Loot : Activatable
 {
@@ -25,6 +26,10 @@ public class Loot : Activatable
 	public override void Activate(AnimationSequence animationSequence, CreatureStack activator)
 	{
 		ApplyEffects(animationSequence, activator);
+		if (activator.player.side == Side.User)
+		{
+			AchievementHelper.PickChest();
+		}
 		for (int i = tiles.Count - 1; i >= 0; --i)
 		{
 			tiles[i].DetachPlaceable(this);

@@ -76,14 +76,18 @@ public class Spell : ActionBase
 		animationSequence.Release();
 	}
 
-	class SpellEffect : CreatureStackEffect
+	/// <summary>
+	/// A bonus to the stack's attributes for the rest of the battle; a spell's describes itself by
+	/// its className, a loot's has none.
+	/// </summary>
+	public class SpellEffect : CreatureStackEffect
 	{
 		public CreatureAttributes bonus;
 		public string className;
 
 		public override bool hasDescription
 		{
-			get { return true; }
+			get { return className != null; }
 		}
 
 		/// <summary>

@@ -14,6 +14,7 @@ public class BattleTests
 		Host.Seed(1);
 		ArenaSession.Clear();
 		Save.Reload();
+		Achievements.Current.FromElementary(null);
 		Program.Register();
 		if (Resources.Load("Book 1/Prefabs/Loader") == null)
 		{
@@ -327,34 +328,28 @@ public class BattleTests
 		Assert.Equal("20%", Build.Find("UnitInfoFullPopup(Clone)/_physDefText").GetComponent<PPTextMesh>().text);
 	}
 
-	class TestLootEffect : LootEffect
-	{
-		public CreatureStack target;
-
-		public override void Apply(ActionBase action, CreatureStack target, int count, AnimationSequence animationSequence)
-		{
-			this.target = target;
-		}
-	}
-
 	[Fact]
-	public void LootStopsTheWalkAndAppliesOneEffectPickedByWeight()
+	public void LootStopsTheWalkAddsOneBonusPickedByWeightAndCountsTheChest()
 	{
 		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 2, 3, 9), 12);
 		Creature("Scout", 8, 2, 4, 6);
 		BattleScene scene = Load("b1_mission_1_2");
 		LootRandomEffect chest = Build.Find("Field/Chest").GetComponent<LootRandomEffect>();
-		TestLootEffect never = chest.gameObject.AddComponent<TestLootEffect>();
-		TestLootEffect always = chest.gameObject.AddComponent<TestLootEffect>();
+		LootBonusEffect never = chest.gameObject.AddComponent<LootBonusEffect>();
+		LootBonusEffect always = chest.gameObject.AddComponent<LootBonusEffect>();
+		never.bonus.speed = 5;
 		always.successPercent = 100;
+		always.bonus.physicalDefense = 7;
 		chest.effects = new LootEffect[] { never, always };
 		FieldTile tile = chest.tile;
 		Assert.True(tile.shouldStop);
 		Tap(tile);
-		Assert.Same(scene.userPlayer.aliveArmy[0], always.target);
-		Assert.Null(never.target);
+		CreatureAttributes attributes = scene.userPlayer.aliveArmy[0].GetEffectiveAttributes();
+		Assert.Equal((7, 3), (attributes.physicalDefense, attributes.speed));
 		Assert.Empty(tile.placeables);
 		Assert.False(chest);
+		Assert.Equal(1, Save.Current.Progress.chestsPicked);
+		Assert.Equal(new[] { 1f, 1f / 3 }, new[] { "chest", "chest_3" }.Select(id => Achievements.Current.data.Single(a => a.id == id).progress));
 	}
 
 	[Theory]
