@@ -16,6 +16,7 @@ public static class MissionScenes
 			{
 				popup.slots[i] = Build.Add<PPSpriteButton>("Slot" + i, popup);
 			}
+			Build.Object("touchLayer", popup).AddComponent<PPTouchLayer>();
 			return popup.gameObject;
 		});
 		Prefabs.Creature("Wolf", 1, 15, 30, 1f, 12, 4, 2, 3, false, null);

@@ -138,6 +138,7 @@ public class RageTests
 		Assert.True(Shows("RagePopup(Clone)/rageText \"3/16\""));
 		Assert.True(Shows("RagePopup(Clone)/Slot0 (button)"));
 		Assert.True(Shows("Battle/RageButton/frame [frame_big_choose]"));
+		Assert.False(Build.Tap(Tile(scene.field.GetTileAtIndex(2, 3))));
 		Tap("RagePopup(Clone)/closeButton");
 		Host.Frame();
 		Assert.Null(Build.Find("RagePopup(Clone)"));
