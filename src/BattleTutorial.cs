@@ -90,11 +90,12 @@ public class BattleTutorial
 	}
 
 	/// <summary>
-	/// Makes the current stack do the command, on the tile when one is given.
+	/// Makes the current stack do the command, on the tile when one is given; nothing when its turn
+	/// is over before the command applies.
 	/// </summary>
 	public static BattleTutorialState Command(BattleTutorialCommand command, FieldTile tile = null)
 	{
-		return new CommandState() { command = command, tile = tile };
+		return new CommandState() { command = command, tile = tile, stack = BattleScene.current.currentStack };
 	}
 
 	/// <summary>
@@ -146,12 +147,14 @@ public class BattleTutorial
 	}
 
 	/// <summary>
-	/// Sets the action at a selection start; the next step starts a frame or a phase later.
+	/// Sets the action at the stack's selection start; the next step starts a frame or a phase later,
+	/// or at once when another stack's turn has come.
 	/// </summary>
 	class CommandState : BattleTutorialState
 	{
 		public BattleTutorialCommand command;
 		public FieldTile tile;
+		public CreatureStack stack;
 		bool _applied;
 
 		public override bool Update()
@@ -161,8 +164,8 @@ public class BattleTutorial
 
 		public override bool ProcessPhase(BattleScene scene, BattleTutorialPhase phase, out bool done)
 		{
-			done = _applied;
-			if (!_applied && phase == BattleTutorialPhase.SelectStart)
+			done = _applied || scene.currentStack != stack;
+			if (!done && phase == BattleTutorialPhase.SelectStart)
 			{
 				scene.playerAction = GetAction(command);
 				scene.targetTile = tile;

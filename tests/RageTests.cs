@@ -91,6 +91,7 @@ public class RageTests
 		RunUntil(() => Build.Find("TutorialMessageWait(Clone)") != null);
 		Assert.Same(tutorial.wolfTarget, tutorial.wolf.stack.tile);
 		Assert.Same(peasant, scene.currentStack);
+		Assert.Equal(3, tutorial.wolf.stack.actionPointsSpent);
 		for (int i = 1; i <= 3; i++)
 		{
 			Dismiss("Tutorial.Mission1Alt." + i);
