@@ -168,11 +168,15 @@ public class WaitingForPlayerActionState : BattleStateBase
 		}
 	}
 
+	/// <summary>
+	/// Closing the popup also drops a spell chosen before it.
+	/// </summary>
 	public void OnPlayerSpecialClose()
 	{
 		if (ProcessPopupEnd())
 		{
 			ClosePopup();
+			pendingSpell = null;
 			scene.rageButton.Unselect();
 		}
 	}

@@ -136,6 +136,9 @@ public class RageTests
 
 		Tap("Battle/RageButton");
 		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		Tap("Battle/RageButton");
+		Host.Frame();
 		Assert.True(Shows("RagePopup(Clone)/rageText \"3/16\""));
 		Assert.True(Shows("RagePopup(Clone)/Slot0 (button)"));
 		Assert.True(Shows("Battle/RageButton/frame [frame_big_choose]"));
@@ -144,6 +147,8 @@ public class RageTests
 		Host.Frame();
 		Assert.Null(Build.Find("RagePopup(Clone)"));
 		Assert.True(Shows("Battle/RageButton/frame [frame_big]"));
+		Tap(Tile(peasant.tile));
+		Assert.Equal(3, player.rage);
 
 		Tap("Battle/RageButton");
 		Host.Frame();
