@@ -45,7 +45,8 @@ public class WaitingForPlayerActionState : BattleStateBase
 		while (true)
 		{
 			yield return null;
-			if (scene.isExiting)
+			// Leaving, or a spell's last kill, ends the battle at once.
+			if (scene.isExiting || scene.userPlayer.aliveArmy.Count == 0 || scene.cpuPlayer.aliveArmy.Count == 0)
 			{
 				scene.ClearAccents();
 				yield break;

@@ -359,6 +359,22 @@ public class RageTests
 	}
 
 	[Fact]
+	public void SpellsLastKillEndsTheBattle()
+	{
+		BattleScene scene = SpellBattle("FireRain", 7);
+		foreach (CreatureStack enemy in scene.cpuPlayer.aliveArmy)
+		{
+			enemy.count = 1;
+		}
+		Tap("Battle/RageButton");
+		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		RunUntil(() => Application.loadedLevelName != "b1_mission_1_2");
+		Assert.True(BattleResult.win);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void TargetedSpellTakesOnlyItsSideAndSpeedWidensTheReach()
 	{
 		BattleScene scene = SpellBattle("Speed", 7);
