@@ -68,7 +68,7 @@ public class Spell : ActionBase
 			}
 			else
 			{
-				stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary });
+				stack.effects.Add(new SpellEffect() { bonus = bonus, type = CreatureStackEffectType.Temporary, className = className });
 				stack.RefreshIndication();
 			}
 		}
@@ -76,9 +76,29 @@ public class Spell : ActionBase
 		animationSequence.Release();
 	}
 
-	class SpellEffect : CreatureStackEffect
+	/// <summary>
+	/// A bonus to the stack's attributes for the rest of the battle; a spell's describes itself by
+	/// its className, a loot's has none.
+	/// </summary>
+	public class SpellEffect : CreatureStackEffect
 	{
 		public CreatureAttributes bonus;
+		public string className;
+
+		public override bool hasDescription
+		{
+			get { return className != null; }
+		}
+
+		/// <summary>
+		/// The spell's texts, keyed "Spells.className.Title" and ".Text" as in its offers' hints, and
+		/// the sprite its rage popup slot plays.
+		/// </summary>
+		public override CreatureStackEffectDescription GetDescription()
+		{
+			string path = "Spells." + className;
+			return new CreatureStackEffectDescription() { title = PPTech.Localization.GetMessage(path + ".Title"), text = PPTech.Localization.GetMessage(path + ".Text"), iconSprite = className };
+		}
 
 		public override void AffectAttributes(CreatureStack stack, CreatureAttributes attributes)
 		{

@@ -45,7 +45,8 @@ public class WaitingForPlayerActionState : BattleStateBase
 		while (true)
 		{
 			yield return null;
-			if (scene.isExiting)
+			// Leaving, or a spell's last kill, ends the battle at once.
+			if (scene.isExiting || scene.userPlayer.aliveArmy.Count == 0 || scene.cpuPlayer.aliveArmy.Count == 0)
 			{
 				scene.ClearAccents();
 				yield break;
@@ -168,11 +169,15 @@ public class WaitingForPlayerActionState : BattleStateBase
 		}
 	}
 
+	/// <summary>
+	/// Closing the popup also drops a spell chosen before it.
+	/// </summary>
 	public void OnPlayerSpecialClose()
 	{
 		if (ProcessPopupEnd())
 		{
 			ClosePopup();
+			pendingSpell = null;
 			scene.rageButton.Unselect();
 		}
 	}

@@ -91,6 +91,7 @@ public class RageTests
 		RunUntil(() => Build.Find("TutorialMessageWait(Clone)") != null);
 		Assert.Same(tutorial.wolfTarget, tutorial.wolf.stack.tile);
 		Assert.Same(peasant, scene.currentStack);
+		Assert.Equal(3, tutorial.wolf.stack.actionPointsSpent);
 		for (int i = 1; i <= 3; i++)
 		{
 			Dismiss("Tutorial.Mission1Alt." + i);
@@ -135,13 +136,19 @@ public class RageTests
 
 		Tap("Battle/RageButton");
 		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		Tap("Battle/RageButton");
+		Host.Frame();
 		Assert.True(Shows("RagePopup(Clone)/rageText \"3/16\""));
 		Assert.True(Shows("RagePopup(Clone)/Slot0 (button)"));
 		Assert.True(Shows("Battle/RageButton/frame [frame_big_choose]"));
+		Assert.False(Build.Tap(Tile(scene.field.GetTileAtIndex(2, 3))));
 		Tap("RagePopup(Clone)/closeButton");
 		Host.Frame();
 		Assert.Null(Build.Find("RagePopup(Clone)"));
 		Assert.True(Shows("Battle/RageButton/frame [frame_big]"));
+		Tap(Tile(peasant.tile));
+		Assert.Equal(3, player.rage);
 
 		Tap("Battle/RageButton");
 		Host.Frame();
@@ -352,6 +359,22 @@ public class RageTests
 	}
 
 	[Fact]
+	public void SpellsLastKillEndsTheBattle()
+	{
+		BattleScene scene = SpellBattle("FireRain", 7);
+		foreach (CreatureStack enemy in scene.cpuPlayer.aliveArmy)
+		{
+			enemy.count = 1;
+		}
+		Tap("Battle/RageButton");
+		Host.Frame();
+		Tap("RagePopup(Clone)/Slot0");
+		RunUntil(() => Application.loadedLevelName != "b1_mission_1_2");
+		Assert.True(BattleResult.win);
+		Assert.Empty(Host.errors);
+	}
+
+	[Fact]
 	public void TargetedSpellTakesOnlyItsSideAndSpeedWidensTheReach()
 	{
 		BattleScene scene = SpellBattle("Speed", 7);
@@ -365,6 +388,11 @@ public class RageTests
 		Tap(Tile(peasant.tile));
 		Assert.Equal(7 - Spell.Find("Speed").rageCost, ((RagePlayer)scene.userPlayer).rage);
 		Assert.True(scene.field.tiles.Cast<FieldTile>().Count(t => t != null && t.accent == FieldTileAccent.Move) > reach);
+		scene.ShowUnitInfoFull(peasant.creature.metadata);
+		Host.Frames(30);
+		Tap("UnitInfoFullPopup(Clone)/Effects/Effect(Clone)/button");
+		Assert.True(Shows("UnitInfoFullPopup(Clone)/Effects/Effect(Clone)/icon [Speed]"));
+		Assert.True(Shows("_tooltipPrototype(Clone)/textMesh \"Spells.Speed.Title.\\nSpells.Speed.Text\""));
 		Assert.Empty(Host.errors);
 	}
 
