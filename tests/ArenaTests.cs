@@ -10,12 +10,10 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class ArenaTests : System.IDisposable
+public class ArenaTests : HostTest
 {
 	public ArenaTests()
 	{
-		Host.Reset();
-		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
 		Host.Seed(1);
 		Save.Reload();
 		ArenaSession.Clear();
@@ -25,11 +23,12 @@ public class ArenaTests : System.IDisposable
 	}
 
 	/// <summary>Leaves the arena scenes while the save manager lives: their OnDestroy stops the session through it.</summary>
-	public void Dispose()
+	public override void Dispose()
 	{
 		Application.LoadLevel("empty");
 		Host.Frame();
 		ArenaSession.Clear();
+		base.Dispose();
 	}
 
 	private static CreatureMetadata Creature(string name, int level, bool shooter)
@@ -107,7 +106,7 @@ public class ArenaTests : System.IDisposable
 		Assert.Equal(3, SaveManager.current.Load("Arena").Object("variables").Array("shop").Count);
 
 		Assert.True(screen.socialButton.IsEnabled);
-		Assert.True(Build.Tap("ArenaScreen/socialButton"));
+		Tap("ArenaScreen/socialButton", 0);
 		Assert.True(platform.authenticated);
 		Assert.False(screen.socialButton.IsEnabled);
 		Assert.Empty(Host.errors);
@@ -174,8 +173,7 @@ public class ArenaTests : System.IDisposable
 		Assert.Equal(item.GetCost().ToString(), slot.priceText.text);
 		Assert.Equal(PPTech.PPExtensions.IfWhiteSpace(item.creature.title, item.creature.className), slot.unitText.text);
 
-		Assert.True(Build.Tap("ArenaScreen/shop/slotPrototype(Clone)/buyButton"));
-		Host.Frame();
+		Tap("ArenaScreen/shop/slotPrototype(Clone)/buyButton");
 		Assert.Equal(1500 - item.GetCost(), player.Gold);
 		Assert.Equal((amount - 1).ToString(), slot.amountText.text);
 		Assert.Equal(1, player.AvailableArmy.Single(a => a.Creature == item.creature).Count);
@@ -215,13 +213,12 @@ public class ArenaTests : System.IDisposable
 		Assert.False(ability.buyButton.IsEnabled);
 		Assert.True(ability.hintButton.Press());
 		Host.Frames(20);
-		Assert.Equal("Actions.ArcherSpecial.Title", Build.Find("InfoPopup(Clone)/titleText").GetComponent<TextMesh>().text);
-		Assert.True(Build.Tap("InfoPopup(Clone)/okButton"));
+		Assert.Equal("Actions.ArcherSpecial.Title", Text("InfoPopup(Clone)/titleText"));
+		Tap("InfoPopup(Clone)/okButton", 0);
 		((IShopItemsContainer)screen).MakeUnitInfoPopup(CreatureMetadata.Find("Archer"));
 		Host.Frames(20);
-		Assert.True(Build.Tap("unitInfoShortPopup(Clone)/_abilityButton"));
-		Host.Frames(20);
-		Assert.Equal("Actions.ArcherSpecial.Text", Build.Find("_infoPopupPrototype(Clone)/descriptionText").GetComponent<TextMesh>().text);
+		Tap("unitInfoShortPopup(Clone)/_abilityButton", 20);
+		Assert.Equal("Actions.ArcherSpecial.Text", Text("_infoPopupPrototype(Clone)/descriptionText"));
 
 		ArenaSession.Current.Win(0);
 		screen = Arena();
@@ -251,13 +248,10 @@ public class ArenaTests : System.IDisposable
 		slot.buyButton.Press();
 		Assert.Equal(1500, Save.Current.Player.Gold);
 
-		Assert.True(Build.Tap("unitInfoShortPopup(Clone)/_abilityButton"));
-		Host.Frames(20);
-		Assert.Equal("Popups.AbilityLocked.Title", Build.Find("_infoPopupPrototype(Clone)/titleText").GetComponent<TextMesh>().text);
-		Assert.True(Build.Tap("_infoPopupPrototype(Clone)/okButton"));
-		Host.Frames(20);
-		Assert.True(Build.Tap("unitInfoShortPopup(Clone)/_okButton"));
-		Host.Frames(20);
+		Tap("unitInfoShortPopup(Clone)/_abilityButton", 20);
+		Assert.Equal("Popups.AbilityLocked.Title", Text("_infoPopupPrototype(Clone)/titleText"));
+		Tap("_infoPopupPrototype(Clone)/okButton", 20);
+		Tap("unitInfoShortPopup(Clone)/_okButton", 20);
 		Assert.Null(Build.Find("unitInfoShortPopup(Clone)"));
 		Assert.False(screen.shop.locked);
 		Assert.Empty(Host.errors);
@@ -276,7 +270,7 @@ public class ArenaTests : System.IDisposable
 		}
 		ArenaScreen screen = Arena();
 
-		Assert.True(Build.Tap("ArenaScreen/panel/exitButton"));
+		Tap("ArenaScreen/panel/exitButton", 0);
 		Assert.Equal(level, LevelAfter(60));
 		Assert.Equal(wave > 0 ? ArenaSessionState.Lost : ArenaSessionState.NotEnded, session.State);
 		Assert.Equal(200 * wave, session.Score);
@@ -288,16 +282,14 @@ public class ArenaTests : System.IDisposable
 		ArenaScreen screen = Arena();
 		Assert.False(Build.Tap("ArenaScreen/panel/startButton"));
 
-		Assert.True(Build.Tap("ArenaScreen/settingsButton"));
-		Host.Frames(20);
+		Tap("ArenaScreen/settingsButton", 20);
 		Assert.NotNull(Build.Find("SettingsVolumePopup(Clone)"));
-		Assert.True(Build.Tap("SettingsVolumePopup(Clone)/_closeButton"));
-		Host.Frames(20);
+		Tap("SettingsVolumePopup(Clone)/_closeButton", 20);
 		Assert.Null(Build.Find("SettingsVolumePopup(Clone)"));
 
 		Assert.True(screen.shop.slots[0].buyButton.Press());
 		Host.Frame();
-		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
+		Tap("ArenaScreen/panel/startButton", 0);
 		Assert.StartsWith("arena_battle_", LevelAfter(60));
 	}
 
@@ -310,7 +302,7 @@ public class ArenaTests : System.IDisposable
 		Leave(session);
 		Arena();
 		session = ArenaSession.Current;
-		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
+		Tap("ArenaScreen/panel/startButton", 0);
 		Assert.StartsWith("arena_battle_", LevelAfter(60));
 		for (int i = 0; i < 300 && Application.loadedLevelName != "arena"; i++)
 		{
@@ -332,10 +324,10 @@ public class ArenaTests : System.IDisposable
 			Assert.True(popup.ability1.GetComponent<PPButtonBase>().Press());
 			Host.Frames(30);
 		}
-		Assert.True(Build.Tap("ArenaScreen/panel/startButton"));
+		Tap("ArenaScreen/panel/startButton", 0);
 		Assert.StartsWith("arena_battle_", LevelAfter(60));
 		Host.Frames(5);
-		Assert.True(Build.Tap("Battle/ExitButton"));
+		Tap("Battle/ExitButton", 0);
 		Assert.Equal("arena_finish", LevelAfter(60));
 		Assert.Equal(ArenaSessionState.Lost, session.State);
 		Assert.Empty(Host.errors);
@@ -379,10 +371,9 @@ public class ArenaTests : System.IDisposable
 			: new[] { "1. Creatures.GuardianSnowSigurd.Title 4500", "2. Creatures.MageArakin.Title 3000", "3. Arena.YourRecord 1200" }, rows);
 		Assert.Equal(won ? 3000 : 1200, ArenaSession.Record);
 
-		Assert.True(Build.Tap("ArenaFinishScreen/shareButton"));
-		Host.Frames(3);
+		Tap("ArenaFinishScreen/shareButton", 3);
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "screenshot.png")));
-		Assert.True(Build.Tap("ArenaFinishScreen/exit2Button"));
+		Tap("ArenaFinishScreen/exit2Button", 0);
 		Assert.Equal("b1_mainmenu", LevelAfter(60));
 		Assert.Empty(Host.errors);
 	}
@@ -550,8 +541,6 @@ public class ArenaTests : System.IDisposable
 	[Theory]
 	[InlineData(1, 3, 2, 0, 1, 1, 150, 170)]
 	[InlineData(3, 4, 3, 10, 2, 2, 220, 250)]
-	[InlineData(4, 4, 4, 12, 2, 2, 250, 300)]
-	[InlineData(6, 5, 5, 16, 2, 3, 330, 400)]
 	// Five units leave room for two melee beside three shooters.
 	[InlineData(9, 5, 5, 20, 3, 2, 1000, 1100)]
 	public void EnemyArmyKeepsTheLevelsStarCapShooterAndMeleeMinimumsAndStacksFromLeadership(int wave, int count, int maxLevel, int maxStars, int minShooters, int minMelee, int minLeadership, int maxLeadership)

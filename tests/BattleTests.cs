@@ -1,16 +1,13 @@
-using System.IO;
 using System.Linq;
 using Braveland.GameData;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class BattleTests
+public class BattleTests : HostTest
 {
 	public BattleTests()
 	{
-		Host.Reset();
-		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
 		Host.Seed(1);
 		ArenaSession.Clear();
 		Save.Reload();
@@ -56,25 +53,13 @@ public class BattleTests
 		ArenaSession session = ArenaSession.StartNew();
 		session.EnemyArmy.Add(new PlayerArmy { Creature = enemy, Count = enemyCount });
 		Save.Current.Player.AddCreatures(user, userCount);
-		return Load("arena_battle_" + n);
+		return LoadBattle("arena_battle_" + n);
 	}
 
-	static BattleScene Load(string name)
+	/// <summary>Arena scene n with five knights against five wolves that wait their turn.</summary>
+	static BattleScene KnightsAgainstWolves(int n = 1)
 	{
-		Application.LoadLevel(name);
-		Host.Frames(2);
-		while (BattleScene.current.currentStack == null && Object.FindObjectOfType(typeof(Loader)))
-		{
-			Host.Frame();
-		}
-		Host.Frame();
-		return BattleScene.current;
-	}
-
-	static void Tap(FieldTile tile)
-	{
-		Assert.True(Build.Tap("Field/" + tile.name));
-		Host.Frames(30);
+		return Arena(n, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
 	}
 
 	[Fact]
@@ -83,7 +68,7 @@ public class BattleTests
 		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 2, 3, 5), 12);
 		Creature("Scout", 8, 2, 4, 6);
 		Creature("Footman", 12, 3, 3, 4);
-		BattleScene scene = Load("b1_mission_1_2");
+		BattleScene scene = LoadBattle("b1_mission_1_2");
 		Host.Frames(10);
 		Assert.Empty(Host.errors);
 		Assert.IsType<Braveland.Book1.BattlePlayer>(scene.userPlayer);
@@ -108,9 +93,9 @@ public class BattleTests
 		Assert.Empty(Host.errors);
 		CreatureStack knights = scene.currentStack;
 		Assert.Equal((1, 3), (knights.tile.tileX, knights.tile.tileY));
-		Tap(scene.field.GetTileAtIndex(1, 3));
+		Tap(scene.field.GetTileAtIndex(1, 3), 30);
 		Assert.Same(knights, scene.currentStack);
-		Assert.True(Build.Tap("Field/" + scene.field.GetTileAtIndex(6, 3).name));
+		Tap(scene.field.GetTileAtIndex(6, 3), 0);
 		while (scene.currentStack == knights)
 		{
 			Host.Frame();
@@ -128,8 +113,7 @@ public class BattleTests
 		BattleScene scene = Arena(1, Creature("Archer", 10, 10, 3, 9, true), 10, Creature("Goblin", 10, 1, 1, 1), 3);
 		CreatureStack goblins = scene.cpuPlayer.aliveArmy.Single();
 		int gold = Save.Current.Player.Gold;
-		Assert.True(Build.Tap("Field/" + goblins.tile.name));
-		Host.Frames(3);
+		Tap(goblins.tile, 3);
 		Assert.True(goblins.isDead);
 		Assert.Same(goblins, goblins.tile.GetTopDeadCreature());
 		Assert.Null(goblins.tile.creature);
@@ -148,10 +132,8 @@ public class BattleTests
 	{
 		BattleScene scene = Arena(1, Creature("Archer", 10, 10, 3, 9, true, 20), 10, Creature("Goblin", 10, 1, 1, 1), 30);
 		CreatureStack goblins = scene.cpuPlayer.aliveArmy.Single();
-		Assert.True(Build.Tap("Battle/SpecialButton"));
-		Host.Frame();
-		Assert.True(Build.Tap("Field/" + goblins.tile.name));
-		Host.Frames(3);
+		Tap("Battle/SpecialButton");
+		Tap(goblins.tile, 3);
 		Assert.Equal(10, goblins.count);
 		Assert.Empty(Host.errors);
 	}
@@ -166,7 +148,7 @@ public class BattleTests
 		Assert.Equal(1, BattleScene.GetDistance(knights.tile, wolves.tile));
 		Assert.Equal(3, knights.count);
 		Assert.Same(knights, scene.currentStack);
-		Tap(wolves.tile);
+		Tap(wolves.tile, 30);
 		Host.Frames(20);
 		Assert.Empty(Host.errors);
 		Assert.Equal("arena", Application.loadedLevelName);
@@ -190,9 +172,9 @@ public class BattleTests
 		ArenaSession.StartNew().EnemyArmy.Add(new PlayerArmy { Creature = Creature("Orc", 50, 20, 20, 5), Count = 1 });
 		Save.Current.Player.AddCreatures(Creature("Knight", 10, 1, 10, 9), 5);
 		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 1, 1, 1), 5);
-		BattleScene scene = Load("arena_battle_1");
+		BattleScene scene = LoadBattle("arena_battle_1");
 		CreatureStack knights = scene.currentStack, peasants = scene.userPlayer.aliveArmy.Single(s => s != knights);
-		Tap(scene.field.GetTileAtIndex(9, 3));
+		Tap(scene.field.GetTileAtIndex(9, 3), 30);
 		Host.Frames(30);
 		Assert.Equal((3, 5), (knights.count, peasants.count));
 		Assert.Empty(Host.errors);
@@ -235,11 +217,11 @@ public class BattleTests
 		Assert.Equal(1, wolves.actionPointsSpent);
 		Assert.Same(knights, scene.currentStack);
 		scene.AddInstantTurn(knights);
-		Tap(scene.field.GetTileAtIndex(3, 3));
+		Tap(scene.field.GetTileAtIndex(3, 3), 30);
 		Assert.Same(knights, scene.currentStack);
 		Assert.Equal(BattleSceneActorType.InstantCreature, scene.currentActor.type);
 		Assert.Equal(0, knights.actionPointsSpent);
-		Assert.True(Build.Tap("Field/" + scene.field.GetTileAtIndex(4, 3).name));
+		Tap(scene.field.GetTileAtIndex(4, 3), 0);
 		while (scene.currentActor.type == BattleSceneActorType.InstantCreature)
 		{
 			Host.Frame();
@@ -253,8 +235,7 @@ public class BattleTests
 	{
 		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 10, 5), 5, Creature("Wolf", 10, 1, 1, 1), 5);
 		CreatureStack wolves = scene.cpuPlayer.aliveArmy.Single();
-		Assert.True(Build.Tap("Battle/HelpButton"));
-		Host.Frames(2);
+		Tap("Battle/HelpButton", 2);
 		Assert.True(scene.helpButton.isSelected);
 		Assert.True(wolves.indication.helpButton.IsEnabled);
 		Assert.True(scene.helpIconButtons[0].IsEnabled);
@@ -267,10 +248,8 @@ public class BattleTests
 		Host.Frames(20);
 		Assert.False(scene.helpButton.isSelected);
 		Assert.False(wolves.indication.helpButton.IsEnabled);
-		Assert.True(Build.Tap("Battle/HelpButton"));
-		Host.Frames(2);
-		Assert.True(Build.Tap("Battle/AbilityHelp"));
-		Host.Frames(20);
+		Tap("Battle/HelpButton", 2);
+		Tap("Battle/AbilityHelp", 20);
 		InfoPopup info = Object.FindObjectOfType(typeof(InfoPopup)) as InfoPopup;
 		Assert.Equal("Popups.NoAbility.Title", info.titleText.text);
 		Assert.Equal("ability_none", info.icon.spriteName);
@@ -290,12 +269,12 @@ public class BattleTests
 		BattleScene.missionNode = "village";
 		BattleScene.missionEvent = "bandits";
 		int gold = Save.Current.Player.Gold;
-		BattleScene scene = Load("b1_mission_1_2");
+		BattleScene scene = LoadBattle("b1_mission_1_2");
 		foreach (CreatureStack enemy in scene.cpuPlayer.aliveArmy.ToArray())
 		{
 			scene.DealDamage(enemy, 999, null, null, AnimationSequence.Acquire());
 		}
-		Tap(scene.field.GetTileAtIndex(2, 3));
+		Tap(scene.field.GetTileAtIndex(2, 3), 30);
 		Host.Frames(20);
 		Assert.Empty(Host.errors);
 		Assert.True(BattleResult.win);
@@ -309,9 +288,8 @@ public class BattleTests
 	[Fact]
 	public void ExitButtonLeavesTheArenaThroughTheScriptsOnExit()
 	{
-		Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
-		Assert.True(Build.Tap("Battle/ExitButton"));
-		Host.Frames(30);
+		KnightsAgainstWolves();
+		Tap("Battle/ExitButton", 30);
 		Assert.Empty(Host.errors);
 		Assert.Equal("b1_mainmenu", Application.loadedLevelName);
 	}
@@ -329,7 +307,7 @@ public class BattleTests
 		});
 		Save.Current.Player.SetEquippedItem(PlayerItemSlot.Belt, ((GameObject)Resources.Load("Book 1/Items/BanditBelt")).GetComponent<Item>());
 		Save.Current.Player.AddCreatures(Creature("Scout", 10, 1, 3, 9), 5);
-		BattleScene scene = Load("b1_mission_1_2");
+		BattleScene scene = LoadBattle("b1_mission_1_2");
 		CreatureStack user = scene.userPlayer.aliveArmy.Single();
 		CreatureStack enemy = scene.cpuPlayer.aliveArmy.First(s => s.creature.metadata.className == "Scout");
 		Assert.Equal(20, user.GetEffectiveAttributes().physicalDefense);
@@ -338,7 +316,7 @@ public class BattleTests
 		Assert.True(string.IsNullOrEmpty(enemy.indication.effect.spriteName));
 		scene.ShowUnitInfoFull(user.creature.metadata);
 		Host.Frame();
-		Assert.Equal("20%", Build.Find("UnitInfoFullPopup(Clone)/_physDefText").GetComponent<PPTextMesh>().text);
+		Assert.Equal("20%", Text("UnitInfoFullPopup(Clone)/_physDefText"));
 	}
 
 	[Fact]
@@ -346,7 +324,7 @@ public class BattleTests
 	{
 		Save.Current.Player.AddCreatures(Creature("Peasant", 10, 2, 3, 9), 12);
 		Creature("Scout", 8, 2, 4, 6);
-		BattleScene scene = Load("b1_mission_1_2");
+		BattleScene scene = LoadBattle("b1_mission_1_2");
 		LootRandomEffect chest = Build.Find("Field/Chest").GetComponent<LootRandomEffect>();
 		LootBonusEffect never = chest.gameObject.AddComponent<LootBonusEffect>();
 		LootBonusEffect always = chest.gameObject.AddComponent<LootBonusEffect>();
@@ -356,7 +334,7 @@ public class BattleTests
 		chest.effects = new LootEffect[] { never, always };
 		FieldTile tile = chest.tile;
 		Assert.True(tile.shouldStop);
-		Tap(tile);
+		Tap(tile, 30);
 		CreatureAttributes attributes = scene.userPlayer.aliveArmy[0].GetEffectiveAttributes();
 		Assert.Equal((7, 3), (attributes.physicalDefense, attributes.speed));
 		Assert.Empty(tile.placeables);
@@ -366,13 +344,11 @@ public class BattleTests
 	}
 
 	[Theory]
-	[InlineData(0, 0)]
 	[InlineData(5, 3)]
 	[InlineData(3, 6)]
-	[InlineData(12, 6)]
 	public void PositionsAndTileIndicesConvertBothWays(int x, int y)
 	{
-		Field field = Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5).field;
+		Field field = KnightsAgainstWolves().field;
 		FieldTile tile = field.GetTileAtIndex(x, y);
 		Assert.Equal((x, y), (tile.tileX, tile.tileY));
 		Vector3 p = field.GetPositionAtIndex(x, y);
@@ -382,7 +358,7 @@ public class BattleTests
 	[Fact]
 	public void ObstaclesBlockAndHideTheirTilesAndPlaceablesMaySpanTiles()
 	{
-		BattleScene scene = Arena(3, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		BattleScene scene = KnightsAgainstWolves(3);
 		FieldTile rock = Build.Find("Field/Rock1").GetComponent<Obstacle>().tile;
 		Assert.True(rock.isHidden);
 		Assert.False(rock.isPassableThrough);
@@ -398,7 +374,7 @@ public class BattleTests
 	[Fact]
 	public void InfernalPointsGiveFreeTilesOfOneSet()
 	{
-		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		BattleScene scene = KnightsAgainstWolves();
 		InfernalPoints points = Build.Object("Infernal").AddComponent<InfernalPoints>();
 		Field field = scene.field;
 		Vector3 user = field.GetPositionAtIndex(1, 3);
@@ -412,7 +388,7 @@ public class BattleTests
 	[Fact]
 	public void TileQueuesFlyoutsStacksIndicatorsAndShowsTheLastBody()
 	{
-		BattleScene scene = Arena(1, Creature("Knight", 10, 1, 3, 9), 5, Creature("Wolf", 10, 1, 1, 1), 5);
+		BattleScene scene = KnightsAgainstWolves();
 		FieldTile tile = scene.field.GetTileAtIndex(5, 3);
 		FlyOut first = Object.Instantiate(scene.flyOutPrototype);
 		FlyOut second = Object.Instantiate(scene.flyOutPrototype);

@@ -1,15 +1,12 @@
-using System.IO;
 using Braveland.GameData;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class MapTests
+public class MapTests : HostTest
 {
 	public MapTests()
 	{
-		Host.Reset();
-		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
 		ArenaSession.Clear();
 		Save.Reload();
 		Program.Register();
@@ -35,20 +32,9 @@ public class MapTests
 		Host.Frames(60);
 	}
 
-	private static void Tap(string path, int frames = 40)
-	{
-		Assert.True(Build.Tap(path), path);
-		Host.Frames(frames);
-	}
-
 	private static string HeroNode()
 	{
 		return global::WorldMap.current.hero.transform.parent.name;
-	}
-
-	private static string Text(string path)
-	{
-		return Build.Find(path).GetComponent<TextMesh>().text;
 	}
 
 	private static float NewMark(string row)
@@ -69,16 +55,15 @@ public class MapTests
 		LoadMap();
 		Assert.Equal("1", HeroNode());
 		Assert.False(Build.Tap("Map/3/button"));
-		Assert.True(Build.Tap("Map/4/button"));
-		Host.Frames(20);
+		Tap("Map/4/button", 20);
 		Assert.Equal("1", HeroNode());
 
-		Tap("Map/2/button");
+		Tap("Map/2/button", 40);
 		Assert.Equal("2", HeroNode());
 		Assert.Equal("Map.Message.1", Text("AlertPopup(Clone)/textMesh"));
 		Assert.False(Build.Find("Map/3/button").GetComponent<PPButtonBase>().IsEnabled);
 
-		Tap("AlertPopup(Clone)/okButton");
+		Tap("AlertPopup(Clone)/okButton", 40);
 		Assert.Null(Build.Find("AlertPopup(Clone)"));
 		Assert.True(Build.Find("Map/3/button").GetComponent<PPButtonBase>().IsEnabled);
 		Assert.Equal(100, Save.Current.Player.Gold);
@@ -96,11 +81,11 @@ public class MapTests
 	public void ForkWaitsForOneOfItsNodesDisablesTheOtherAndSendsTheHeroOn()
 	{
 		LoadMap("3", "2");
-		Tap("Map/7/button");
-		Tap("Map/2/button");
+		Tap("Map/7/button", 40);
+		Tap("Map/2/button", 40);
 		Assert.Equal("3", HeroNode());
 
-		Tap("Map/4/button");
+		Tap("Map/4/button", 40);
 		Assert.Equal("4", HeroNode());
 		Assert.False(Build.Find("Map/5/button").GetComponent<PPButtonBase>().IsEnabled);
 		Assert.NotNull(Build.Find("shopPopupPrototype(Clone)"));
@@ -118,22 +103,22 @@ public class MapTests
 		Save.Current.Player.AddGold(100);
 		LoadMap("4", "3");
 		Assert.NotNull(Build.Find("shopPopupPrototype(Clone)"));
-		Assert.Equal("100", Build.Find("shopPopupPrototype(Clone)/goldText").GetComponent<PPTextMesh>().text);
+		Assert.Equal("100", Text("shopPopupPrototype(Clone)/goldText"));
 		Assert.False(Build.Tap("shopPopupPrototype(Clone)/Speed/buyButton"));
 
-		Tap("shopPopupPrototype(Clone)/Archer/buyButton");
+		Tap("shopPopupPrototype(Clone)/Archer/buyButton", 40);
 		Assert.Equal(60, Save.Current.Player.Gold);
-		Assert.Equal("4", Build.Find("shopPopupPrototype(Clone)/Archer/amountText").GetComponent<PPTextMesh>().text);
+		Assert.Equal("4", Text("shopPopupPrototype(Clone)/Archer/amountText"));
 		Assert.Contains(Save.Current.Player.AvailableArmy, a => a.Creature.className == "Archer" && a.Count == 1);
 		Assert.Equal(4, Data.Object("nodes").Object("4").Object("events").Object("Shop").Object("items").Object("Archer").Int("amount"));
 
-		Tap("shopPopupPrototype(Clone)/Archer/hintButton");
+		Tap("shopPopupPrototype(Clone)/Archer/hintButton", 40);
 		Assert.NotNull(Build.Find("unitInfoShortPopupPrototype(Clone)"));
-		Tap("unitInfoShortPopupPrototype(Clone)/_okButton");
-		Tap("shopPopupPrototype(Clone)/Speed/hintButton");
+		Tap("unitInfoShortPopupPrototype(Clone)/_okButton", 40);
+		Tap("shopPopupPrototype(Clone)/Speed/hintButton", 40);
 		Assert.Equal("Spells.Speed.Title", Build.Find("infoPopupPrototype(Clone)").GetComponent<InfoPopup>().title);
-		Tap("infoPopupPrototype(Clone)/okButton");
-		Tap("shopPopupPrototype(Clone)/closeButton");
+		Tap("infoPopupPrototype(Clone)/okButton", 40);
+		Tap("shopPopupPrototype(Clone)/closeButton", 40);
 		Assert.Null(Build.Find("shopPopupPrototype(Clone)"));
 		Assert.Equal(1, Build.Find("Map/4/Shop/accent").GetComponent<PPOpacityController>().opacity);
 		Transform pulse = Build.Find("Map/4/Shop/button").transform;
@@ -141,11 +126,11 @@ public class MapTests
 		Host.Frames(10);
 		Assert.NotEqual(y, pulse.position.y);
 
-		Tap("Map/4/Shop/button");
-		Assert.Equal("4", Build.Find("shopPopupPrototype(Clone)/Archer/amountText").GetComponent<PPTextMesh>().text);
+		Tap("Map/4/Shop/button", 40);
+		Assert.Equal("4", Text("shopPopupPrototype(Clone)/Archer/amountText"));
 		Reload();
 		LoadMap();
-		Assert.Equal("4", Build.Find("shopPopupPrototype(Clone)/Archer/amountText").GetComponent<PPTextMesh>().text);
+		Assert.Equal("4", Text("shopPopupPrototype(Clone)/Archer/amountText"));
 		Assert.Empty(Host.errors);
 	}
 
@@ -153,18 +138,17 @@ public class MapTests
 	public void StrongerBattleAsksFirstThenStartsTheMissionReportingToItsNodeAndEvent()
 	{
 		LoadMap("4", "3");
-		Tap("shopPopupPrototype(Clone)/closeButton");
+		Tap("shopPopupPrototype(Clone)/closeButton", 40);
 		Build.Add<MessageEvent>("After", Build.Find("Map/7").transform).text = "after";
 
-		Tap("Map/7/button");
+		Tap("Map/7/button", 40);
 		Assert.Equal("7", HeroNode());
-		Tap("PromptPopup(Clone)/noButton");
+		Tap("PromptPopup(Clone)/noButton", 40);
 		Assert.Equal("4", HeroNode());
 		Assert.Null(Build.Find("AlertPopup(Clone)"));
 
-		Tap("Map/7/button");
-		Assert.True(Build.Tap("PromptPopup(Clone)/yesButton"));
-		Host.Frames(3);
+		Tap("Map/7/button", 40);
+		Tap("PromptPopup(Clone)/yesButton", 3);
 		Assert.Equal("7", BattleScene.missionNode);
 		Assert.Equal("Battle", BattleScene.missionEvent);
 		Assert.Equal("7", Data.String("hero"));
@@ -194,29 +178,29 @@ public class MapTests
 		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponBow"), IsNew = true });
 		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("HelmStrawHat") });
 		LoadMap();
-		Tap("Map/heroMenuButton");
-		Tap("heroPopupPrototype(Clone)/Weapon");
+		Tap("Map/heroMenuButton", 40);
+		Tap("heroPopupPrototype(Clone)/Weapon", 40);
 		Assert.NotNull(Build.Find("itemsPopupPrototype(Clone)/item2/itemPrototype(Clone)"));
 		Assert.Null(Build.Find("itemsPopupPrototype(Clone)/item3/itemPrototype(Clone)"));
 		Assert.Equal(1, NewMark("item2"));
 		Assert.DoesNotContain(Save.Current.Player.Items, x => x.IsNew);
 
-		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton", 40);
 		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
-		Tap("itemsPopupPrototype(Clone)/item2/itemPrototype(Clone)/itemButton");
+		Tap("itemsPopupPrototype(Clone)/item2/itemPrototype(Clone)/itemButton", 40);
 		Assert.Equal("Hero.MinLevelAlert 2", Text("AlertPopup(Clone)/textMesh"));
 		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
-		Tap("AlertPopup(Clone)/okButton");
-		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
+		Tap("AlertPopup(Clone)/okButton", 40);
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton", 40);
 		Assert.Null(Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon));
 
-		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
-		Tap("itemsPopupPrototype(Clone)/okButton");
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton", 40);
+		Tap("itemsPopupPrototype(Clone)/okButton", 40);
 		Assert.Equal("WeaponDagger", Build.Find("heroPopupPrototype(Clone)/Weapon/icon").GetComponent<PPSprite>().spriteName);
-		Tap("heroPopupPrototype(Clone)/Weapon");
+		Tap("heroPopupPrototype(Clone)/Weapon", 40);
 		Assert.Equal(0, NewMark("item2"));
-		Tap("itemsPopupPrototype(Clone)/okButton");
-		Tap("heroPopupPrototype(Clone)/okButton");
+		Tap("itemsPopupPrototype(Clone)/okButton", 40);
+		Tap("heroPopupPrototype(Clone)/okButton", 40);
 		Reload();
 		Assert.Equal("WeaponDagger", Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon).className);
 		Assert.Empty(Host.errors);
@@ -229,12 +213,12 @@ public class MapTests
 		Save.Current.Player.Items.Add(new PlayerItem { Item = dagger });
 		Save.Current.Player.SetEquippedItem(PlayerItemSlot.Weapon, dagger);
 		LoadMap();
-		Tap("Map/heroMenuButton");
-		Tap("heroPopupPrototype(Clone)/Weapon");
+		Tap("Map/heroMenuButton", 40);
+		Tap("heroPopupPrototype(Clone)/Weapon", 40);
 
-		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/sellButton");
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/sellButton", 40);
 		Assert.Equal("Hero.SellPrompt", Text("PromptPopup(Clone)/textMesh"));
-		Tap("PromptPopup(Clone)/yesButton");
+		Tap("PromptPopup(Clone)/yesButton", 40);
 		Assert.Empty(Save.Current.Player.Items);
 		Assert.Null(Save.Current.Player.GetEquippedItem(PlayerItemSlot.Weapon));
 		Assert.Equal(50, Save.Current.Player.Gold);
@@ -251,13 +235,13 @@ public class MapTests
 		}
 
 		LoadMap();
-		Tap("Map/heroMenuButton");
-		Tap("heroPopupPrototype(Clone)/Weapon");
+		Tap("Map/heroMenuButton", 40);
+		Tap("heroPopupPrototype(Clone)/Weapon", 40);
 		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/upButton"));
-		Tap("itemsPopupPrototype(Clone)/downButton");
+		Tap("itemsPopupPrototype(Clone)/downButton", 40);
 		Assert.Equal("WeaponBow", Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemImage").GetComponent<PPSprite>().spriteName);
 		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/downButton"));
-		Tap("itemsPopupPrototype(Clone)/upButton");
+		Tap("itemsPopupPrototype(Clone)/upButton", 40);
 		Assert.Equal("WeaponDagger", Build.Find("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemImage").GetComponent<PPSprite>().spriteName);
 		Assert.Empty(Host.errors);
 	}
@@ -271,12 +255,12 @@ public class MapTests
 		for (int level = 2; level <= 3; level++)
 		{
 			Assert.False(Build.Tap("Map/heroMenuButton"));
-			Tap("levelUpPopup(Clone)/ability1");
+			Tap("levelUpPopup(Clone)/ability1", 40);
 			Assert.Equal(level, Save.PeekSaveAtSlot(0).Player.Level);
 		}
 
 		Assert.Null(Build.Find("levelUpPopup(Clone)"));
-		Tap("Map/2/button");
+		Tap("Map/2/button", 40);
 		Assert.Equal("2", HeroNode());
 		Assert.Empty(Host.errors);
 	}
@@ -287,23 +271,23 @@ public class MapTests
 		Save.Current.Progress.disableTutorial = false;
 		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponDagger"), IsNew = true });
 		LoadMap();
-		Assert.Equal("Tutorial.Items.1", Build.Find("TutorialArrow(Clone)/textMesh").GetComponent<PPTextMesh>().text);
+		Assert.Equal("Tutorial.Items.1", Text("TutorialArrow(Clone)/textMesh"));
 		Assert.False(Build.Tap("Map/2/button"));
 
-		Tap("Map/heroMenuButton");
-		Assert.Equal("Tutorial.Items.2", Build.Find("TutorialArrow(Clone)/textMesh").GetComponent<PPTextMesh>().text);
+		Tap("Map/heroMenuButton", 40);
+		Assert.Equal("Tutorial.Items.2", Text("TutorialArrow(Clone)/textMesh"));
 		Assert.False(Build.Tap("heroPopupPrototype(Clone)/Helmet"));
 
-		Tap("heroPopupPrototype(Clone)/Weapon");
-		Assert.Equal("Tutorial.Items.3", Build.Find("TutorialArrow(Clone)/textMesh").GetComponent<PPTextMesh>().text);
+		Tap("heroPopupPrototype(Clone)/Weapon", 40);
+		Assert.Equal("Tutorial.Items.3", Text("TutorialArrow(Clone)/textMesh"));
 		Assert.False(Build.Tap("itemsPopupPrototype(Clone)/okButton"));
 
-		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton");
+		Tap("itemsPopupPrototype(Clone)/item1/itemPrototype(Clone)/itemButton", 40);
 		Assert.Null(Build.Find("TutorialArrow(Clone)"));
 		Assert.Contains("items", Save.Current.Progress.completedTutorials);
-		Tap("itemsPopupPrototype(Clone)/okButton");
-		Tap("heroPopupPrototype(Clone)/okButton");
-		Tap("Map/2/button");
+		Tap("itemsPopupPrototype(Clone)/okButton", 40);
+		Tap("heroPopupPrototype(Clone)/okButton", 40);
+		Tap("Map/2/button", 40);
 		Assert.Equal("2", HeroNode());
 
 		Save.Current.Player.Items.Add(new PlayerItem { Item = Item.Find("WeaponBow"), IsNew = true });

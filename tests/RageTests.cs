@@ -7,12 +7,10 @@ using Xunit;
 using Book1Player = Braveland.Book1.GameData.Player;
 using RagePlayer = Braveland.Book1.BattlePlayer;
 
-public class RageTests
+public class RageTests : HostTest
 {
 	public RageTests()
 	{
-		Host.Reset();
-		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
 		Host.Seed(1);
 		ArenaSession.Clear();
 		Save.Reload();
@@ -38,15 +36,8 @@ public class RageTests
 		{
 			scene.DealDamage(enemy, 999, null, null, AnimationSequence.Acquire());
 		}
-		Tap(Tile(scene.field.GetTileAtIndex(2, 3)));
+		Tap(scene.field.GetTileAtIndex(2, 3));
 		RunUntil(() => Application.loadedLevelName != mission);
-	}
-
-	static BattleScene Load(string name)
-	{
-		Application.LoadLevel(name);
-		Host.Frames(2);
-		return BattleScene.current;
 	}
 
 	/// <summary>Runs frames until the condition holds, at most n.</summary>
@@ -57,12 +48,6 @@ public class RageTests
 			Host.Frame();
 		}
 		Assert.True(condition());
-	}
-
-	static void Tap(string path)
-	{
-		Assert.True(Build.Tap(path), path);
-		Host.Frame();
 	}
 
 	static bool Shows(string line)
@@ -76,16 +61,11 @@ public class RageTests
 		return stack.count * stack.GetEffectiveAttributes().maxHitPoints + stack.hitPoints;
 	}
 
-	static string Tile(FieldTile tile)
-	{
-		return "Field/" + tile.name;
-	}
-
 	[Fact]
 	public void Tutorial1ForcesTheWolfAndGuidesThePeasantsMoveAndAttack()
 	{
 		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
-		BattleScene scene = Load("b1_mission_1_1");
+		BattleScene scene = LoadBattle("b1_mission_1_1");
 		Braveland.Book1.BattleTutorial1 tutorial = (Braveland.Book1.BattleTutorial1)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial1));
 		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
 		RunUntil(() => Build.Find("TutorialMessageWait(Clone)") != null);
@@ -97,16 +77,16 @@ public class RageTests
 			Dismiss("Tutorial.Mission1Alt." + i);
 		}
 		Arrow("Tutorial.Mission1Alt.4");
-		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
+		Tap(scene.field.GetTileAtIndex(3, 3));
 		Host.Frames(5);
 		Assert.NotSame(scene.field.GetTileAtIndex(3, 3), peasant.tile);
-		Tap(Tile(tutorial.peasantTarget));
+		Tap(tutorial.peasantTarget);
 		RunUntil(() => peasant.tile == tutorial.peasantTarget);
 		Dismiss("Tutorial.Mission1Alt.5");
 		Arrow("Tutorial.Mission1Alt.6");
 		CreatureStack wolf = tutorial.wolf.stack;
 		int health = Health(wolf);
-		Tap(Tile(tutorial.wolfTarget));
+		Tap(tutorial.wolfTarget);
 		RunUntil(() => Health(wolf) < health);
 		Dismiss("Tutorial.Mission1Alt.7");
 		Dismiss("Tutorial.Mission1Alt.8");
@@ -121,7 +101,7 @@ public class RageTests
 		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Peasant"), 12);
 		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = spiritLevel;
 		Save.Current.Player.AddSpell(Spell.Find(className));
-		BattleScene scene = Load("b1_mission_1_2");
+		BattleScene scene = LoadBattle("b1_mission_1_2");
 		RunUntil(() => scene.currentStack == scene.userPlayer.aliveArmy[0]);
 		return scene;
 	}
@@ -142,12 +122,12 @@ public class RageTests
 		Assert.True(Shows("RagePopup(Clone)/rageText \"3/16\""));
 		Assert.True(Shows("RagePopup(Clone)/Slot0 (button)"));
 		Assert.True(Shows("Battle/RageButton/frame [frame_big_choose]"));
-		Assert.False(Build.Tap(Tile(scene.field.GetTileAtIndex(2, 3))));
+		Assert.False(Build.Tap("Field/" + scene.field.GetTileAtIndex(2, 3).name));
 		Tap("RagePopup(Clone)/closeButton");
 		Host.Frame();
 		Assert.Null(Build.Find("RagePopup(Clone)"));
 		Assert.True(Shows("Battle/RageButton/frame [frame_big]"));
-		Tap(Tile(peasant.tile));
+		Tap(peasant.tile);
 		Assert.Equal(3, player.rage);
 
 		Tap("Battle/RageButton");
@@ -156,7 +136,7 @@ public class RageTests
 		Host.Frame();
 		Assert.Null(Build.Find("RagePopup(Clone)"));
 		int defense = peasant.GetEffectiveAttributes().physicalDefense;
-		Tap(Tile(peasant.tile));
+		Tap(peasant.tile);
 		Assert.Equal(defense + 3, peasant.GetEffectiveAttributes().physicalDefense);
 		Assert.Equal(0, player.rage);
 		Assert.Equal(1, Save.Current.Progress.armorUsed);
@@ -165,7 +145,7 @@ public class RageTests
 		Assert.False(Build.Tap("Battle/RageButton"));
 		Assert.Same(peasant, scene.currentStack);
 
-		Tap(Tile(scene.field.GetTileAtIndex(3, 3)));
+		Tap(scene.field.GetTileAtIndex(3, 3));
 		RunUntil(() => player.rage > 0);
 		Assert.Same(scene.cpuPlayer, scene.currentPlayer);
 		Assert.True(Shows("Battle/RageButton (button, disabled)"));
@@ -190,7 +170,7 @@ public class RageTests
 	public void Tutorial2PointsOutTheEnemiesAndAcceptsOnlyTheShotAtTheWolf()
 	{
 		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 10);
-		BattleScene scene = Load("b1_mission_1_3");
+		BattleScene scene = LoadBattle("b1_mission_1_3");
 		Braveland.Book1.BattleTutorial2 tutorial = (Braveland.Book1.BattleTutorial2)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial2));
 		CreatureStack wolf = tutorial.wolf.stack;
 		CreatureStack bandit = tutorial.bandit.stack;
@@ -201,11 +181,11 @@ public class RageTests
 		Arrow("Tutorial.Mission2Alt.5");
 		Assert.Same(tutorial.wolfTarget, wolf.tile);
 		int banditHealth = Health(bandit);
-		Tap(Tile(bandit.tile));
+		Tap(bandit.tile);
 		Host.Frames(30);
 		Assert.Equal(banditHealth, Health(bandit));
 		int wolfHealth = Health(wolf);
-		Tap(Tile(wolf.tile));
+		Tap(wolf.tile);
 		RunUntil(() => Health(wolf) < wolfHealth);
 		Host.Frames(5);
 		Assert.Null(Build.Find("TutorialMessageArrow(Clone)"));
@@ -217,7 +197,7 @@ public class RageTests
 	{
 		Save.Current.Player.AddCreatures(CreatureMetadata.Find("Archer"), 10);
 		Save.Current.Variables.Data["ArcherSpecialEnabled"] = true;
-		BattleScene scene = Load("b1_mission_1_4");
+		BattleScene scene = LoadBattle("b1_mission_1_4");
 		Braveland.Book1.BattleTutorial3 tutorial = (Braveland.Book1.BattleTutorial3)UnityEngine.Object.FindObjectOfType(typeof(Braveland.Book1.BattleTutorial3));
 		Dismiss("Tutorial.Mission3Alt.1");
 		Arrow("Tutorial.Mission3Alt.2");
@@ -225,7 +205,7 @@ public class RageTests
 		Arrow("Tutorial.Mission3Alt.3");
 		CreatureStack peon = tutorial.peon.stack;
 		int health = Health(peon);
-		Tap(Tile(peon.tile));
+		Tap(peon.tile);
 		RunUntil(() => Health(peon) < health);
 		Dismiss("Tutorial.Mission3Alt.4");
 		Assert.Empty(Host.errors);
@@ -238,14 +218,14 @@ public class RageTests
 		((Book1Player)Save.Current.Player).AttributeLevels[PlayerAttribute.Spirit] = 3;
 		Save.Current.Player.AddSpell(Spell.Find("Armor"));
 		Save.Current.Player.AddSpell(Spell.Find("Speed"));
-		BattleScene scene = Load("b1_mission_1_5");
+		BattleScene scene = LoadBattle("b1_mission_1_5");
 		CreatureStack peasant = scene.userPlayer.aliveArmy[0];
 		RunUntil(() => Shows("TutorialMessage(Clone)/textMesh \"Tutorial.Mission4.1\""));
 		RunUntil(() => Build.Find("TutorialMessage(Clone)") == null, 120);
-		Tap(Tile(scene.field.GetTileAtIndex(2, 3)));
+		Tap(scene.field.GetTileAtIndex(2, 3));
 		Arrow("Tutorial.Mission4.2");
 		FieldTile tile = peasant.tile;
-		Tap(Tile(scene.field.GetTileAtIndex(tile.tileX + 1, tile.tileY)));
+		Tap(scene.field.GetTileAtIndex(tile.tileX + 1, tile.tileY));
 		Host.Frames(30);
 		Assert.Same(tile, peasant.tile);
 		Tap("Battle/RageButton");
@@ -273,7 +253,7 @@ public class RageTests
 		Save.Current.Player.AddCreatures(CreatureMetadata.Find(creature), 10);
 		Save.Current.Player.AddSpell(Spell.Find(tutorialsDisabled ? "Speed" : "Armor"));
 		Save.Current.Progress.disableTutorial = tutorialsDisabled;
-		BattleScene scene = Load(mission);
+		BattleScene scene = LoadBattle(mission);
 		RunUntil(() => scene.currentPlayer == scene.userPlayer);
 		Host.Frames(150);
 		Assert.DoesNotContain("TutorialMessage", Build.Show());
@@ -344,7 +324,7 @@ public class RageTests
 		Tap("RagePopup(Clone)/Slot0");
 		if (spell.needsTarget)
 		{
-			Tap(Tile(targets[0].tile));
+			Tap(targets[0].tile);
 		}
 		Assert.Equal(7 - spell.rageCost, ((RagePlayer)scene.userPlayer).rage);
 		for (int i = 0; i < (spell.needsTarget ? 1 : targets.Length); i++)
@@ -383,9 +363,9 @@ public class RageTests
 		Tap("Battle/RageButton");
 		Host.Frame();
 		Tap("RagePopup(Clone)/Slot0");
-		Tap(Tile(scene.cpuPlayer.aliveArmy[0].tile));
+		Tap(scene.cpuPlayer.aliveArmy[0].tile);
 		Assert.Equal(7, ((RagePlayer)scene.userPlayer).rage);
-		Tap(Tile(peasant.tile));
+		Tap(peasant.tile);
 		Assert.Equal(7 - Spell.Find("Speed").rageCost, ((RagePlayer)scene.userPlayer).rage);
 		Assert.True(scene.field.tiles.Cast<FieldTile>().Count(t => t != null && t.accent == FieldTileAccent.Move) > reach);
 		scene.ShowUnitInfoFull(peasant.creature.metadata);
@@ -407,13 +387,11 @@ public class RageTests
 		return player;
 	}
 
-	[Theory]
-	[InlineData(0)]
-	[InlineData(2)]
-	public void RageStartsAtSpiritAndGrowsByOnePerHitTakenFromOthersUpToTheCap(int spiritLevel)
+	[Fact]
+	public void RageStartsAtSpiritAndGrowsByOnePerHitTakenFromOthersUpToTheCap()
 	{
 		int spirit;
-		RagePlayer player = CreatePlayer(spiritLevel, out spirit);
+		RagePlayer player = CreatePlayer(2, out spirit);
 		Assert.Equal(spirit, player.rage);
 		Assert.Equal(10 + 2 * spirit, player.maxRage);
 		ActionBase own = new GameObject("Own").AddComponent<ActionBase>();

@@ -1,4 +1,3 @@
-using System.IO;
 using Braveland.GameData;
 using LitJson;
 using UnityEngine;
@@ -6,13 +5,11 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class SaveManagerTests
+public class SaveManagerTests : HostTest
 {
 	[Fact]
 	public void RecordsAreQueuedWrittenDeletedAndReadByANewManager()
 	{
-		Host.Reset();
-		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
 		SaveManager manager = SaveManager.current;
 		Assert.Null(manager.Load("System"));
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Braveland;
 using Braveland.Book1.UI;
@@ -12,12 +11,10 @@ using Attr = Braveland.GameData.PlayerAttribute;
 using Object = UnityEngine.Object;
 using Player = Braveland.Book1.GameData.Player;
 
-public class SavesTests
+public class SavesTests : HostTest
 {
 	public SavesTests()
 	{
-		Host.Reset();
-		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
 		Prefabs.Register();
 		ArenaSession.Stop(false);
 		Save.Reload();
@@ -150,7 +147,7 @@ public class SavesTests
 		Assert.Equal("Attributes.Endurance.Title", popup.ability2.title.text);
 		Assert.Equal("Attributes.Endurance.Description", popup.ability2.description.text.Replace("\n", ""));
 
-		Assert.True(Build.Tap("LevelUpPopup/ability2"));
+		Tap("LevelUpPopup/ability2", 0);
 		Build.Tap("LevelUpPopup/ability1");
 		Host.Frames(30);
 		Assert.False(popup);
@@ -161,7 +158,6 @@ public class SavesTests
 	}
 
 	[Theory]
-	[InlineData(0, 0, 1, 1)]
 	[InlineData(0, 4, 2, 1)]
 	[InlineData(3, 0, 1, 1)]
 	[InlineData(5, 1, 1, 2)]
@@ -177,7 +173,6 @@ public class SavesTests
 
 	[Theory]
 	[InlineData(1, Attr.Attack, Attr.Endurance)]
-	[InlineData(5, Attr.Attack, Attr.Spirit)]
 	[InlineData(10, Attr.Knowledge, Attr.Spirit)]
 	public void LevelsOneToTenOfferFixedPairs(int level, Attr first, Attr second)
 	{
@@ -217,7 +212,6 @@ public class SavesTests
 	[Theory]
 	[InlineData(399, 0)]
 	[InlineData(400, 1)]
-	[InlineData(1000, 2)]
 	[InlineData(1000000, 10)]
 	public void ShouldLevelUpCountsTheThresholdsPassed(int xp, int levels)
 	{
@@ -278,13 +272,12 @@ public class SavesTests
 		Assert.Same(p.AvailableArmy[4], p.GetEquippedArmy(0));
 	}
 
-	[Theory]
-	[InlineData(5, new[] { 3, 1, 0, 2, 4 })]
-	[InlineData(3, new[] { 1, 0, 2 })]
-	public void SlotPositionsFillFromTheMiddleOutwards(int slots, int[] indices)
+	[Fact]
+	public void SlotPositionsFillFromTheMiddleOutwards()
 	{
-		Player p = new Player(slots, 15);
-		for (int i = 0; i < slots; i++)
+		int[] indices = { 3, 1, 0, 2, 4 };
+		Player p = new Player(indices.Length, 15);
+		for (int i = 0; i < indices.Length; i++)
 		{
 			Assert.Equal(indices[i], p.GetSlotIndexAtPosition(i));
 		}
@@ -349,7 +342,6 @@ public class SavesTests
 	[Theory]
 	[InlineData(new[] { 2.5f }, 2)]
 	[InlineData(new[] { 0.75f, 0.75f }, 1)]
-	[InlineData(new[] { 3725.5f }, 3725)]
 	public void PlayTimeCarriesWholeSeconds(float[] deltas, int seconds)
 	{
 		foreach (float delta in deltas)

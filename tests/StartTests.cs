@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class StartTests : IDisposable
+public class StartTests : HostTest
 {
 	private readonly StringWriter _log = new StringWriter();
 
@@ -19,8 +19,6 @@ public class StartTests : IDisposable
 
 	public StartTests()
 	{
-		Host.Reset();
-		Host.dataPath = Directory.CreateTempSubdirectory().FullName;
 		Program.Register();
 		foreach (string scene in new[] { "arena", "b1_comics", "b1_worldmap" })
 		{
@@ -32,9 +30,10 @@ public class StartTests : IDisposable
 		Console.SetOut(_log);
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		Console.SetOut(_console);
+		base.Dispose();
 	}
 
 	[Fact]
@@ -122,14 +121,12 @@ public class StartTests : IDisposable
 		OpenMenu();
 		Assert.Equal("Arena.AvailableMessage", Text("AlertPopup(Clone)/textMesh"));
 		Assert.Null(Build.Find("RewardPopup(Clone)"));
-		Assert.True(Build.Tap("AlertPopup(Clone)/okButton"));
-		Host.Frames(20);
+		Tap("AlertPopup(Clone)/okButton", 20);
 		Assert.Null(Build.Find("AlertPopup(Clone)"));
 		Assert.Equal("Arena.ElementalistAvailableMessage", Text("RewardPopup(Clone)/textMesh"));
 		Assert.Equal("elementalist", Build.Find("RewardPopup(Clone)/image").GetComponent<PPSprite>().spriteName);
 		Assert.Equal(1, PlayerPrefs.GetInt("Arena.ElementalistPromoShown"));
-		Assert.True(Build.Tap("RewardPopup(Clone)/okButton"));
-		Host.Frames(20);
+		Tap("RewardPopup(Clone)/okButton", 20);
 		Assert.Equal(0, Popup.popupsCount);
 
 		OpenMenu();
@@ -145,8 +142,7 @@ public class StartTests : IDisposable
 		ArenaSession.IsAvailable = available;
 		PlayerPrefs.SetInt("Arena.ElementalistPromoShown", 1);
 		OpenMenu();
-		Assert.True(Build.Tap("MainMenu/panel/arenaButton"));
-		Host.Frames(20);
+		Tap("MainMenu/panel/arenaButton", 20);
 		Assert.Equal(available ? "arena" : "b1_mainmenu", Application.loadedLevelName);
 		Assert.Equal(available, _log.ToString().Contains("Statistics: SurvivalOpen"));
 		Assert.Equal(available ? null : "MainMenu.ArenaNotAvailable", Text("AlertPopup(Clone)/textMesh"));
@@ -164,8 +160,7 @@ public class StartTests : IDisposable
 			Save.Current.Store();
 		}
 		OpenMenu();
-		Assert.True(Build.Tap("MainMenu/panel/startButton"));
-		Host.Frames(20);
+		Tap("MainMenu/panel/startButton", 20);
 		Assert.Equal(scene, Application.loadedLevelName);
 	}
 
@@ -174,7 +169,7 @@ public class StartTests : IDisposable
 	{
 		ArenaSession.IsAvailable = false;
 		OpenMenu();
-		Assert.True(Build.Tap("MainMenu/panel/exitButton"));
+		Tap("MainMenu/panel/exitButton", 0);
 		Assert.True(Host.quitRequested);
 	}
 
@@ -183,17 +178,15 @@ public class StartTests : IDisposable
 	{
 		ArenaSession.IsAvailable = false;
 		OpenMenu();
-		Assert.True(Build.Tap("MainMenu/settingsButton"));
-		Host.Frames(12);
+		Tap("MainMenu/settingsButton", 12);
 		Assert.Equal(1, Popup.popupsCount);
 		Assert.Equal(AchievementManager.GetSettingsTitle(), Text("MainMenuSettingsPopup(Clone)/socialTitle"));
 		PlayGamesPlatform platform = new PlayGamesPlatform();
 		Social.Active = platform;
 		AchievementManager.Initialize();
-		Assert.True(Build.Tap("MainMenuSettingsPopup(Clone)/socialButton"));
+		Tap("MainMenuSettingsPopup(Clone)/socialButton", 0);
 		Assert.True(platform.authenticated);
-		Assert.True(Build.Tap("MainMenuSettingsPopup(Clone)/_closeButton"));
-		Host.Frames(12);
+		Tap("MainMenuSettingsPopup(Clone)/_closeButton", 12);
 		Assert.Null(Build.Find("MainMenuSettingsPopup(Clone)"));
 		Assert.Equal(0, Popup.popupsCount);
 	}
@@ -238,8 +231,7 @@ public class StartTests : IDisposable
 		Assert.Equal(1f, sounds.musicVolumePersistent);
 		Assert.Equal(0f, sounds.soundVolume);
 		Assert.Equal(0, PlayerPrefs.GetInt("PPSoundManager.soundVolume", 100));
-		Assert.True(Build.Tap("SettingsVolumePopup(Clone)/_closeButton"));
-		Host.Frames(12);
+		Tap("SettingsVolumePopup(Clone)/_closeButton", 12);
 		Assert.Null(Build.Find("SettingsVolumePopup(Clone)"));
 	}
 
@@ -255,7 +247,7 @@ public class StartTests : IDisposable
 		Assert.False(alert.isFinished);
 		Host.Frames(10);
 		Assert.True(alert.isReady);
-		Assert.True(Build.Tap("AlertPopup(Clone)/okButton"));
+		Tap("AlertPopup(Clone)/okButton", 0);
 		alert.Close(null);
 		Assert.True(alert.isFinished);
 		Assert.False(alert.isReady);
@@ -276,8 +268,7 @@ public class StartTests : IDisposable
 		Host.Frames(15);
 		Assert.False(_waited);
 		Assert.Equal(PromptPopupResult.None, prompt.result);
-		Assert.True(Build.Tap("PromptPopup(Clone)/" + button));
-		Host.Frame();
+		Tap("PromptPopup(Clone)/" + button);
 		Assert.True(_waited);
 		Host.Frames(15);
 		Assert.False(prompt);
@@ -298,8 +289,7 @@ public class StartTests : IDisposable
 		Assert.Equal("description", Text("InfoPopup(Clone)/descriptionText"));
 		Assert.Equal("comment", Text("InfoPopup(Clone)/commentText"));
 		Assert.Equal("icon", Build.Find("InfoPopup(Clone)/icon").GetComponent<PPSprite>().spriteName);
-		Assert.True(Build.Tap("InfoPopup(Clone)/okButton"));
-		Host.Frames(12);
+		Tap("InfoPopup(Clone)/okButton", 12);
 		Assert.False(info);
 	}
 
@@ -351,9 +341,4 @@ public class StartTests : IDisposable
 		Host.Frames(40);
 	}
 
-	private static string Text(string path)
-	{
-		GameObject go = Build.Find(path);
-		return go != null ? go.GetComponent<TextMesh>().text : null;
-	}
 }
