@@ -78,6 +78,14 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	public bool isExiting { get; private set; }
 
 	/// <summary>
+	/// Leaving, or one side with no stacks left, ends the battle.
+	/// </summary>
+	public bool isOver
+	{
+		get { return isExiting || userPlayer.aliveArmy.Count == 0 || cpuPlayer.aliveArmy.Count == 0; }
+	}
+
+	/// <summary>
 	/// Sorted by priority, highest first.
 	/// </summary>
 	public readonly List<BattleSceneScript> scripts = new List<BattleSceneScript>();
@@ -102,7 +110,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 		Loader loader = Loader.FinishLoading();
 		SetUp();
 		yield return loader.Hide();
-		while (userPlayer.aliveArmy.Count > 0 && cpuPlayer.aliveArmy.Count > 0 && !isExiting)
+		while (!isOver)
 		{
 			if (_queue.Count == 0)
 			{

@@ -46,7 +46,7 @@ public class WaitingForPlayerActionState : BattleStateBase
 		{
 			yield return null;
 			// Leaving, or a spell's last kill, ends the battle at once.
-			if (scene.isExiting || scene.userPlayer.aliveArmy.Count == 0 || scene.cpuPlayer.aliveArmy.Count == 0)
+			if (scene.isOver)
 			{
 				scene.ClearAccents();
 				yield break;
