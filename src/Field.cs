@@ -113,7 +113,8 @@ public class Field : MonoBehaviour {
         p.x = Mathf.Round(p.x);
         p.y = Mathf.Round(p.y);
         stack.transform.position = p;
-        stack.creature.SetZ(GetZForY(p.y));
+        if (stack.creature)
+            stack.creature.SetZ(GetZForY(p.y));
         tile.creature = stack;
         // A stack placed this way always occupies exactly this one tile.
         stack.tiles.Clear();stack.tiles.Add(tile);

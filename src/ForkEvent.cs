@@ -100,7 +100,8 @@ public class ForkEvent : NodeEvent
 
 		this._effectShown = true;
 
-		if ((this.nodes != null) && (this.nodes.Length > 0))
+		// With no node chosen (the tap wait ended with none) no branch is closed and the hero stays.
+		if ((this.nodes != null) && (this.nodes.Length > 0) && (this.selectedIndex >= 0))
 		{
 			for (int i = 0; i < this.nodes.Length; ++i)
 			{
@@ -113,8 +114,6 @@ public class ForkEvent : NodeEvent
 					this.nodes[i].visual.isEnabled = true;
 			}
 
-			// Needs a valid selectedIndex. Reaching here with -1 and a non-empty nodes array would
-			// index out of range.
 			this.node.map.gotoNode = this.nodes[this.selectedIndex].node;
 		}
 

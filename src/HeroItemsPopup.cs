@@ -146,7 +146,7 @@ public class ExtendedItemsPopup : HeroItemsPopup
 		var popup = PromptPopup.Create(transform.position.z - 5, Localization.GetMessage("Hero.SellPrompt"));
 		bool yes = false;
 
-		// Leaves the loop only on "yes". Any other answer leaves the coroutine waiting.
+		// Leaves the loop on the answer; only "yes" sells.
 		while (true)
 		{
 			if (popup.currentEvent == "yes")
@@ -154,6 +154,8 @@ public class ExtendedItemsPopup : HeroItemsPopup
 				yes = true;
 				break;
 			}
+			if (popup.currentEvent == "no")
+				break;
 
 			yield return null;
 		}
@@ -162,7 +164,7 @@ public class ExtendedItemsPopup : HeroItemsPopup
 			yield break;
 
 		var p = Save.Current.Player;
-		var sold = true;
+		var sold = false;
 
 		for (int i = p.Items.Count - 1; i >= 0; --i)
 			if (p.Items[i].Item == item.item)
@@ -293,6 +295,8 @@ public class HeroItemsPopup : Popup
 				yes = true;
 				break;
 			}
+			if (popup.currentEvent == "no")
+				break;
 
 			yield return null;
 		}
@@ -301,7 +305,7 @@ public class HeroItemsPopup : Popup
 			yield break;
 
 		var p = Save.Current.Player;
-		var sold = true;
+		var sold = false;
 
 		for (int i = p.Items.Count - 1; i >= 0; --i)
 			if (p.Items[i].Item == item.item)

@@ -24,7 +24,7 @@ public class InfernalPointsSet : MonoBehaviour
 			{
 				break;
 			}
-			FieldTile tile = field.GetTileAtPosition(fieldTransform.localToWorldMatrix * locations[i]);
+			FieldTile tile = field.GetTileAtPosition(fieldTransform.localToWorldMatrix.MultiplyPoint(locations[i]));
 			if (!tile || !tile.IsFreeForCreature(creature))
 			{
 				continue;

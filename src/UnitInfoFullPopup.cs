@@ -162,7 +162,7 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 		}
 
 		// At most three effect icons are shown, centred by shifting the first icon left; three
-		// icons start at -2 spacings.
+		// icons start at -1 spacing.
 		effectsCount = Mathf.Min(effectsCount, 3);
 		if(effectsCount == 0)
 		{
@@ -172,7 +172,7 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 		_effectsTitle.opacity = 1f;
 
 		Vector3 position = Vector3.zero;
-		position.x -= _effectsSpacing * (effectsCount - 1);
+		position.x -= 0.5f * _effectsSpacing * (effectsCount - 1);
 
 		// Walks effects from the end, so the newest three with descriptions are shown.
 		for(int i = stack.effects.Count - 1; i >= 0; i--)

@@ -388,6 +388,11 @@ public class ArenaTests : HostTest
 		ArenaSession.SetGoldBonus(100);
 		ArenaSession.SetGoldBonus(0);
 		Assert.Equal(1500, ArenaSession.StartNew().Save.Player.Gold);
+
+		ArenaSession.Current.Store();
+		ArenaSession.SetGoldBonus(100);
+		Assert.Equal(1500, ArenaSession.Continue().Save.Player.Gold);
+		Assert.Equal(1600, ArenaSession.StartNew().Save.Player.Gold);
 	}
 
 	[Fact]

@@ -369,6 +369,9 @@ public class BattleTests : HostTest
 		Assert.Equal(new[] { scene.field.GetTileAtIndex(2, 2), scene.field.GetTileAtIndex(3, 2) }, wagon.tiles);
 		Assert.True(scene.field.GetTileAtIndex(3, 2).isPassableThrough);
 		Assert.False(scene.field.GetTileAtIndex(3, 2).IsFreeFor(Build.Add<Obstacle>("Stone")));
+		CreatureStack bare = Build.Object("Bare").AddComponent<CreatureStack>();
+		scene.field.AssignStackToTile(bare, scene.field.GetTileAtIndex(5, 4));
+		Assert.Same(bare, scene.field.GetTileAtIndex(5, 4).creature);
 	}
 
 	[Fact]

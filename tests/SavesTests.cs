@@ -270,6 +270,18 @@ public class SavesTests : HostTest
 		Assert.Equal(1, changes);
 		Assert.True(p.AddCreatures(CreatureMetadata.Find("Scout"), 1));
 		Assert.Same(p.AvailableArmy[4], p.GetEquippedArmy(0));
+		float power = p.ArmyPower;
+		p.LevelUp(Attr.Leadership, 1);
+		Assert.True(p.ArmyPower > power);
+	}
+
+	[Fact]
+	public void OldSlotsSaveEquipsOnlyTheCreaturesStillFound()
+	{
+		player.FromElementary(JValue.Parse("{\"slots\":[{\"creature\":\"Gone\",\"count\":3},{\"creature\":\"Peasant\",\"count\":2}]}"));
+		Assert.Null(player.GetEquippedArmy(0));
+		Assert.Equal("Peasant", player.GetEquippedArmy(1).Creature.className);
+		Assert.True(player.ArmyPower > 0);
 	}
 
 	[Fact]
@@ -330,8 +342,12 @@ public class SavesTests : HostTest
 		player.LevelUp(Attr.Spirit, 1);
 		player.AddCreatures(CreatureMetadata.Find("Peasant"), 4);
 		player.AddSpell(Spell.Find("Speed"));
-		player.SetEquippedItem(PlayerItemSlot.Weapon, Item.Find("WeaponBow"));
+		Item tagged = Build.Add<Item>("Tagged");
+		tagged.stateTag = "cursed";
+		player.SetEquippedItem(PlayerItemSlot.Weapon, tagged);
+		Assert.NotEmpty(player.State);
 		player.NewGame();
+		Assert.Empty(player.State);
 		Assert.Equal(new[] { 0, 0, 1, 0 }, new[] { player.Gold, player.XP, player.Level, player.AttributeLevels[Attr.Spirit] });
 		Assert.Empty(player.AvailableArmy);
 		Assert.Null(player.GetEquippedArmy(0));

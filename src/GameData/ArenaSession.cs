@@ -375,17 +375,19 @@ namespace GameData
             return arenaEnabled > 0;
         }
 
-        private ArenaSession()
+        private ArenaSession(bool newRun)
         {
             Save = new Save(true, SlotCount, MaxStars);
             // Passing null initialises default data. Continue then overwrites it with the loaded
             // data.
             Save.FromElementary(null);
             var gold = StartGold;
-            gold += Mathf.Max(0, PlayerPrefs.GetInt(GoldBonusKey, 0));
-            // The gold bonus is used once. It is removed as soon as it is added to the starting
-            // gold, so a later run does not receive it again.
-            PlayerPrefs.DeleteKey(GoldBonusKey);
+            // The gold bonus is used once, by a new run. It is removed as soon as it is added to
+            // the starting gold, so a later run does not receive it again.
+            if (newRun) {
+                gold += Mathf.Max(0, PlayerPrefs.GetInt(GoldBonusKey, 0));
+                PlayerPrefs.DeleteKey(GoldBonusKey);
+            }
             Save.Player.SetGold(gold);
             Wave = 0;
             EnemyArmy = new List<PlayerArmy>(7);
@@ -397,7 +399,7 @@ namespace GameData
         /// </summary>
         public static ArenaSession StartNew()
         {
-            current = new ArenaSession();
+            current = new ArenaSession(true);
             try {
                 SaveManager.current.Save(SaveName, null);
             }
@@ -416,9 +418,9 @@ namespace GameData
                 if (data == null) {
                     return null;
                 }
-                // The constructor also uses up the pending gold bonus and resets Wave, but
-                // FromElementary then replaces both with the stored values.
-                current = new ArenaSession();
+                // The constructor resets Wave, and FromElementary then replaces it and the gold with
+                // the stored values; the pending gold bonus stays for the next new run.
+                current = new ArenaSession(false);
                 current.Save.FromElementary(data);
                 return current;
             }

@@ -38,6 +38,11 @@ namespace UnityEngine
 		{
 		}
 
+		public static implicit operator Vector3(Vector2 v)
+		{
+			return new Vector3(v.x, v.y, 0);
+		}
+
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
@@ -58,38 +63,17 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Only the path Vector2 -> Vector4 -> Matrix4x4 * -> Vector2 (w = 0: no translation).</summary>
-	public struct Vector4
-	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-
-		public static implicit operator Vector4(Vector2 v)
-		{
-			return new Vector4 { x = v.x, y = v.y };
-		}
-
-		public static implicit operator Vector2(Vector4 v)
-		{
-			return new Vector2(v.x, v.y);
-		}
-	}
-
 	public struct Matrix4x4
 	{
 		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
 
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
+		/// <summary>The point with the translation (w = 1); no projection.</summary>
+		public Vector3 MultiplyPoint(Vector3 v)
 		{
-			return new Vector4
-			{
-				x = m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-				y = m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-				z = m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-				w = m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w
-			};
+			return new Vector3(
+				m00 * v.x + m01 * v.y + m02 * v.z + m03,
+				m10 * v.x + m11 * v.y + m12 * v.z + m13,
+				m20 * v.x + m21 * v.y + m22 * v.z + m23);
 		}
 	}
 

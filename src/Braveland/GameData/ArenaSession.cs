@@ -337,15 +337,18 @@ namespace Braveland.GameData
 			}
 		}
 
-		private ArenaSession()
+		private ArenaSession(bool newRun)
 		{
 			Save = new Save(true, 5, 25);
 			Save.FromElementary(null);
-			// A pending gold bonus is added to the starting 1500 once and then deleted, so it
-			// applies to this run only.
+			// A pending gold bonus is added to a new run's starting 1500 once and then deleted, so
+			// it applies to this run only; a continued run leaves it for the next new one.
 			int num = 1500;
-			num += Mathf.Max(0, PlayerPrefs.GetInt("Arena.GoldBonus", 0));
-			PlayerPrefs.DeleteKey("Arena.GoldBonus");
+			if (newRun)
+			{
+				num += Mathf.Max(0, PlayerPrefs.GetInt("Arena.GoldBonus", 0));
+				PlayerPrefs.DeleteKey("Arena.GoldBonus");
+			}
 			Save.Player.SetGold(num);
 			Wave = 0;
 			EnemyArmy = new List<PlayerArmy>(7);
@@ -393,7 +396,7 @@ namespace Braveland.GameData
 
 		public static ArenaSession StartNew()
 		{
-			current = new ArenaSession();
+			current = new ArenaSession(true);
 			try
 			{
 				// Any previous stored run is overwritten with null. A failure here still returns
@@ -417,7 +420,7 @@ namespace Braveland.GameData
 				{
 					return null;
 				}
-				current = new ArenaSession();
+				current = new ArenaSession(false);
 				current.Save.FromElementary(val);
 				return current;
 			}

@@ -50,10 +50,12 @@ namespace Braveland.GameData
         {
             get
             {
-                // The power is cached; anything that changes slots or counts of equipped stacks
-                // must set slotsDirty or this returns a stale total.
-                if (slotsDirty)
+                // The power is cached for the leadership it was counted with; anything that changes
+                // slots or counts of equipped stacks must set slotsDirty or this returns a stale total.
+                int leadership = GetAttributeValue(PlayerAttribute.Leadership);
+                if (slotsDirty || leadership != armyLeadership)
                 {
+                    armyLeadership = leadership;
                     armyPower = 0;
                     for (int i = 0; i < SlotCount; i++)
                     {
@@ -63,7 +65,7 @@ namespace Braveland.GameData
                         // Creatures that actually fight are capped by leadership: Leadership /
                         // creature leadership, but never more than the stack holds. With
                         // Leadership 100, creature leadership 6 and a stack of 20, only 16 count.
-                        int creatures = Mathf.Min(GetAttributeValue(PlayerAttribute.Leadership) / playerArmy.Creature.leadership, playerArmy.Count);
+                        int creatures = Mathf.Min(leadership / playerArmy.Creature.leadership, playerArmy.Count);
                         // Each counted creature adds coolness times its leadership cost, so power
                         // grows with the leadership it uses.
                         armyPower += (float)creatures * playerArmy.Creature.coolness * playerArmy.Creature.leadership;
@@ -89,6 +91,7 @@ namespace Braveland.GameData
         private PlayerArmy[] slots;
 
         private float armyPower;
+        private int armyLeadership;
         private int maxStars;
 
         private int playSeconds;
@@ -428,6 +431,7 @@ namespace Braveland.GameData
                 equippedItems[i] = null;
             }
             equippedItemsDirty = true;
+            RefreshState();
             DateSaved = System.DateTime.MinValue;
             NotifyHero = false;
         }
@@ -583,14 +587,15 @@ namespace Braveland.GameData
                 for (int i = 0; i < SlotCount; i++)
                 {
                     var item = i < jsSlots.Count ? jsSlots[i] : null;
-                    if (item == null)
+                    CreatureMetadata creature = item == null ? null : CreatureMetadata.Find(item.String("creature"));
+                    if (creature == null)
                     {
                         slots[i] = null;
                         continue;
                     }
                     AvailableArmy.Add(new PlayerArmy()
                     {
-                        Creature = CreatureMetadata.Find(item.String("creature")),
+                        Creature = creature,
                         Count = item.Int("count"),
                     });
                     slots[i] = AvailableArmy[AvailableArmy.Count - 1];
