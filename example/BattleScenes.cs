@@ -70,10 +70,10 @@ public static class BattleScenes
 		{
 			return null;
 		}
-		CreatureStack stack = (CreatureStack)Object.Instantiate(scene.stackPrototype);
+		CreatureStack stack = Object.Instantiate(scene.stackPrototype);
 		stack.name = className + "Stack";
 		stack.count = count;
-		stack.creature = ((GameObject)Object.Instantiate(prefab)).GetComponent<Creature>();
+		stack.creature = Object.Instantiate(prefab).GetComponent<Creature>();
 		stack.creature.name = className;
 		stack.creature.transform.parent = stack.transform;
 		Place(scene.field, stack, index);
