@@ -402,7 +402,7 @@ public class SavesTests : HostTest
 	[InlineData("Speed", "speed")]
 	public void SpellUsesCountTowardsTheirAchievement(string spell, string achievement)
 	{
-		GameObject copy = (GameObject)Object.Instantiate(Spell.Find(spell).gameObject);
+		GameObject copy = Object.Instantiate(Spell.Find(spell).gameObject);
 		for (int i = 1; i <= 12; i++)
 		{
 			copy.SendMessage("OnSpellConsume", SendMessageOptions.RequireReceiver);
