@@ -73,8 +73,7 @@ namespace UnityEngine
 				{
 					return _local;
 				}
-				Vector3 o = _parent.position;
-				return o + Mul(_parent.lossyScale, _local);
+				return _parent.position + Mul(_parent.lossyScale, _local);
 			}
 			set
 			{
