@@ -268,7 +268,7 @@ public class ArenaTests : HostTest
 		{
 			session.Win(200);
 		}
-		ArenaScreen screen = Arena();
+		Arena();
 
 		Tap("ArenaScreen/panel/exitButton", 0);
 		Assert.Equal(level, LevelAfter(60));
