@@ -19,6 +19,6 @@ public abstract class AnimationBase : MonoBehaviour
 	/// </summary>
 	public static AnimationBase GetAnimation(AnimationBase prototype)
 	{
-		return (AnimationBase)Instantiate(prototype);
+		return Instantiate(prototype);
 	}
 }

@@ -157,7 +157,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 			{
 				continue;
 			}
-			CreatureStack stack = (CreatureStack)Instantiate(stackPrototype, builder.transform.position, Quaternion.identity);
+			CreatureStack stack = Instantiate(stackPrototype, builder.transform.position, Quaternion.identity);
 			stack.gameObject.SetActive(true);
 			stack.player = builder is CreatureStackPlayerSlot ? userPlayer : cpuPlayer;
 			stack.creature = builder.ConfigureStack(stack);
@@ -472,7 +472,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 	public void DealDamage(CreatureStack target, int damage, ActionBase action, CreatureStack attacker, AnimationSequence animationSequence)
 	{
 		target.TakeDamage(damage);
-		FlyOut flyOut = (FlyOut)Instantiate(flyOutPrototype);
+		FlyOut flyOut = Instantiate(flyOutPrototype);
 		flyOut.text.text = "-" + damage;
 		flyOut.gameObject.SetActive(true);
 		target.tile.AddFlyOut(flyOut);
@@ -548,7 +548,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	public UnitInfoFullPopup ShowUnitInfoFull(CreatureMetadata creature)
 	{
-		UnitInfoFullPopup popup = (UnitInfoFullPopup)Instantiate(unitInfoFullPopupPrototype, new Vector3(0f, 0f, 10f), Quaternion.identity);
+		UnitInfoFullPopup popup = Instantiate(unitInfoFullPopupPrototype, new Vector3(0f, 0f, 10f), Quaternion.identity);
 		popup.creature = creature;
 		popup.gameObject.SetActive(true);
 		return popup;
@@ -595,7 +595,7 @@ public class BattleScene : SingletonBehaviour<BattleScene>
 
 	public BattleTutorialMessage ShowTutorialMessage(BattleTutorialMessage prototype, Vector3 position, string text)
 	{
-		BattleTutorialMessage message = (BattleTutorialMessage)Instantiate(prototype, position, Quaternion.identity);
+		BattleTutorialMessage message = Instantiate(prototype, position, Quaternion.identity);
 		message.text = text;
 		message.gameObject.SetActive(true);
 		return message;

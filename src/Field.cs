@@ -74,7 +74,7 @@ public class Field : MonoBehaviour {
                 x += offset.x;
             }
             for (int j = 0; j < c; ++j) {
-                GameObject tileObject = (GameObject) Instantiate(tilePrototype, new Vector3(x, y, start.z), Quaternion.identity);
+                GameObject tileObject = Instantiate(tilePrototype, new Vector3(x, y, start.z), Quaternion.identity);
                 tileObject.transform.parent = transform;
                 FieldTile tile = tileObject.GetComponent<FieldTile>();
 
