@@ -111,9 +111,9 @@ public class CreatureStack : FieldObject, IBattleSceneActor
 	public void RefreshIndication()
 	{
 		indication.SetCreatureInfo(this);
-		CreatureAttributes a = creature.attributes;
-		CreatureAttributes b = GetEffectiveAttributes();
-		int[] changes = { b.maxHitPoints - a.maxHitPoints, b.physicalDefense - a.physicalDefense, b.magicalDefense - a.magicalDefense, b.speed - a.speed, b.initiative - a.initiative, b.damageFactor.CompareTo(a.damageFactor), b.defenseFactor.CompareTo(a.defenseFactor) };
+		CreatureAttributes own = creature.attributes;
+		CreatureAttributes effective = GetEffectiveAttributes();
+		int[] changes = { effective.maxHitPoints - own.maxHitPoints, effective.physicalDefense - own.physicalDefense, effective.magicalDefense - own.magicalDefense, effective.speed - own.speed, effective.initiative - own.initiative, effective.damageFactor.CompareTo(own.damageFactor), effective.defenseFactor.CompareTo(own.defenseFactor) };
 		bool up = System.Array.Exists(changes, c => c > 0);
 		bool down = System.Array.Exists(changes, c => c < 0);
 		indication.SetEffect(up ? (down ? CreatureStackEffectIndication.Both : CreatureStackEffectIndication.Positive) : (down ? CreatureStackEffectIndication.Negative : CreatureStackEffectIndication.None));

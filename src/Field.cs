@@ -125,10 +125,10 @@ public class Field : MonoBehaviour {
         if (placeables.Length == 0)
             return;
 
-        List<IntVector2> helper = new List<IntVector2>(2);
+        List<IntVector2> offsetsCache = new List<IntVector2>(2);
         foreach (Placeable placeable in placeables) {
-            helper.Clear();
-            AssignPlaceable(placeable, GetTileAtPosition(placeable.transform.position), helper);
+            offsetsCache.Clear();
+            AssignPlaceable(placeable, GetTileAtPosition(placeable.transform.position), offsetsCache);
         }
     }
 
@@ -154,8 +154,8 @@ public class Field : MonoBehaviour {
     }
 
     public void AttachPregeneratedTiles() {
-        FieldTile[] array = GetComponentsInChildren<FieldTile>();
-        foreach (FieldTile tile in array) {
+        FieldTile[] childTiles = GetComponentsInChildren<FieldTile>();
+        foreach (FieldTile tile in childTiles) {
             if ((tile.tileY < 0) || (tile.tileY >= tilesHeight) || (tile.tileX < 0) || (tile.tileX >= tilesWidth)) {
                 Destroy(tile.gameObject);
                 continue;

@@ -150,10 +150,10 @@ public class FieldTile : MonoBehaviour
 			// entry per FieldTileAccent member, in enum order.
 			_sprite.Play(_sprite.startSprite + accentMap[(int)_accent]);
 
-			string s = indicatorMap[(int)_accent];
-			indicatorSprite.Play(s);
+			string indicatorName = indicatorMap[(int)_accent];
+			indicatorSprite.Play(indicatorName);
 			// The indicator pulses only while the accent maps to a non-empty indicator sprite.
-			SetPulse(!String.IsNullOrEmpty(s));
+			SetPulse(!String.IsNullOrEmpty(indicatorName));
 		}
 	}
 
@@ -292,7 +292,7 @@ public class FieldTile : MonoBehaviour
 		}
 	}
 
-	public void AddIndicator(FieldTileIndicator obj, float offset)
+	public void AddIndicator(FieldTileIndicator indicator, float offset)
 	{
 		Transform myTransform = transform;
 		Vector3 position = myTransform.position;
@@ -322,22 +322,22 @@ public class FieldTile : MonoBehaviour
 			if (_indicators[i] == null || _indicators[i].isReleased)
 			{
 				foundIndex = i;
-				_indicators[i] = obj;
+				_indicators[i] = indicator;
 				break;
 			}
 		}
 		if (foundIndex == -1)
 		{
 			foundIndex = _indicators.Count;
-			_indicators.Add(obj);
+			_indicators.Add(indicator);
 		}
 
 		offset += (float)foundIndex * field.indicatorYStep;
 
 		position.y += offset;
-		Transform objTransform = obj.transform;
-		objTransform.parent = myTransform;
-		objTransform.position = position;
+		Transform indicatorTransform = indicator.transform;
+		indicatorTransform.parent = myTransform;
+		indicatorTransform.position = position;
 	}
 
 	public void AddFlyOut(FlyOut flyout)

@@ -124,10 +124,10 @@ namespace Braveland.Book1
             if (this.side == BattlePlayerSide.Left && this.hasSpecialButton)
             {
                 var animation = AnimationBase.GetAnimation(this._specialButton.generateRageAnimation);
-                var component = animation.GetComponent<RageCounterAnimation>();
-                if (component)
+                var counter = animation.GetComponent<RageCounterAnimation>();
+                if (counter)
                 {
-                    component.delta = 1;
+                    counter.delta = 1;
                 }
                 animationSequence.Play(animation, target, target.tile);
             }
