@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using System.Security.Cryptography;
-using System.Xml.Serialization;
 using LitJson; // uses litjson. http://litjson.sourceforge.net/doc/LitJSON.html
 
 /// <summary>
