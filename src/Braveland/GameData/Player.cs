@@ -732,21 +732,21 @@ namespace Braveland.GameData
         /// Maps a display position to a slot index with the middle first, then alternating
         /// outwards. With 5 slots, positions 0 to 4 map to 3, 1, 0, 2, 4.
         /// </summary>
-        public int GetSlotIndexAtPosition(int i)
+        public int GetSlotIndexAtPosition(int position)
         {
             // The layout needs an odd slot count for a single middle; with an even count the
             // position is returned unchanged.
             if ((SlotCount % 2) == 0)
             {
                 Debug.LogError("Slot count should be even");
-                return i;
+                return position;
             }
             int mid = SlotCount / 2;
-            if (i == mid)
+            if (position == mid)
                 return 0;
-            int dist = Mathf.Abs(i - mid);
+            int dist = Mathf.Abs(position - mid);
             int index = dist * 2 - 1;
-            if (i > mid)
+            if (position > mid)
                 index++;
             return index;
         }

@@ -116,35 +116,35 @@ namespace Braveland.GameData
 			// Blank or whitespace names are dropped, and the key is left out when nothing remains.
 			if (encounteredCreatures.Count > 0)
 			{
-				JArray a = new JArray(encounteredCreatures.Count);
-				foreach (string i in encounteredCreatures)
+				JArray names = new JArray(encounteredCreatures.Count);
+				foreach (string name in encounteredCreatures)
 				{
-					if (!PPText.IsNullOrWhiteSpace(i))
+					if (!PPText.IsNullOrWhiteSpace(name))
 					{
-						a.Add(i);
+						names.Add(name);
 					}
 				}
 
-				if (a.Count > 0)
+				if (names.Count > 0)
 				{
-					data["encounteredCreatures"] = a;
+					data["encounteredCreatures"] = names;
 				}
 			}
 
 			if (completedTutorials.Count > 0)
 			{
-				JArray a = new JArray(completedTutorials.Count);
-				foreach (string i in completedTutorials)
+				JArray names = new JArray(completedTutorials.Count);
+				foreach (string name in completedTutorials)
 				{
-					if (!PPText.IsNullOrWhiteSpace(i))
+					if (!PPText.IsNullOrWhiteSpace(name))
 					{
-						a.Add(i);
+						names.Add(name);
 					}
 				}
 
-				if (a.Count > 0)
+				if (names.Count > 0)
 				{
-					data["completedTutorials"] = a;
+					data["completedTutorials"] = names;
 				}
 			}
 
@@ -174,29 +174,29 @@ namespace Braveland.GameData
 			// Sets are cleared before refilling so nothing carries over from earlier state; blank
 			// entries are skipped.
 			encounteredCreatures.Clear();
-			JArray a = data.Array("encounteredCreatures");
-			if (a != null)
+			JArray names = data.Array("encounteredCreatures");
+			if (names != null)
 			{
-				foreach (JValue value in a)
+				foreach (JValue value in names)
 				{
-					string i = value.String();
-					if (!PPText.IsNullOrWhiteSpace(i))
+					string name = value.String();
+					if (!PPText.IsNullOrWhiteSpace(name))
 					{
-						encounteredCreatures.Add(i);
+						encounteredCreatures.Add(name);
 					}
 				}
 			}
 
 			completedTutorials.Clear();
-			a = data.Array("completedTutorials");
-			if (a != null)
+			names = data.Array("completedTutorials");
+			if (names != null)
 			{
-				foreach (JValue value in a)
+				foreach (JValue value in names)
 				{
-					string i = value.String();
-					if (!PPText.IsNullOrWhiteSpace(i))
+					string name = value.String();
+					if (!PPText.IsNullOrWhiteSpace(name))
 					{
-						completedTutorials.Add(i);
+						completedTutorials.Add(name);
 					}
 				}
 			}

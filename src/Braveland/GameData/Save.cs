@@ -177,20 +177,20 @@ namespace Braveland.GameData
 			SaveManager.current.Save(this);
 		}
 
-		private void AddElementary(ref JObject d, string key, JValue value)
+		private void AddElementary(ref JObject data, string key, JValue value)
 		{
 			if (value == null)
 			{
 				return;
 			}
 
-			if (d == null)
+			if (data == null)
 			{
 				// Sized for the four sections written by ToElementary.
-				d = new JObject(4);
+				data = new JObject(4);
 			}
 
-			d[key] = value;
+			data[key] = value;
 		}
 
 		private static Save Load()

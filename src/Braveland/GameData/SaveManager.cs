@@ -82,10 +82,10 @@ namespace Braveland.GameData
 
 			// FromElementary still runs when nothing is stored, so the data resets to defaults;
 			// the return value says whether anything was found.
-			string k = data.HasSlot ? MakeSlotName(data.DataId, currentSlot) : data.DataId;
-			JValue v = _storage.Read(k);
-			data.FromElementary(v);
-			return v != null;
+			string key = data.HasSlot ? MakeSlotName(data.DataId, currentSlot) : data.DataId;
+			JValue stored = _storage.Read(key);
+			data.FromElementary(stored);
+			return stored != null;
 		}
 
 		public void ClearPending()
@@ -107,8 +107,8 @@ namespace Braveland.GameData
 			{
 				IPersistentData data = _pendingSave[i];
 				// The key uses currentSlot at flush time, not at the time Save was called.
-				string k = data.HasSlot ? MakeSlotName(data.DataId, currentSlot) : data.DataId;
-				_storage.Write(k, data.ToElementary());
+				string key = data.HasSlot ? MakeSlotName(data.DataId, currentSlot) : data.DataId;
+				_storage.Write(key, data.ToElementary());
 			}
 
 			_pendingSave.Clear();
