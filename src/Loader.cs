@@ -40,16 +40,16 @@ public class Loader : MonoBehaviour
 	public static void LoadLevel(string levelName)
 	{
 		UnityEngine.Object prefab = Resources.Load(ProductsManager.CurrentProduct.LoaderPath);
-		GameObject obj = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
-		Loader loader = obj.GetComponent<Loader>();
+		GameObject loaderObject = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+		Loader loader = loaderObject.GetComponent<Loader>();
 		loader.levelToLoad = levelName;
 	}
 
 	public static LoaderMain LoadMain(string levelName)
 	{
 		UnityEngine.Object prefab = Resources.Load(ProductsManager.CurrentProduct.MainLoaderPath);
-		GameObject obj = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
-		Loader loader = obj.GetComponent<Loader>();
+		GameObject loaderObject = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+		Loader loader = loaderObject.GetComponent<Loader>();
 		// Full fade-in path; LoadLevel relies on the field's default, which is also false.
 		loader.finishLoading = false;
 		loader.levelToLoad = levelName;
@@ -66,8 +66,8 @@ public class Loader : MonoBehaviour
 		if (loader == null)
 		{
 			UnityEngine.Object prefab = Resources.Load(ProductsManager.CurrentProduct.LoaderPath);
-			GameObject obj = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
-			loader = obj.GetComponent<Loader>();
+			GameObject loaderObject = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+			loader = loaderObject.GetComponent<Loader>();
 			loader.finishLoading = true;
 		}
 
@@ -80,8 +80,8 @@ public class Loader : MonoBehaviour
 		if (loader == null)
 		{
 			UnityEngine.Object prefab = Resources.Load(ProductsManager.CurrentProduct.MainLoaderPath);
-			GameObject obj = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
-			loader = obj.GetComponent<LoaderMain>();
+			GameObject loaderObject = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+			loader = loaderObject.GetComponent<LoaderMain>();
 			loader.finishLoading = true;
 		}
 

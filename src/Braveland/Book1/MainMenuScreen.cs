@@ -15,10 +15,10 @@ namespace Braveland.Book1 {
 			ArenaSession.Stop(false);
 
 			Camera camera = PPGraphicsCore.current.camera;
-			// Shows a horizontally centered slice of the background; at aspect 1.5 c is about
+			// Shows a horizontally centered slice of the background; at aspect 1.5 visibleWidth is about
 			// 0.84, and wide screens show it all.
-			float c = Mathf.Min(camera.aspect * 768 / 1364, 1);
-			background.uvArea = new Rect(0.5f * (1 - c), 0, c, 1);
+			float visibleWidth = Mathf.Min(camera.aspect * 768 / 1364, 1);
+			background.uvArea = new Rect(0.5f * (1 - visibleWidth), 0, visibleWidth, 1);
 			background.backgroundSize = new Vector2(2 * camera.orthographicSize * camera.aspect, 2 * camera.orthographicSize);
 			background.enabled = true;
 
