@@ -144,7 +144,7 @@ namespace Braveland.Book1.GameData {
 				if (Spells[i] != null && (UnityEngine.Object)Spells[i].Spell != null) {
 					// Each battle gets its own spell copies under the player object, so the saved
 					// spell assets stay untouched.
-					player.availableSpells[i] = (Spell)UnityEngine.Object.Instantiate(Spells[i].Spell);
+					player.availableSpells[i] = UnityEngine.Object.Instantiate(Spells[i].Spell);
 					player.availableSpells[i].transform.parent = spellsParent;
 				}
 			}
