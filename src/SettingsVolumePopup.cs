@@ -58,7 +58,7 @@ public class SettingsVolumePopup : Popup
 		else
 		{
 			// Intermediate steps scale linearly, e.g. value 3 of maxValue 10 stores 0.3.
-			GlobalSingleton<PPSoundManager>.current.musicVolumePersistent = (float)_musicControl.value / (float)(_musicControl.maxValue);
+			GlobalSingleton<PPSoundManager>.current.musicVolumePersistent = (float)_musicControl.value / (float)_musicControl.maxValue;
 		}
 	}
 
@@ -74,7 +74,7 @@ public class SettingsVolumePopup : Popup
 		}
 		else
 		{
-			GlobalSingleton<PPSoundManager>.current.soundVolume = (float)_soundControl.value / (float)(_soundControl.maxValue);
+			GlobalSingleton<PPSoundManager>.current.soundVolume = (float)_soundControl.value / (float)_soundControl.maxValue;
 		}
 	}
 }
