@@ -8,7 +8,7 @@ namespace Braveland.Book1 {
 		public SystemLanguage[] allowedLanguages;
 
 		protected override void Awake() {
-			ProductsManager.CurrentProductId = 0;
+			ProductsManager.CurrentProductId = ProductsManager.Book1;
 
 			// Registered before base.Awake so the filter is in place when locales load.
 			Localization.LoadLanguages += delegate(object sender, LoadLocalesEventArgs e) {

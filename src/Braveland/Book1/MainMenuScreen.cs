@@ -11,7 +11,7 @@ namespace Braveland.Book1 {
 		public MainMenuSettingsPopup settingsPopup;
 
 		protected override void ConfigureSpecial() {
-			ProductsManager.CurrentProductId = 0;
+			ProductsManager.CurrentProductId = ProductsManager.Book1;
 			ArenaSession.Stop(false);
 
 			Camera camera = PPGraphicsCore.current.camera;

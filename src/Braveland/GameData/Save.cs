@@ -41,7 +41,7 @@ namespace Braveland.GameData
 		{
 			_productId = ProductsManager.CurrentProductId;
 			_isLocal = local;
-			if (_productId == 0)
+			if (_productId == ProductsManager.Book1)
 			{
 				_player = new Braveland.Book1.GameData.Player(slotCount, maxStars);
 				_progress = new Progress();
