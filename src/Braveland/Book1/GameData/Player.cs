@@ -15,9 +15,9 @@ namespace Braveland.Book1.GameData {
 		private int[] attrValues;
 
 		/// <summary>
-		/// A slot count or star count of zero or less falls back to SpellCount and 15.
+		/// A slot count or star count of zero or less falls back to StoryPlayerSlotCount and StoryMaxStars.
 		/// </summary>
-		public Player(int slotCount, int maxStars) : base(slotCount > 0 ? slotCount : SpellCount, maxStars > 0 ? maxStars : 15, SpellCount) {
+		public Player(int slotCount, int maxStars) : base(slotCount > 0 ? slotCount : Braveland.GameData.Tables.StoryPlayerSlotCount, maxStars > 0 ? maxStars : Braveland.GameData.Tables.StoryMaxStars, SpellCount) {
 			// Configure must run before attrValues is sized, since Attributes.Length comes from
 			// the table passed here.
 			Configure(Tables.AvailableAttributes, Tables.Levels, Tables.Difficulties, Tables.ItemSlots, null);
@@ -79,7 +79,7 @@ namespace Braveland.Book1.GameData {
 					// Walks backwards so each dropped entry is replaced by the last kept one
 					// without skipping anything; value 0 and maxed attributes are removed.
 					for (int i = availAttrsCount - 1; i >= 0; i--) {
-							if ((int)availAttributes[i] == 0 || AttributeLevels[availAttributes[i]] >= Tables.MaxAttributeLevel) {
+							if (availAttributes[i] == Braveland.GameData.PlayerAttribute.Leadership || AttributeLevels[availAttributes[i]] >= Tables.MaxAttributeLevel) {
 								availAttrsCount--;
 								if (i != availAttrsCount) {
 									availAttributes[i] = availAttributes[availAttrsCount];
