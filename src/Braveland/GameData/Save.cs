@@ -41,7 +41,7 @@ namespace Braveland.GameData
 		{
 			_productId = ProductsManager.CurrentProductId;
 			_isLocal = local;
-			if (_productId == 0)
+			if (_productId == ProductsManager.Book1)
 			{
 				_player = new Braveland.Book1.GameData.Player(slotCount, maxStars);
 				_progress = new Progress();
@@ -177,20 +177,20 @@ namespace Braveland.GameData
 			SaveManager.current.Save(this);
 		}
 
-		private void AddElementary(ref JObject d, string key, JValue value)
+		private void AddElementary(ref JObject data, string key, JValue value)
 		{
 			if (value == null)
 			{
 				return;
 			}
 
-			if (d == null)
+			if (data == null)
 			{
 				// Sized for the four sections written by ToElementary.
-				d = new JObject(4);
+				data = new JObject(4);
 			}
 
-			d[key] = value;
+			data[key] = value;
 		}
 
 		private static Save Load()
