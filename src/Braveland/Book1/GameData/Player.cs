@@ -77,7 +77,7 @@ namespace Braveland.Book1.GameData {
 					Braveland.GameData.PlayerAttribute[] availAttributes = (Braveland.GameData.PlayerAttribute[])Enum.GetValues(typeof(Braveland.GameData.PlayerAttribute));
 					int availAttrsCount = availAttributes.Length;
 					// Walks backwards so each dropped entry is replaced by the last kept one
-					// without skipping anything; value 0 and maxed attributes are removed.
+					// without skipping anything; Leadership and maxed attributes are removed.
 					for (int i = availAttrsCount - 1; i >= 0; i--) {
 							if (availAttributes[i] == Braveland.GameData.PlayerAttribute.Leadership || AttributeLevels[availAttributes[i]] >= Tables.MaxAttributeLevel) {
 								availAttrsCount--;
