@@ -25,9 +25,9 @@ public class ExtendedItemsPopup : HeroItemsPopup
 		var equippedItem = player.GetEquippedItem(slot);
 		_items = new List<HeroItemsPopupItem>(player.Items.Count);
 
-		for (int iii = 0; iii < player.Items.Count; iii++)
+		for (int itemIndex = 0; itemIndex < player.Items.Count; itemIndex++)
 		{
-			PlayerItem pi = player.Items[iii];
+			PlayerItem pi = player.Items[itemIndex];
 
 			if ((pi == null) || (pi.Item == null) || (pi.Item.slot != slot))
 				continue;
@@ -163,13 +163,13 @@ public class ExtendedItemsPopup : HeroItemsPopup
 		if (!yes)
 			yield break;
 
-		var p = Save.Current.Player;
+		var player = Save.Current.Player;
 		var sold = false;
 
-		for (int i = p.Items.Count - 1; i >= 0; --i)
-			if (p.Items[i].Item == item.item)
+		for (int i = player.Items.Count - 1; i >= 0; --i)
+			if (player.Items[i].Item == item.item)
 			{
-				p.Items.RemoveAt(i);
+				player.Items.RemoveAt(i);
 				sold = true;
 				break;
 			}
@@ -214,15 +214,15 @@ public class HeroItemsPopup : Popup
 		var equippedItem = player.GetEquippedItem(slot);
 		_items = new List<HeroItemsPopupItem>(Mathf.Min(player.Items.Count, itemContainers.Length));
 
-		for (int iii = 0, ccc = 0; ccc < itemContainers.Length && iii < player.Items.Count; ++iii)
+		for (int itemIndex = 0, containerIndex = 0; containerIndex < itemContainers.Length && itemIndex < player.Items.Count; ++itemIndex)
 		{
-			PlayerItem pi = player.Items[iii];
+			PlayerItem pi = player.Items[itemIndex];
 
 			if ((pi == null) || (pi.Item == null) || (pi.Item.slot != slot))
 				continue;
 
-			var item = (HeroItemsPopupItem)Instantiate(itemPrototype, itemContainers[ccc].position, Quaternion.identity);
-			item.transform.parent = itemContainers[ccc];
+			var item = (HeroItemsPopupItem)Instantiate(itemPrototype, itemContainers[containerIndex].position, Quaternion.identity);
+			item.transform.parent = itemContainers[containerIndex];
 			item.opacityController.opacityController = opacityController;
 			item.Configure(pi.Item, pi.IsNew);
 
@@ -241,7 +241,7 @@ public class HeroItemsPopup : Popup
 
 			this._items.Add(item);
 			pi.IsNew = false;
-			ccc++;
+			containerIndex++;
 		}
 	}
 
@@ -304,13 +304,13 @@ public class HeroItemsPopup : Popup
 		if (!yes)
 			yield break;
 
-		var p = Save.Current.Player;
+		var player = Save.Current.Player;
 		var sold = false;
 
-		for (int i = p.Items.Count - 1; i >= 0; --i)
-			if (p.Items[i].Item == item.item)
+		for (int i = player.Items.Count - 1; i >= 0; --i)
+			if (player.Items[i].Item == item.item)
 			{
-				p.Items.RemoveAt(i);
+				player.Items.RemoveAt(i);
 				sold = true;
 				break;
 			}
@@ -350,15 +350,15 @@ public class HeroItemsPopup : Popup
 			return 0;
 		});
 
-		var slot = 0;
+		var containerIndex = 0;
 
 		for (int i = 0; i < items.Count; ++i)
 		{
 			var it = items[i];
 			var t = it.transform;
-			t.parent = itemContainers[slot];
+			t.parent = itemContainers[containerIndex];
 			t.localPosition = Vector3.zero;
-			slot++;
+			containerIndex++;
 		}
 
 		// Destroyed last, after the repack has skipped it.
