@@ -32,7 +32,7 @@ public class ExtendedItemsPopup : HeroItemsPopup
 			if ((pi == null) || (pi.Item == null) || (pi.Item.slot != slot))
 				continue;
 
-			var item = (HeroItemsPopupItem)Instantiate(itemPrototype);
+			var item = Instantiate(itemPrototype);
 			item.transform.parent = itemsParent;
 			item.opacityController.opacityController = opacityController;
 			item.Configure(pi.Item, pi.IsNew);
@@ -221,7 +221,7 @@ public class HeroItemsPopup : Popup
 			if ((pi == null) || (pi.Item == null) || (pi.Item.slot != slot))
 				continue;
 
-			var item = (HeroItemsPopupItem)Instantiate(itemPrototype, itemContainers[containerIndex].position, Quaternion.identity);
+			var item = Instantiate(itemPrototype, itemContainers[containerIndex].position, Quaternion.identity);
 			item.transform.parent = itemContainers[containerIndex];
 			item.opacityController.opacityController = opacityController;
 			item.Configure(pi.Item, pi.IsNew);

@@ -96,7 +96,7 @@ public class HeroPopup : Popup
 
 		Vector3 pos = transform.position;
 		pos.z -= 5.0f;
-		HeroItemsPopup popup = (HeroItemsPopup)Instantiate(itemsPopupPrototype, pos, Quaternion.identity);
+		HeroItemsPopup popup = Instantiate(itemsPopupPrototype, pos, Quaternion.identity);
 		popup.slot = _slots.Find(x => x.button == button).slot;
 		popup.gameObject.SetActive(true);
 		StartCoroutine(WaitForItems(popup));

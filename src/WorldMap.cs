@@ -125,7 +125,7 @@ public class WorldMap : MonoBehaviour
 
 	public Popup MakeUnitShortInfo(CreatureMetadata creature)
 	{
-		UnitInfoShortPopup popup = (UnitInfoShortPopup)Instantiate(unitInfoShortPopupPrototype, new Vector3(0, 0, 10), Quaternion.identity);
+		UnitInfoShortPopup popup = Instantiate(unitInfoShortPopupPrototype, new Vector3(0, 0, 10), Quaternion.identity);
 		popup.creature = creature;
 		popup.gameObject.SetActive(true);
 		return popup;
@@ -317,7 +317,7 @@ public class WorldMap : MonoBehaviour
 	{
 		if (_controlsEnabled && !_busy)
 		{
-			HeroPopup popup = (HeroPopup)Instantiate(heroPopupPrototype, new Vector3(0.0f, 0.0f, 20.0f), Quaternion.identity);
+			HeroPopup popup = Instantiate(heroPopupPrototype, new Vector3(0.0f, 0.0f, 20.0f), Quaternion.identity);
 			popup.gameObject.SetActive(true);
 		}
 	}

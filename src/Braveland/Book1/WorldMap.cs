@@ -32,7 +32,7 @@ namespace Braveland.Book1
         EnableMapControls(false);
         while (player.ShouldLevelUp() > 0)
         {
-          var popup = (UI.LevelUpPopup) Instantiate(levelUpPopup, new Vector3(0.0f, 0.0f, 10.0f), Quaternion.identity);
+          var popup = Instantiate(levelUpPopup, new Vector3(0.0f, 0.0f, 10.0f), Quaternion.identity);
           popup.gameObject.SetActive(true);
           while (popup)
             yield return null;
@@ -57,14 +57,14 @@ namespace Braveland.Book1
       EnableMapControls(false);
       var pos = heroMenuButton.transform.position;
       pos.z -= 5.0f;
-      var msg = (BattleTutorialMessageArrow) Instantiate(tutorialMessageArrowPrototype, pos, Quaternion.identity);
+      var msg = Instantiate(tutorialMessageArrowPrototype, pos, Quaternion.identity);
       msg.text = BattleTutorialLogic.GetMessage("Tutorial.Items.1");
       heroMenuButton.ShouldReceiveInput = true;
       while (!heroMenuButton.fireAction)
         yield return null;
       heroMenuButton.ShouldReceiveInput = false;
       msg.Close();
-      var popup = (HeroPopup) Instantiate(heroPopupPrototype, new Vector3(0.0f, 0.0f, 20.0f), Quaternion.identity);
+      var popup = Instantiate(heroPopupPrototype, new Vector3(0.0f, 0.0f, 20.0f), Quaternion.identity);
       popup.gameObject.SetActive(true);
       // Map controls stay off until every popup in the chain has closed.
       while (Popup.popupsCount > 0)

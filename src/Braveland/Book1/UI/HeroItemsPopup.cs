@@ -43,7 +43,7 @@ namespace Braveland.Book1.UI
           it.iconButton.ShouldReceiveInput = true;
           var pos = it.itemImage.transform.position;
           pos.z -= 5.0f;
-          var msg = (BattleTutorialMessageArrow) Instantiate(WorldMap.current.tutorialMessageArrowPrototype, pos, Quaternion.identity);
+          var msg = Instantiate(WorldMap.current.tutorialMessageArrowPrototype, pos, Quaternion.identity);
           // Points the arrow towards the screen centre, based on which side of the origin the item
           // sits.
           msg.right = pos.x > 0.0f;

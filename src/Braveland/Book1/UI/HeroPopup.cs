@@ -50,7 +50,7 @@ namespace Braveland.Book1.UI
         b.ShouldReceiveInput = true;
         var pos = b.transform.position;
         pos.z -= 5.0f;
-        var msg = (BattleTutorialMessageArrow) Instantiate(WorldMap.current.tutorialMessageArrowPrototype, pos, Quaternion.identity);
+        var msg = Instantiate(WorldMap.current.tutorialMessageArrowPrototype, pos, Quaternion.identity);
         msg.right = pos.x > 0.0f;
         msg.text = BattleTutorialLogic.GetMessage("Tutorial.Items.2");
         while (!b.fireAction)
