@@ -42,9 +42,9 @@ public class DungeonBattleEvent : BattleEvent
 	/// </summary>
 	public static void ConfigureDungeonBattle(int dungeonIndex, JValue config)
 	{
-		DungeonInfo[] dti = Save.Current.Player.DungeonTable;
-		int dl = dti[dungeonIndex].GetDungeonForLevel(Save.Current.Player.Level);
-		string[][] sets = dti[dungeonIndex].Levels[dl].Units;
+		DungeonInfo[] dungeonTable = Save.Current.Player.DungeonTable;
+		int levelIndex = dungeonTable[dungeonIndex].GetDungeonForLevel(Save.Current.Player.Level);
+		string[][] sets = dungeonTable[dungeonIndex].Levels[levelIndex].Units;
 		
 		DungeonSession.dungeonIndex = dungeonIndex;
 
@@ -71,8 +71,8 @@ public class DungeonBattleEvent : BattleEvent
 		}
 
 		DungeonSession.enemyArmy = Array.ConvertAll(sets[DungeonSession.setIndex], x => CreatureMetadata.Find(x));
-		DungeonSession.minLeadership = dti[dungeonIndex].Levels[dl].MinLeadership;
-		DungeonSession.maxLeadership = dti[dungeonIndex].Levels[dl].MaxLeadership;
+		DungeonSession.minLeadership = dungeonTable[dungeonIndex].Levels[levelIndex].MinLeadership;
+		DungeonSession.maxLeadership = dungeonTable[dungeonIndex].Levels[levelIndex].MaxLeadership;
 	}
 
 	protected override void Awake()
@@ -181,10 +181,10 @@ public class DungeonBattleEvent : BattleEvent
 
 	protected override float GetBattlePower()
 	{
-		DungeonInfo[] dti = Save.Current.Player.DungeonTable;
-		int dl = dti[dungeonIndex].GetDungeonForLevel(Save.Current.Player.Level);
+		DungeonInfo[] dungeonTable = Save.Current.Player.DungeonTable;
+		int levelIndex = dungeonTable[dungeonIndex].GetDungeonForLevel(Save.Current.Player.Level);
 
-		return dti[dungeonIndex].Levels[dl].CalculateAveragePower();
+		return dungeonTable[dungeonIndex].Levels[levelIndex].CalculateAveragePower();
 	}
 
 	protected override void ConfigureBattle()
