@@ -109,7 +109,7 @@ public class DungeonBattleEvent : BattleEvent
 		// the stored win count reaches EnterLimit. Cleaned wins the choice of message and is the
 		// only case that disables the event.
 		bool empty = Save.Current.Player.DungeonTable[dungeonIndex].OncePerBattle && Save.Current.Variables.Data.Bool(DungeonEventsWaitKey);
-		bool cleaned = Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit > 0 && !(config.Int(EnterCountKey) < Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit);
+		bool cleaned = Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit > 0 && config.Int(EnterCountKey) >= Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit;
 		empty |= cleaned;
 
 		if (empty)
@@ -209,7 +209,7 @@ public class DungeonBattleEvent : BattleEvent
 			// Must match the empty/cleaned test in Fire so that the faded icon agrees with what
 			// entering does.
 			var empty = Save.Current.Player.DungeonTable[dungeonIndex].OncePerBattle && Save.Current.Variables.Data.Bool(DungeonEventsWaitKey)
-				|| Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit > 0 && !(config.Int(EnterCountKey) < Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit);
+				|| Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit > 0 && config.Int(EnterCountKey) >= Save.Current.Player.DungeonTable[dungeonIndex].EnterLimit;
 
 			_battleIconOpacity.opacity = empty ? 0 : 1;
 		}
