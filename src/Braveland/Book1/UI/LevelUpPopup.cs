@@ -23,7 +23,7 @@ namespace Braveland.Book1.UI
       level.text = (player.Level + 1).ToString();
       // Shows how much leadership the next level adds, e.g. table values 12 at this level and 15
       // at the next give "+3".
-      leadership.text = Braveland.GameData.Tables.Attributes[0].GetLocalizedTitle() + " +" + (player.LevelTable[player.Level + 1].Leadership - player.LevelTable[player.Level].Leadership);
+      leadership.text = Braveland.GameData.Tables.Attributes[(int) PlayerAttribute.Leadership].GetLocalizedTitle() + " +" + (player.LevelTable[player.Level + 1].Leadership - player.LevelTable[player.Level].Leadership);
       PlayerAttribute attr1, attr2;
       // A choice needs exactly two attributes. With fewer, the buttons stay unconfigured and no
       // sound is requested.
