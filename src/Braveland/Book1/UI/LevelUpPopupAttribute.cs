@@ -23,7 +23,7 @@ namespace Braveland.Book1.UI
     {
       attribute = attr;
       this.increment = increment;
-      int slot = (int) attr;
+      int tableIndex = (int) attr;
       int addition = 0;
       int attrIdx = System.Array.IndexOf(player.Attributes, attr);
       if (attrIdx >= 0)
@@ -34,10 +34,10 @@ namespace Braveland.Book1.UI
         for (int i = 1; i <= increment; i++)
           addition += Braveland.Book1.GameData.Tables.AttributeLevels[attrIdx][currentLevel + i];
       }
-      title.text = Braveland.GameData.Tables.Attributes[slot].GetLocalizedTitle();
+      title.text = Braveland.GameData.Tables.Attributes[tableIndex].GetLocalizedTitle();
       value.text = "+" + addition;
-      description.text = PPText.Wrap(Braveland.GameData.Tables.Attributes[slot].GetLocalizedDescription(), 22);
-      icon.Play(Braveland.GameData.Tables.Attributes[slot].Icon);
+      description.text = PPText.Wrap(Braveland.GameData.Tables.Attributes[tableIndex].GetLocalizedDescription(), 22);
+      icon.Play(Braveland.GameData.Tables.Attributes[tableIndex].Icon);
     }
   }
 }
