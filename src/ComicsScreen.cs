@@ -28,7 +28,7 @@ public class ComicsScreen : MonoBehaviour
 
 	public ChatBase OpenChat(ChatBase prototype)
 	{
-		ChatBase chat = (ChatBase)Instantiate(prototype, prototype.transform.position, Quaternion.identity);
+		ChatBase chat = Instantiate(prototype, prototype.transform.position, Quaternion.identity);
 		chat.gameObject.SetActive(true);
 		return chat;
 	}

@@ -37,7 +37,7 @@ public class InfoPopup : Popup
 	/// </summary>
 	public static InfoPopup Show(InfoPopup prototype, string title, string description, PPSpriteBundle iconSpriteBundle, string iconSprite)
 	{
-		InfoPopup popup = (InfoPopup)Instantiate(prototype, new Vector3(0f, 0f, 10f), Quaternion.identity);
+		InfoPopup popup = Instantiate(prototype, new Vector3(0f, 0f, 10f), Quaternion.identity);
 		popup.title = title;
 		popup.description = description;
 		popup.iconSpriteBundle = iconSpriteBundle;

@@ -184,7 +184,7 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 			
 			CreatureStackEffectDescription description = stack.effects[i].GetDescription();
 
-			UnitInfoFullPopupEffect effect = (UnitInfoFullPopupEffect)GameObject.Instantiate(_effectsPrototype);
+			UnitInfoFullPopupEffect effect = GameObject.Instantiate(_effectsPrototype);
 			effect.transform.parent = _effectsContainer;
 			effect.transform.localPosition = position;
 			position.x += _effectsSpacing;
@@ -398,7 +398,7 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 			_tooltip.Close();
 		}
 
-		_tooltip = (Tooltip)Instantiate(_tooltipPrototype, position, Quaternion.identity);
+		_tooltip = Instantiate(_tooltipPrototype, position, Quaternion.identity);
 		_tooltip.text = text;
 		_tooltip.gameObject.SetActive(true);
 	}

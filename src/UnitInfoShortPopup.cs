@@ -128,7 +128,7 @@ public class UnitInfoShortPopup : Popup
 
 			for(int i = 0; i < creature.level; i++)
 			{
-				GameObject go = (GameObject)Instantiate(_starPrototype, p, Quaternion.identity);
+				GameObject go = Instantiate(_starPrototype, p, Quaternion.identity);
 				go.transform.parent = _stars;
 				go.SetActive(true);
 				p.x += _starsSpacing;
@@ -144,7 +144,7 @@ public class UnitInfoShortPopup : Popup
 		Vector3 position = transform.position;
 		position.z -= 5f;
 		// Placed 5 units nearer in z so the info popup draws over this popup.
-		InfoPopup popup = (InfoPopup)GameObject.Instantiate<InfoPopup>(_infoPopupPrototype, position, Quaternion.identity);
+		InfoPopup popup = GameObject.Instantiate<InfoPopup>(_infoPopupPrototype, position, Quaternion.identity);
 		popup.title = PPTech.Localization.GetMessage("Actions." + action.className + ".Title");
 		popup.description = PPTech.Localization.GetMessage("Actions." + action.className + ".Text");
 		popup.iconSpriteBundle = action.iconSpriteBundle;
@@ -157,7 +157,7 @@ public class UnitInfoShortPopup : Popup
 	{
 		Vector3 position = transform.position;
 		position.z -= 5f;
-		InfoPopup popup = (InfoPopup)GameObject.Instantiate<InfoPopup>(_infoPopupPrototype, position, Quaternion.identity);
+		InfoPopup popup = GameObject.Instantiate<InfoPopup>(_infoPopupPrototype, position, Quaternion.identity);
 		popup.title = PPTech.Localization.GetMessage("Popups.AbilityLocked.Title");
 		popup.description = PPTech.Localization.GetMessage("Popups.AbilityLocked.Text");
 		popup.iconSpriteBundle = _abilityBackground.spriteBundle;
