@@ -46,7 +46,7 @@ public class CreatureStackPlayerSlot : CreatureStackBuilderBase {
 
     public override Creature ConfigureStack(CreatureStack stack) {
         GameObject prefab = _creatureData.gameObject;
-        GameObject instanceObject = (GameObject) Instantiate(prefab);
+        GameObject instanceObject = Instantiate(prefab);
         instanceObject.name = _creatureData.className; //we don't want to have "(Clone)" signature on instantiated prefab
         CreatureStackBuilderBase instanceBuilder = instanceObject.GetComponent<CreatureStackBuilderBase>();
         if (instanceBuilder != null)
@@ -201,7 +201,7 @@ public class DungeonEnemySlot : CreatureStackBuilderBase {
 
     public override Creature ConfigureStack(CreatureStack stack) {
         GameObject prefab = _creatureData.gameObject;
-        GameObject instanceObject = (GameObject) Instantiate(prefab);
+        GameObject instanceObject = Instantiate(prefab);
         instanceObject.name = _creatureData.className; //we don't want to have "(Clone)" signature on instantiated prefab
         CreatureStackBuilderBase instanceBuilder = instanceObject.GetComponent<CreatureStackBuilderBase>();
         if (instanceBuilder != null)
