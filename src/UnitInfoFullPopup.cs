@@ -63,13 +63,13 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 
 		base.OnConfigure();
 
-		// attrs gets only Mechanics effects and attrs2 all effects; comparing them colours each
-		// stat as buff, debuff or mixed.
-		CreatureAttributes attrs = new CreatureAttributes();
-		attrs.Assign(this.creature.creature.attributes);
+		// mechanicsAttrs gets only Mechanics effects and allAttrs all effects; comparing them
+		// colours each stat as buff, debuff or mixed.
+		CreatureAttributes mechanicsAttrs = new CreatureAttributes();
+		mechanicsAttrs.Assign(this.creature.creature.attributes);
 		
-		CreatureAttributes attrs2 = new CreatureAttributes();
-		attrs2.Assign(attrs);
+		CreatureAttributes allAttrs = new CreatureAttributes();
+		allAttrs.Assign(mechanicsAttrs);
 
 		CreatureStack stack = null;
 
@@ -79,39 +79,39 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 			if((stack = t.GetComponent<CreatureStack>()) != null)
 			{
 				{
-					stack.ApplyEffectsToAttributes(attrs, CreatureStackEffectType.Mechanics);
-					stack.ApplyEffectsToAttributes(attrs2, CreatureStackEffectType.All);
+					stack.ApplyEffectsToAttributes(mechanicsAttrs, CreatureStackEffectType.Mechanics);
+					stack.ApplyEffectsToAttributes(allAttrs, CreatureStackEffectType.All);
 				}
 
 				ConfigureEffects(stack);
 			}
 		}
 
-		ActionDamage dam = new ActionDamage();
+		ActionDamage mechanicsDamage = new ActionDamage();
  		CreatureAction action = creature.creature.defaultAction;
 		if(action)
 		{
-			dam = creature.creature.defaultAction.GetDamageDisplayInfo();
+			mechanicsDamage = creature.creature.defaultAction.GetDamageDisplayInfo();
 		}
 		// ActionDamage is assigned before both ModifyDamage calls so the two results can be
 		// compared.
-		ActionDamage dam2 = dam;
+		ActionDamage allDamage = mechanicsDamage;
 
-		ModifyDamage(ref dam, attrs, stack, action, CreatureStackEffectType.Mechanics);
-		ModifyDamage(ref dam2, attrs2, stack, action, CreatureStackEffectType.All);
+		ModifyDamage(ref mechanicsDamage, mechanicsAttrs, stack, action, CreatureStackEffectType.Mechanics);
+		ModifyDamage(ref allDamage, allAttrs, stack, action, CreatureStackEffectType.All);
 
-		ModifyDefense(attrs);
-		ModifyDefense(attrs2);
+		ModifyDefense(mechanicsAttrs);
+		ModifyDefense(allAttrs);
 
-		if(dam.minValue != dam2.minValue || dam.maxValue != dam2.maxValue)
+		if(mechanicsDamage.minValue != allDamage.minValue || mechanicsDamage.maxValue != allDamage.maxValue)
 		{
 			// Buff
-			if(dam2.minValue >= dam.minValue && dam2.maxValue >= dam.maxValue)
+			if(allDamage.minValue >= mechanicsDamage.minValue && allDamage.maxValue >= mechanicsDamage.maxValue)
 			{
 				_damageText.color = _buffColor;
 			}
 			// debuff
-			else if(dam2.minValue <= dam.minValue && dam2.maxValue <= dam.maxValue)
+			else if(allDamage.minValue <= mechanicsDamage.minValue && allDamage.maxValue <= mechanicsDamage.maxValue)
 			{
 				_damageText.color = _debuffColor;
 			}
@@ -124,24 +124,24 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 
 		// The zero test uses the Mechanics-only value while the shown numbers come from the
 		// all-effects value.
-		if(dam.maxValue <= 0)
+		if(mechanicsDamage.maxValue <= 0)
 		{
 			_damageText.text = "0";
 		}
-		else if(dam2.maxValue == dam2.minValue)
+		else if(allDamage.maxValue == allDamage.minValue)
 		{
-			_damageText.text = dam2.maxValue.ToString();
+			_damageText.text = allDamage.maxValue.ToString();
 		}
 		else
 		{
-			_damageText.text = dam2.minValue.ToString() + "-" + dam2.maxValue.ToString();
+			_damageText.text = allDamage.minValue.ToString() + "-" + allDamage.maxValue.ToString();
 		}
 
-		SetAttribute(_hpText, attrs.maxHitPoints, attrs2.maxHitPoints, attrs2.maxHitPoints.ToString());
-		SetAttribute(_physDefText, attrs.physicalDefense, attrs2.physicalDefense, attrs2.physicalDefense.ToString() + "%");
-		SetAttribute(_magDefText, attrs.magicalDefense, attrs2.magicalDefense, attrs2.magicalDefense.ToString() + "%");
-		SetAttribute(_speedText, attrs.speed, attrs2.speed, attrs2.speed.ToString());
-		SetAttribute(_initiativeText, attrs.initiative, attrs2.initiative, attrs2.initiative.ToString());
+		SetAttribute(_hpText, mechanicsAttrs.maxHitPoints, allAttrs.maxHitPoints, allAttrs.maxHitPoints.ToString());
+		SetAttribute(_physDefText, mechanicsAttrs.physicalDefense, allAttrs.physicalDefense, allAttrs.physicalDefense.ToString() + "%");
+		SetAttribute(_magDefText, mechanicsAttrs.magicalDefense, allAttrs.magicalDefense, allAttrs.magicalDefense.ToString() + "%");
+		SetAttribute(_speedText, mechanicsAttrs.speed, allAttrs.speed, allAttrs.speed.ToString());
+		SetAttribute(_initiativeText, mechanicsAttrs.initiative, allAttrs.initiative, allAttrs.initiative.ToString());
 	}
 
 	private void ConfigureEffects(CreatureStack stack)
@@ -218,19 +218,19 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 			// The tooltip text is built on first tap and cached on the effect.
 			if(effect.message == null)
 			{
-				CreatureStackEffectDescription message = effect.description;
+				CreatureStackEffectDescription description = effect.description;
 				
-				if(string.IsNullOrEmpty(message.title))
+				if(string.IsNullOrEmpty(description.title))
 				{
-					effect.message = message.text ?? string.Empty;
+					effect.message = description.text ?? string.Empty;
 				}
-				else if(string.IsNullOrEmpty(message.text))
+				else if(string.IsNullOrEmpty(description.text))
 				{
-					effect.message = message.title ?? string.Empty;
+					effect.message = description.title ?? string.Empty;
 				}
 				else
 				{
-					effect.message = string.Format("{0}. {1}", message.title, message.text);
+					effect.message = string.Format("{0}. {1}", description.title, description.text);
 				}
 			}
 
