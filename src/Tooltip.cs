@@ -129,8 +129,8 @@ public class Tooltip : MonoBehaviour
 		Rect area = sprite.GetSpriteArea();
 
 		float maxX = camera.orthographicSize * camera.aspect;
-		bool invertA = false;
-		bool invertB = false;
+		bool invertX = false;
+		bool invertY = false;
 		
 		Vector3 pos = transform.position;
 
@@ -138,18 +138,18 @@ public class Tooltip : MonoBehaviour
 		// orthographicSize times aspect.
 		if(pos.x + area.xMax >= maxX - 10f || pos.x + area.xMin <= -maxX + 10f)
 		{
-			invertA = true;
+			invertX = true;
 		}
 
 		float maxY = camera.orthographicSize;
 		if(pos.y + area.yMax >= maxY - 10f || pos.y + area.yMin <= -maxY + 10f)
 		{
-			invertB = true;
+			invertY = true;
 		}
 
-		if(invertA || invertB)
+		if(invertX || invertY)
 		{
-			Invert(invertA, invertB);
+			Invert(invertX, invertY);
 		}
 	}
 
