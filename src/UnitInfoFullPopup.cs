@@ -196,7 +196,7 @@ public class UnitInfoFullPopup : UnitInfoShortPopup
 			effect.icon.startSprite = description.iconSprite;
 			if(description.iconScale != 0)
 			{
-				effect.icon.startScale = new Vector2(description.iconScale, description.iconScale);;
+				effect.icon.startScale = new Vector2(description.iconScale, description.iconScale);
 			}
 			
 			effect.button.Tap = OnButtonEffect;
