@@ -343,13 +343,13 @@ namespace Braveland.GameData
 			Save.FromElementary(null);
 			// A pending gold bonus is added to a new run's starting 1500 once and then deleted, so
 			// it applies to this run only; a continued run leaves it for the next new one.
-			int num = 1500;
+			int gold = 1500;
 			if (newRun)
 			{
-				num += Mathf.Max(0, PlayerPrefs.GetInt("Arena.GoldBonus", 0));
+				gold += Mathf.Max(0, PlayerPrefs.GetInt("Arena.GoldBonus", 0));
 				PlayerPrefs.DeleteKey("Arena.GoldBonus");
 			}
-			Save.Player.SetGold(num);
+			Save.Player.SetGold(gold);
 			Wave = 0;
 			EnemyArmy = new List<PlayerArmy>(7);
 		}
@@ -361,11 +361,11 @@ namespace Braveland.GameData
 			{
 				return arenaEnabled > 0;
 			}
-			int @int = PlayerPrefs.GetInt("Arena.IsAvailable", -1);
+			int stored = PlayerPrefs.GetInt("Arena.IsAvailable", -1);
 			// The value -1 means the key was never written. The result is cached in arenaEnabled
 			// so that later calls skip the save scan.
-			arenaEnabled = ((@int > 0) ? 1 : 0);
-			if (@int > 0)
+			arenaEnabled = ((stored > 0) ? 1 : 0);
+			if (stored > 0)
 			{
 				return true;
 			}
@@ -381,12 +381,12 @@ namespace Braveland.GameData
 					arenaEnabled = 1;
 					// Notification is requested only on the first discovery, when no availability
 					// had been recorded before.
-					notify = @int < 0;
+					notify = stored < 0;
 					break;
 				}
 			}
 			// The result is persisted only when it is new or has changed.
-			if (@int < 0 || arenaEnabled != @int)
+			if (stored < 0 || arenaEnabled != stored)
 			{
 				PlayerPrefs.SetInt("Arena.IsAvailable", arenaEnabled);
 				PlayerPrefs.Save();
@@ -415,13 +415,13 @@ namespace Braveland.GameData
 			try
 			{
 				// This returns null when there is no stored run or loading throws.
-				JValue val = SaveManager.current.Load("Arena");
-				if (val == null)
+				JValue stored = SaveManager.current.Load("Arena");
+				if (stored == null)
 				{
 					return null;
 				}
 				current = new ArenaSession(false);
-				current.Save.FromElementary(val);
+				current.Save.FromElementary(stored);
 				return current;
 			}
 			catch
@@ -528,26 +528,26 @@ namespace Braveland.GameData
 			// After the first wave the shop budget is 70% of the player's leadership. For example,
 			// 200 leadership becomes 140, which sets which creatures are affordable and how many
 			// of each.
-			int num = ((Wave == 0) ? Save.Player.GetAttributeValue(PlayerAttribute.Leadership) : Mathf.RoundToInt((float)Save.Player.GetAttributeValue(PlayerAttribute.Leadership) * 0.7f));
+			int leadership = ((Wave == 0) ? Save.Player.GetAttributeValue(PlayerAttribute.Leadership) : Mathf.RoundToInt((float)Save.Player.GetAttributeValue(PlayerAttribute.Leadership) * 0.7f));
 			// A stored shop is rebuilt as-is so that reopening or reloading shows the same offers.
 			// Win clears it on advancing.
-			if (!CheckStoredShopItems(shopItems, creatures, abilities, spells, num))
+			if (!CheckStoredShopItems(shopItems, creatures, abilities, spells, leadership))
 			{
-				JArray jArray = new JArray();
-				Save.Variables.Data["shop"] = jArray;
+				JArray shopData = new JArray();
+				Save.Variables.Data["shop"] = shopData;
 				if (availableCreatureItems == null)
 				{
 					availableCreatureItems = new List<CreatureShopItem>(Save.Player.SlotCount);
 				}
 				if (Wave == 0)
 				{
-					bool flag = false;
+					bool promoGuaranteed = false;
 					// The first time this runs on the device, the last creature is guaranteed as
 					// an extra offer beside 2 random ones. On later runs it only joins the random
 					// pool, from which 3 are drawn.
 					if (PlayerPrefs.GetInt("Arena.ElementalistPromoAdded", 0) == 0)
 					{
-						flag = true;
+						promoGuaranteed = true;
 						PlayerPrefs.SetInt("Arena.ElementalistPromoAdded", 1);
 						PlayerPrefs.Save();
 					}
@@ -558,26 +558,26 @@ namespace Braveland.GameData
 					{
 						availableCreatureItems.Add(creatures[i]);
 					}
-					if (!flag)
+					if (!promoGuaranteed)
 					{
 						availableCreatureItems.Add(creatures[creatures.Length - 1]);
 					}
-					for (int num2 = Mathf.Min(availableCreatureItems.Count, flag ? 2 : 3); num2 > 0; num2--)
+					for (int randomOffers = Mathf.Min(availableCreatureItems.Count, promoGuaranteed ? 2 : 3); randomOffers > 0; randomOffers--)
 					{
 						int index = Random.Range(0, availableCreatureItems.Count);
-						AddCreature(shopItems, jArray, availableCreatureItems[index], num);
+						AddCreature(shopItems, shopData, availableCreatureItems[index], leadership);
 						availableCreatureItems.RemoveAt(index);
 					}
-					if (flag)
+					if (promoGuaranteed)
 					{
-						AddCreature(shopItems, jArray, creatures[creatures.Length - 1], num);
+						AddCreature(shopItems, shopData, creatures[creatures.Length - 1], leadership);
 					}
 				}
 				else
 				{
-					FillCreatures(shopItems, jArray, creatures, num);
-					FillAbilities(shopItems, jArray, abilities);
-					FillSpells(shopItems, jArray, spells);
+					FillCreatures(shopItems, shopData, creatures, leadership);
+					FillAbilities(shopItems, shopData, abilities);
+					FillSpells(shopItems, shopData, spells);
 				}
 			}
 		}
@@ -591,10 +591,10 @@ namespace Braveland.GameData
 			{
 				return;
 			}
-			JArray jArray = new JArray();
+			JArray enemyData = new JArray();
 			// The array is attached before it is filled and written back through the reference. An
 			// empty pool leaves an empty list stored.
-			Save.Variables.Data["enemies"] = jArray;
+			Save.Variables.Data["enemies"] = enemyData;
 			WaveInfo waveInfo = Waves[Wave];
 			if (availableCreatures == null)
 			{
@@ -625,32 +625,32 @@ namespace Braveland.GameData
 			CapStars();
 			CapMinimums();
 			// This walks backwards so that RemoveAt does not skip the next element.
-			for (int num = EnemyArmy.Count - 1; num >= 0; num--)
+			for (int armyIndex = EnemyArmy.Count - 1; armyIndex >= 0; armyIndex--)
 			{
-				int num2 = 0;
+				int leadership = 0;
 				if (Waves[Wave].MinLeadership > 0)
 				{
 					// MaxLeadership is inclusive because Random.Range on ints excludes its upper
 					// bound.
-					num2 = ((Waves[Wave].MaxLeadership >= Waves[Wave].MinLeadership) ? Random.Range(Waves[Wave].MinLeadership, Waves[Wave].MaxLeadership + 1) : Waves[Wave].MinLeadership);
+					leadership = ((Waves[Wave].MaxLeadership >= Waves[Wave].MinLeadership) ? Random.Range(Waves[Wave].MinLeadership, Waves[Wave].MaxLeadership + 1) : Waves[Wave].MinLeadership);
 				}
-				if (num2 <= 0)
+				if (leadership <= 0)
 				{
-					num2 = Save.Player.GetAttributeValue(PlayerAttribute.Leadership);
+					leadership = Save.Player.GetAttributeValue(PlayerAttribute.Leadership);
 				}
-				PlayerArmy playerArmy = EnemyArmy[num];
+				PlayerArmy playerArmy = EnemyArmy[armyIndex];
 				// Integer division gives the stack size. With 160 leadership and a creature
 				// costing 30 the stack is 5 units, and a creature costing more than the budget
 				// yields 0 and is dropped.
-				playerArmy.Count = num2 / playerArmy.Creature.leadership;
+				playerArmy.Count = leadership / playerArmy.Creature.leadership;
 				if (playerArmy.Count == 0)
 				{
-					EnemyArmy.RemoveAt(num);
+					EnemyArmy.RemoveAt(armyIndex);
 				}
 			}
 			for (int k = 0; k < EnemyArmy.Count; k++)
 			{
-				jArray.Add(new JObject(2)
+				enemyData.Add(new JObject(2)
 				{
 					{
 						"name",
@@ -663,24 +663,24 @@ namespace Braveland.GameData
 
 		private bool CheckStoredShopItems(List<ShopItem> shopItems, CreatureShopItem[] creatures, CreatureAbilityShopItem[] abilities, SpellShopItem[] spells, int leadership)
 		{
-			JArray jArray = Save.Variables.Data.Array("shop");
-			if (jArray == null)
+			JArray shopData = Save.Variables.Data.Array("shop");
+			if (shopData == null)
 			{
 				return false;
 			}
-			for (int i = 0; i < jArray.Count; i++)
+			for (int i = 0; i < shopData.Count; i++)
 			{
-				JObject jObject = jArray.Object(i);
-				string text = jObject.String("name");
-				if (string.IsNullOrEmpty(text))
+				JObject entry = shopData.Object(i);
+				string itemName = entry.String("name");
+				if (string.IsNullOrEmpty(itemName))
 				{
 					continue;
 				}
-				if (jObject.Int("type") == 1)
+				if (entry.Int("type") == 1)
 				{
 					for (int j = 0; j < creatures.Length; j++)
 					{
-						if (creatures[j].creature.className == text)
+						if (creatures[j].creature.className == itemName)
 						{
 							if (leadership >= creatures[j].creature.leadership)
 							{
@@ -695,24 +695,24 @@ namespace Braveland.GameData
 					}
 					continue;
 				}
-				if (jObject.Int("type") == 2)
+				if (entry.Int("type") == 2)
 				{
 					for (int k = 0; k < abilities.Length; k++)
 					{
-						if (abilities[k].flagName == text)
+						if (abilities[k].flagName == itemName)
 						{
 							shopItems.Add(abilities[k]);
 						}
 					}
 					continue;
 				}
-				if (jObject.Int("type") != 3)
+				if (entry.Int("type") != 3)
 				{
 					continue;
 				}
 				for (int l = 0; l < spells.Length; l++)
 				{
-					if (spells[l].spell.className == text)
+					if (spells[l].spell.className == itemName)
 					{
 						shopItems.Add(spells[l]);
 					}
@@ -725,30 +725,30 @@ namespace Braveland.GameData
 
 		private bool CheckStoredEnemies(CreatureMetadata[] creatures)
 		{
-			JArray jArray = Save.Variables.Data.Array("enemies");
-			if (jArray == null)
+			JArray enemyData = Save.Variables.Data.Array("enemies");
+			if (enemyData == null)
 			{
 				return false;
 			}
-			for (int i = 0; i < jArray.Count; i++)
+			for (int i = 0; i < enemyData.Count; i++)
 			{
-				JObject jObject = jArray.Object(i);
-				string text = jObject.String("name");
-				if (string.IsNullOrEmpty(text))
+				JObject entry = enemyData.Object(i);
+				string creatureName = entry.String("name");
+				if (string.IsNullOrEmpty(creatureName))
 				{
 					continue;
 				}
 				for (int j = 0; j < creatures.Length; j++)
 				{
-					if (creatures[j].className == text)
+					if (creatures[j].className == creatureName)
 					{
-						int num = jObject.Int("count");
-						if (num > 0)
+						int count = entry.Int("count");
+						if (count > 0)
 						{
 							EnemyArmy.Add(new PlayerArmy
 							{
 								Creature = creatures[j],
-								Count = num
+								Count = count
 							});
 						}
 						break;
@@ -771,13 +771,13 @@ namespace Braveland.GameData
 			}
 			helperCreatureItems.Clear();
 			int units = Shops[Wave].Units;
-			int num = Mathf.Max(0, player.SlotCount - player.AvailableArmy.Count);
+			int freeSlots = Mathf.Max(0, player.SlotCount - player.AvailableArmy.Count);
 			// One offer is kept for a new creature when the player has a free army slot. The rest
 			// go to topping up stacks that are below maxCreatures. With Units 2 and a free slot,
 			// at most 1 offer is a refill.
-			int num2 = Mathf.Min(1, num);
-			int num3 = Mathf.Min(units - num2, player.AvailableArmy.Count);
-			if (num3 > 0)
+			int newCreatureOffers = Mathf.Min(1, freeSlots);
+			int refillOffers = Mathf.Min(units - newCreatureOffers, player.AvailableArmy.Count);
+			if (refillOffers > 0)
 			{
 				availableCreatureItems.Clear();
 				for (int i = 0; i < player.AvailableArmy.Count; i++)
@@ -796,14 +796,14 @@ namespace Braveland.GameData
 						}
 					}
 				}
-				while (num3 > 0 && availableCreatureItems.Count > 0)
+				while (refillOffers > 0 && availableCreatureItems.Count > 0)
 				{
 					int index = Random.Range(0, availableCreatureItems.Count);
 					CreatureShopItem creatureShopItem = availableCreatureItems[index];
 					availableCreatureItems.RemoveAt(index);
 					helperCreatureItems.Add(creatureShopItem);
 					AddCreature(shopItems, data, creatureShopItem, leadership);
-					num3--;
+					refillOffers--;
 					units--;
 				}
 			}
@@ -824,35 +824,35 @@ namespace Braveland.GameData
 				{
 					continue;
 				}
-				bool flag = true;
+				bool stackNotFull = true;
 				for (int l = 0; l < player.AvailableArmy.Count; l++)
 				{
-					PlayerArmy playerArmy2 = player.AvailableArmy[l];
-					if (playerArmy2.Creature.className == creatures[k].creature.className && playerArmy2.Count >= playerArmy2.Creature.maxCreatures)
+					PlayerArmy playerArmy = player.AvailableArmy[l];
+					if (playerArmy.Creature.className == creatures[k].creature.className && playerArmy.Count >= playerArmy.Creature.maxCreatures)
 					{
-						flag = false;
+						stackNotFull = false;
 						break;
 					}
 				}
-				if (flag)
+				if (stackNotFull)
 				{
 					availableCreatureItems.Add(creatures[k]);
 				}
 			}
 			for (; units > 0 && availableCreatureItems.Count > 0; units--)
 			{
-				int index2 = Random.Range(0, availableCreatureItems.Count);
-				CreatureShopItem creatureShopItem2 = availableCreatureItems[index2];
-				availableCreatureItems.RemoveAt(index2);
-				helperCreatureItems.Add(creatureShopItem2);
-				AddCreature(shopItems, data, creatureShopItem2, leadership);
+				int index = Random.Range(0, availableCreatureItems.Count);
+				CreatureShopItem creatureShopItem = availableCreatureItems[index];
+				availableCreatureItems.RemoveAt(index);
+				helperCreatureItems.Add(creatureShopItem);
+				AddCreature(shopItems, data, creatureShopItem, leadership);
 			}
 		}
 
 		private void FillAbilities(List<ShopItem> shopItems, JArray data, CreatureAbilityShopItem[] abilities)
 		{
-			int abilities2 = Shops[Wave].Abilities;
-			if (abilities2 <= 0)
+			int offers = Shops[Wave].Abilities;
+			if (offers <= 0)
 			{
 				return;
 			}
@@ -864,29 +864,29 @@ namespace Braveland.GameData
 			for (int i = 0; i < abilities.Length; i++)
 			{
 				CreatureAbilityShopItem creatureAbilityShopItem = abilities[i];
-				bool @bool = Save.Variables.Data.Bool(creatureAbilityShopItem.flagName);
+				bool currentValue = Save.Variables.Data.Bool(creatureAbilityShopItem.flagName);
 				// An ability whose flag already holds its target value is considered bought. An
 				// ability is also offered only for a creature present in the player's army.
-				if (@bool == creatureAbilityShopItem.flagValue)
+				if (currentValue == creatureAbilityShopItem.flagValue)
 				{
 					continue;
 				}
-				bool flag = false;
+				bool inArmy = false;
 				Player player = Save.Player;
 				for (int j = 0; j < player.AvailableArmy.Count; j++)
 				{
 					if (creatureAbilityShopItem.creature.metadata.className == player.AvailableArmy[j].Creature.className)
 					{
-						flag = true;
+						inArmy = true;
 						break;
 					}
 				}
-				if (flag)
+				if (inArmy)
 				{
 					availableAbilityItems.Add(creatureAbilityShopItem);
 				}
 			}
-			for (; abilities2 > 0 && availableAbilityItems.Count > 0; abilities2--)
+			for (; offers > 0 && availableAbilityItems.Count > 0; offers--)
 			{
 				int index = Random.Range(0, availableAbilityItems.Count);
 				shopItems.Add(availableAbilityItems[index]);
@@ -904,8 +904,8 @@ namespace Braveland.GameData
 
 		private void FillSpells(List<ShopItem> shopItems, JArray data, SpellShopItem[] spells)
 		{
-			int num = Shops[Wave].Spells;
-			if (num <= 0)
+			int offers = Shops[Wave].Spells;
+			if (offers <= 0)
 			{
 				return;
 			}
@@ -919,22 +919,22 @@ namespace Braveland.GameData
 			for (int i = 0; i < spells.Length && i < Shops[Wave].SpellsSelection; i++)
 			{
 				SpellShopItem spellShopItem = spells[i];
-				bool flag = true;
+				bool isNew = true;
 				Player player = Save.Player;
 				for (int j = 0; j < player.Spells.Length; j++)
 				{
 					if (player.Spells[j] != null && player.Spells[j].Spell.className == spellShopItem.spell.className)
 					{
-						flag = false;
+						isNew = false;
 						break;
 					}
 				}
-				if (flag)
+				if (isNew)
 				{
 					availableSpellItems.Add(spellShopItem);
 				}
 			}
-			for (; num > 0 && availableSpellItems.Count > 0; num--)
+			for (; offers > 0 && availableSpellItems.Count > 0; offers--)
 			{
 				int index = Random.Range(0, availableSpellItems.Count);
 				shopItems.Add(availableSpellItems[index]);
@@ -958,12 +958,12 @@ namespace Braveland.GameData
 			{
 				return;
 			}
-			int num = 0;
+			int stars = 0;
 			for (int i = 0; i < EnemyArmy.Count; i++)
 			{
-				num += EnemyArmy[i].Creature.level;
+				stars += EnemyArmy[i].Creature.level;
 			}
-			if (num <= Waves[Wave].MaxStars)
+			if (stars <= Waves[Wave].MaxStars)
 			{
 				return;
 			}
@@ -978,9 +978,9 @@ namespace Braveland.GameData
 			// Each pass downgrades one random unit above level 1 to a lower-level creature from
 			// the same pool. The loop stops when the total fits MaxStars or no unit can be
 			// lowered, so the cap is not guaranteed.
-			while (num > Waves[Wave].MaxStars)
+			while (stars > Waves[Wave].MaxStars)
 			{
-				bool flag = false;
+				bool downgraded = false;
 				helperArmy.Clear();
 				for (int j = 0; j < EnemyArmy.Count; j++)
 				{
@@ -1008,11 +1008,11 @@ namespace Braveland.GameData
 					}
 					int level = playerArmy.Creature.level;
 					playerArmy.Creature = helperCreatures[Random.Range(0, helperCreatures.Count)];
-					num += playerArmy.Creature.level - level;
-					flag = true;
+					stars += playerArmy.Creature.level - level;
+					downgraded = true;
 					break;
 				}
-				if (!flag)
+				if (!downgraded)
 				{
 					break;
 				}
@@ -1029,34 +1029,34 @@ namespace Braveland.GameData
 			// The upper bound on shooters leaves room for MinMelee melee units but never drops
 			// below MinShooters. With 5 units, MinMelee 3 and MinShooters 2 the bound is max(2, 2)
 			// = 2.
-			int num = Mathf.Max(EnemyArmy.Count - Waves[Wave].MinMelee, minShooters);
-			int num2 = 0;
+			int maxShooters = Mathf.Max(EnemyArmy.Count - Waves[Wave].MinMelee, minShooters);
+			int shooters = 0;
 			for (int i = 0; i < EnemyArmy.Count; i++)
 			{
 				if (EnemyArmy[i].Creature.creature.isShooter)
 				{
-					num2++;
+					shooters++;
 				}
 			}
-			if (num2 >= minShooters && num2 <= num)
+			if (shooters >= minShooters && shooters <= maxShooters)
 			{
 				return;
 			}
 			// Picks a target shooter count inside the allowed range and converts units toward it.
 			// With 4 units, MinShooters 2 and MinMelee 2 the range is [2, 2], so 1 shooter becomes
 			// 2 by converting one melee unit.
-			int num3 = Random.Range(minShooters, num + 1);
-			bool flag;
-			int num4;
-			if (num2 > num3)
+			int targetShooters = Random.Range(minShooters, maxShooters + 1);
+			bool fromShooters;
+			int conversions;
+			if (shooters > targetShooters)
 			{
-				flag = true;
-				num4 = num2 - num3;
+				fromShooters = true;
+				conversions = shooters - targetShooters;
 			}
 			else
 			{
-				flag = false;
-				num4 = num3 - num2;
+				fromShooters = false;
+				conversions = targetShooters - shooters;
 			}
 			if (helperCreatures == null)
 			{
@@ -1066,20 +1066,20 @@ namespace Braveland.GameData
 			{
 				helperArmy = new List<PlayerArmy>(EnemyArmy.Capacity);
 			}
-			int num5 = 0;
+			int stars = 0;
 			for (int j = 0; j < EnemyArmy.Count; j++)
 			{
-				num5 += EnemyArmy[j].Creature.level;
+				stars += EnemyArmy[j].Creature.level;
 			}
 			helperArmy.Clear();
 			for (int k = 0; k < EnemyArmy.Count; k++)
 			{
-				if (EnemyArmy[k].Creature.creature.isShooter == flag)
+				if (EnemyArmy[k].Creature.creature.isShooter == fromShooters)
 				{
 					helperArmy.Add(EnemyArmy[k]);
 				}
 			}
-			while (num4 > 0 && helperArmy.Count > 0)
+			while (conversions > 0 && helperArmy.Count > 0)
 			{
 				int index = Random.Range(0, helperArmy.Count);
 				PlayerArmy playerArmy = helperArmy[index];
@@ -1088,19 +1088,19 @@ namespace Braveland.GameData
 				// of every other unit, and never below 1. With MaxStars 12, a total of 11 and a
 				// level-3 unit, the budget is 12 - 11 + 3 = 4. With no star cap, the wave's
 				// MaxLevel bounds it instead.
-				int num6 = ((Waves[Wave].MaxStars <= 0) ? Waves[Wave].MaxLevel : Mathf.Max(Waves[Wave].MaxStars - num5 + playerArmy.Creature.level, 1));
-				int num7 = 0;
+				int starBudget = ((Waves[Wave].MaxStars <= 0) ? Waves[Wave].MaxLevel : Mathf.Max(Waves[Wave].MaxStars - stars + playerArmy.Creature.level, 1));
+				int bestLevel = 0;
 				helperCreatures.Clear();
 				for (int l = 0; l < availableCreatures.Count; l++)
 				{
 					CreatureMetadata creatureMetadata = availableCreatures[l];
-					if (creatureMetadata.creature.isShooter != flag && creatureMetadata.level <= num6)
+					if (creatureMetadata.creature.isShooter != fromShooters && creatureMetadata.level <= starBudget)
 					{
 						// Only the highest-level candidates of the opposite kind that fit the
 						// budget are kept, so a conversion loses as little strength as possible.
-						if (creatureMetadata.level > num7)
+						if (creatureMetadata.level > bestLevel)
 						{
-							num7 = creatureMetadata.level;
+							bestLevel = creatureMetadata.level;
 							helperCreatures.Clear();
 						}
 						helperCreatures.Add(creatureMetadata);
@@ -1110,10 +1110,10 @@ namespace Braveland.GameData
 				// may go unmet.
 				if (helperCreatures.Count != 0)
 				{
-					num5 -= playerArmy.Creature.level;
+					stars -= playerArmy.Creature.level;
 					playerArmy.Creature = helperCreatures[Random.Range(0, helperCreatures.Count)];
-					num5 += playerArmy.Creature.level;
-					num4--;
+					stars += playerArmy.Creature.level;
+					conversions--;
 				}
 			}
 		}
