@@ -364,7 +364,7 @@ namespace Braveland.GameData
 			int stored = PlayerPrefs.GetInt("Arena.IsAvailable", -1);
 			// The value -1 means the key was never written. The result is cached in arenaEnabled
 			// so that later calls skip the save scan.
-			arenaEnabled = ((stored > 0) ? 1 : 0);
+			arenaEnabled = (stored > 0) ? 1 : 0;
 			if (stored > 0)
 			{
 				return true;
@@ -492,7 +492,7 @@ namespace Braveland.GameData
 		{
 			// Any non-NotEnded state means the run is already over, and repeated calls add no
 			// score.
-			if (State != 0)
+			if (State != ArenaSessionState.NotEnded)
 			{
 				return true;
 			}
@@ -528,7 +528,7 @@ namespace Braveland.GameData
 			// After the first wave the shop budget is 70% of the player's leadership. For example,
 			// 200 leadership becomes 140, which sets which creatures are affordable and how many
 			// of each.
-			int leadership = ((Wave == 0) ? Save.Player.GetAttributeValue(PlayerAttribute.Leadership) : Mathf.RoundToInt((float)Save.Player.GetAttributeValue(PlayerAttribute.Leadership) * 0.7f));
+			int leadership = (Wave == 0) ? Save.Player.GetAttributeValue(PlayerAttribute.Leadership) : Mathf.RoundToInt((float)Save.Player.GetAttributeValue(PlayerAttribute.Leadership) * 0.7f);
 			// A stored shop is rebuilt as-is so that reopening or reloading shows the same offers.
 			// Win clears it on advancing.
 			if (!CheckStoredShopItems(shopItems, creatures, abilities, spells, leadership))
@@ -604,7 +604,7 @@ namespace Braveland.GameData
 			for (int i = 0; i < creatures.Length; i++)
 			{
 				CreatureMetadata creatureMetadata = creatures[i];
-				if (!(creatureMetadata == null) && creatureMetadata.level <= waveInfo.MaxLevel)
+				if (creatureMetadata != null && creatureMetadata.level <= waveInfo.MaxLevel)
 				{
 					availableCreatures.Add(creatureMetadata);
 				}
@@ -632,7 +632,7 @@ namespace Braveland.GameData
 				{
 					// MaxLeadership is inclusive because Random.Range on ints excludes its upper
 					// bound.
-					leadership = ((Waves[Wave].MaxLeadership >= Waves[Wave].MinLeadership) ? Random.Range(Waves[Wave].MinLeadership, Waves[Wave].MaxLeadership + 1) : Waves[Wave].MinLeadership);
+					leadership = (Waves[Wave].MaxLeadership >= Waves[Wave].MinLeadership) ? Random.Range(Waves[Wave].MinLeadership, Waves[Wave].MaxLeadership + 1) : Waves[Wave].MinLeadership;
 				}
 				if (leadership <= 0)
 				{
@@ -1088,7 +1088,7 @@ namespace Braveland.GameData
 				// of every other unit, and never below 1. With MaxStars 12, a total of 11 and a
 				// level-3 unit, the budget is 12 - 11 + 3 = 4. With no star cap, the wave's
 				// MaxLevel bounds it instead.
-				int starBudget = ((Waves[Wave].MaxStars <= 0) ? Waves[Wave].MaxLevel : Mathf.Max(Waves[Wave].MaxStars - stars + playerArmy.Creature.level, 1));
+				int starBudget = (Waves[Wave].MaxStars <= 0) ? Waves[Wave].MaxLevel : Mathf.Max(Waves[Wave].MaxStars - stars + playerArmy.Creature.level, 1);
 				int bestLevel = 0;
 				helperCreatures.Clear();
 				for (int l = 0; l < availableCreatures.Count; l++)
