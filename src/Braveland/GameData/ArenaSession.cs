@@ -60,7 +60,7 @@ namespace Braveland.GameData
 
 		private static readonly string[] Arenas = new string[6] { "arena_battle_1", "arena_battle_2", "arena_battle_3", "arena_battle_4", "arena_battle_5", "arena_battle_6" };
 
-		private static readonly WaveInfo[] Waves = new WaveInfo[10]
+		private static readonly WaveInfo[] Waves = new WaveInfo[WaveCount]
 		{
 			new WaveInfo
 			{
@@ -169,7 +169,7 @@ namespace Braveland.GameData
 			}
 		};
 
-		private static readonly ShopInfo[] Shops = new ShopInfo[10]
+		private static readonly ShopInfo[] Shops = new ShopInfo[WaveCount]
 		{
 			default(ShopInfo),
 			new ShopInfo
@@ -256,11 +256,11 @@ namespace Braveland.GameData
 			get
 			{
 				// Negative stored values read as 0, and the setter clamps the same way.
-				return Mathf.Max(PlayerPrefs.GetInt("Arena.Record", 0), 0);
+				return Mathf.Max(PlayerPrefs.GetInt(RecordKey, 0), 0);
 			}
 			set
 			{
-				PlayerPrefs.SetInt("Arena.Record", Mathf.Max(value, 0));
+				PlayerPrefs.SetInt(RecordKey, Mathf.Max(value, 0));
 				PlayerPrefs.Save();
 			}
 		}
@@ -275,7 +275,7 @@ namespace Braveland.GameData
 			set
 			{
 				arenaEnabled = (value ? 1 : 0);
-				PlayerPrefs.SetInt("Arena.IsAvailable", arenaEnabled);
+				PlayerPrefs.SetInt(IsAvailableKey, arenaEnabled);
 				PlayerPrefs.Save();
 			}
 		}
@@ -323,7 +323,7 @@ namespace Braveland.GameData
 		/// <summary>
 		/// This indexes Waves by Wave, so Wave must stay in 0–9.
 		/// </summary>
-		public float GoldFactor => Waves[Wave].GoldFactor * 1f;
+		public float GoldFactor => Waves[Wave].GoldFactor * MasterGoldFactor;
 
 		public bool IsAdvanced
 		{
@@ -339,15 +339,15 @@ namespace Braveland.GameData
 
 		private ArenaSession(bool newRun)
 		{
-			Save = new Save(true, 5, 25);
+			Save = new Save(true, SlotCount, MaxStars);
 			Save.FromElementary(null);
 			// A pending gold bonus is added to a new run's starting 1500 once and then deleted, so
 			// it applies to this run only; a continued run leaves it for the next new one.
-			int gold = 1500;
+			int gold = StartGold;
 			if (newRun)
 			{
-				gold += Mathf.Max(0, PlayerPrefs.GetInt("Arena.GoldBonus", 0));
-				PlayerPrefs.DeleteKey("Arena.GoldBonus");
+				gold += Mathf.Max(0, PlayerPrefs.GetInt(GoldBonusKey, 0));
+				PlayerPrefs.DeleteKey(GoldBonusKey);
 			}
 			Save.Player.SetGold(gold);
 			Wave = 0;
@@ -361,7 +361,7 @@ namespace Braveland.GameData
 			{
 				return arenaEnabled > 0;
 			}
-			int stored = PlayerPrefs.GetInt("Arena.IsAvailable", -1);
+			int stored = PlayerPrefs.GetInt(IsAvailableKey, -1);
 			// The value -1 means the key was never written. The result is cached in arenaEnabled
 			// so that later calls skip the save scan.
 			arenaEnabled = (stored > 0) ? 1 : 0;
@@ -388,7 +388,7 @@ namespace Braveland.GameData
 			// The result is persisted only when it is new or has changed.
 			if (stored < 0 || arenaEnabled != stored)
 			{
-				PlayerPrefs.SetInt("Arena.IsAvailable", arenaEnabled);
+				PlayerPrefs.SetInt(IsAvailableKey, arenaEnabled);
 				PlayerPrefs.Save();
 			}
 			return arenaEnabled > 0;
@@ -401,7 +401,7 @@ namespace Braveland.GameData
 			{
 				// Any previous stored run is overwritten with null. A failure here still returns
 				// the new session.
-				SaveManager.current.Save("Arena", null);
+				SaveManager.current.Save(SaveName, null);
 				return current;
 			}
 			catch
@@ -415,7 +415,7 @@ namespace Braveland.GameData
 			try
 			{
 				// This returns null when there is no stored run or loading throws.
-				JValue stored = SaveManager.current.Load("Arena");
+				JValue stored = SaveManager.current.Load(SaveName);
 				if (stored == null)
 				{
 					return null;
@@ -442,7 +442,7 @@ namespace Braveland.GameData
 			}
 			try
 			{
-				SaveManager.current.Save("Arena", null);
+				SaveManager.current.Save(SaveName, null);
 			}
 			catch
 			{
@@ -454,7 +454,7 @@ namespace Braveland.GameData
 			current = null;
 			try
 			{
-				SaveManager.current.Save("Arena", null);
+				SaveManager.current.Save(SaveName, null);
 			}
 			catch
 			{
@@ -465,18 +465,18 @@ namespace Braveland.GameData
 		{
 			if (gold <= 0)
 			{
-				PlayerPrefs.DeleteKey("Arena.GoldBonus");
+				PlayerPrefs.DeleteKey(GoldBonusKey);
 			}
 			else
 			{
-				PlayerPrefs.SetInt("Arena.GoldBonus", Mathf.Max(0, gold));
+				PlayerPrefs.SetInt(GoldBonusKey, Mathf.Max(0, gold));
 			}
 			PlayerPrefs.Save();
 		}
 
 		public void Store()
 		{
-			SaveManager.current.Save("Arena", Save.ToElementary());
+			SaveManager.current.Save(SaveName, Save.ToElementary());
 		}
 
 		public void Lose(int score)
