@@ -175,7 +175,7 @@ public class ArenaFinishScreen : MonoBehaviour
 		for(var i = 0; i < ArenaFinishScreen.Ranks.Length; i++)
 		{
 			pos.y -= this.recordOffset;
-			var line = (ArenaRecordLine) Instantiate(this.recordLine, pos, Quaternion.identity);
+			var line = Instantiate(this.recordLine, pos, Quaternion.identity);
 			line.opacityController.opacityController = this.screenshotOpacity; 
 			line.transform.parent = this.record;
 			line.number = i + 1;
@@ -217,7 +217,7 @@ public class ArenaFinishScreen : MonoBehaviour
 		if(recordPos < 0)
 		{
 			pos.y -= this.recordOffset;
-			var line = (ArenaRecordLine) Instantiate(this.recordLine, pos, Quaternion.identity);
+			var line = Instantiate(this.recordLine, pos, Quaternion.identity);
 			line.opacityController.opacityController = this.screenshotOpacity; 
 			line.transform.parent = this.record;
 			line.number = ArenaFinishScreen.Ranks.Length + 1;
@@ -353,7 +353,7 @@ public class ArenaFinishScreen : MonoBehaviour
 		
 		var pos = this._newRecordLine.transform.position;
 		pos.z -= 0.1f;
-		var line = (ArenaRecordLine) Instantiate(this.yourRecordLine, pos, Quaternion.identity);
+		var line = Instantiate(this.yourRecordLine, pos, Quaternion.identity);
 		line.opacityController.opacityController = this.screenshotOpacity; 
 		line.transform.parent = this.record;
 		line.isMyRecord = true;
@@ -394,7 +394,7 @@ public class ArenaFinishScreen : MonoBehaviour
 
 	private void OnSettingsTap(PPButtonBase button)
 	{
-		var popup = (SettingsVolumePopup) Instantiate(this.volumePopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
+		var popup = Instantiate(this.volumePopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
 		popup.gameObject.SetActive(true);
 	}
 

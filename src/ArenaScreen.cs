@@ -53,7 +53,7 @@ public class ArenaScreen : MonoBehaviour, IShopItemsContainer
 	
 	Popup IShopItemsContainer.MakeUnitInfoPopup(CreatureMetadata creatureMetadata)
 	{
-		var popup = (UnitInfoShortPopup) Instantiate(this.unitInfoShortPopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
+		var popup = Instantiate(this.unitInfoShortPopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
 		popup.creature = creatureMetadata;
 		popup.gameObject.SetActive(true);
 		return popup;
@@ -61,7 +61,7 @@ public class ArenaScreen : MonoBehaviour, IShopItemsContainer
 
 	Popup IShopItemsContainer.MakeInfo(String title, String description, String comment, PPSpriteBundle iconSpriteBundle, String iconSprite)
 	{
-		var popup = (InfoPopup) Instantiate(this.infoPopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
+		var popup = Instantiate(this.infoPopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
 		popup.title = title;
 		popup.comment = comment;
 		popup.description = description;
@@ -174,7 +174,7 @@ public class ArenaScreen : MonoBehaviour, IShopItemsContainer
 		// Shows one level-up popup at a time until none remain, waiting for each to be destroyed.
 		while(Save.Current.Player.ShouldLevelUp() > 0)
 		{
-			var popup = (LevelUpPopup) Instantiate(this.levelUpPopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
+			var popup = Instantiate(this.levelUpPopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
 			popup.gameObject.SetActive(true);
 			while(popup)
 			{
@@ -268,7 +268,7 @@ public class ArenaScreen : MonoBehaviour, IShopItemsContainer
 
 	private void OnSettingsTap(PPButtonBase button)
 	{
-		var popup = (SettingsVolumePopup) Instantiate(this.volumePopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
+		var popup = Instantiate(this.volumePopup, new Vector3(0f, 0f, 10f), Quaternion.identity);
 		popup.gameObject.SetActive(true);
 	}
 

@@ -47,7 +47,7 @@ public class ArenaShop : MonoBehaviour
         for (int i = 0; i < items.Count; i++)
         {
             var resource = this.slotPrototype;
-            var brick = (ArenaShopItemSlot) Object.Instantiate(resource, position, Quaternion.identity);
+            var brick = Object.Instantiate(resource, position, Quaternion.identity);
             brick.transform.parent = parent;
             brick.opacityController.opacityController = this.opacityController;
             brick.cover.opacityController = this.opacityController;

@@ -64,7 +64,7 @@ public class CreatureStackArenaEnemySlot : CreatureStackBuilderBase
     public override Creature ConfigureStack(CreatureStack stack)
     {
         GameObject source = this._creatureData.gameObject;
-        GameObject creatureGO = (GameObject)Object.Instantiate(source);
+        GameObject creatureGO = Object.Instantiate(source);
         creatureGO.name = this._creatureData.className;
 
         CreatureStackBuilderBase builder = creatureGO.GetComponent<CreatureStackBuilderBase>();

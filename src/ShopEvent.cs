@@ -55,7 +55,7 @@ public class ShopEvent : NodeEvent, IShopItemsContainer
 
 	public override IEnumerator Fire()
 	{
-		var shopPopup = (ShopPopup)Instantiate(node.map.shopPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
+		var shopPopup = Instantiate(node.map.shopPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
 
 		// Only items that are enabled and available are activated and added to the popup.
 		foreach (var ii in this._items)

@@ -33,7 +33,7 @@ public class ShopPopup : Popup
 		for (int i = 0; i < items.Count; i++)
 		{
 			ShopItem item = items[i];
-			ShopPopupItem row = (ShopPopupItem)Instantiate(itemPrototype, itemPrototype.transform.position + new Vector3(0, -i * itemSpacing, 0), Quaternion.identity);
+			ShopPopupItem row = Instantiate(itemPrototype, itemPrototype.transform.position + new Vector3(0, -i * itemSpacing, 0), Quaternion.identity);
 			row.transform.parent = transform;
 			row.name = item.name;
 			row.item = item;
