@@ -125,8 +125,8 @@ public class ArenaFinishScreen : MonoBehaviour
 
 		// A fully won session counts as rank 10 regardless of wave; the bonus is 50 gold per rank,
 		// so 500 at most.
-		var rank = session.State == ArenaSessionState.Won ? 10 : session.Wave;
-		var gold = rank * 50;
+		var rank = session.State == ArenaSessionState.Won ? ArenaSession.WaveCount : session.Wave;
+		var gold = rank * ArenaSession.GoldBonusPerRank;
 		ArenaSession.SetGoldBonus(gold);
 		
 		if(rank == 0)
@@ -145,7 +145,7 @@ public class ArenaFinishScreen : MonoBehaviour
 		this.rankImage.ChangeBundle(this.ranks[0].iconSpriteBundle);
 		this.rankImage.Play(this.ranks[0].iconSprite);
 		this.rankNumber.text = Localization.GetMessage("Arena.Rank");
-		this.rankTitle.text = Localization.GetMessageFormat("Arena.FinishTitle", rank.ToString(), 10.ToString());
+		this.rankTitle.text = Localization.GetMessageFormat("Arena.FinishTitle", rank.ToString(), ArenaSession.WaveCount.ToString());
 		
 		this.nextGoldText.Initialize();
 		this.nextGoldText.text = Localization.GetMessageFormat("Arena.NextGold", "0");
@@ -304,9 +304,9 @@ public class ArenaFinishScreen : MonoBehaviour
 				this.rankImage.ChangeBundle(this.ranks[currentRank].iconSpriteBundle);
 				this.rankImage.Play(this.ranks[currentRank].iconSprite);
 				// Ranks count down from 11 at rank 0 to 1 at rank 10.
-				this.rankNumber.text = Localization.GetMessage("Arena.Rank") + " " + (10 - aniRank + 1).ToString();
+				this.rankNumber.text = Localization.GetMessage("Arena.Rank") + " " + (ArenaSession.WaveCount - aniRank + 1).ToString();
 
-				this.nextGoldText.text = Localization.GetMessageFormat("Arena.NextGold", (currentRank * 50).ToString());
+				this.nextGoldText.text = Localization.GetMessageFormat("Arena.NextGold", (currentRank * ArenaSession.GoldBonusPerRank).ToString());
 				this.nextGoldCoin.localPosition = new Vector3(this.nextGoldText.renderer.bounds.max.x, 0f, 0f);
 
 				if(aniRank == rank)
@@ -331,9 +331,9 @@ public class ArenaFinishScreen : MonoBehaviour
 			this.rankImage.ChangeBundle(this.ranks[rank].iconSpriteBundle);
 			this.rankImage.Play(this.ranks[rank].iconSprite);
 			this.rankTitle.text = this.ranks[rank].title;
-			this.rankNumber.text = Localization.GetMessage("Arena.Rank") + " " + (10 - rank + 1).ToString();
+			this.rankNumber.text = Localization.GetMessage("Arena.Rank") + " " + (ArenaSession.WaveCount - rank + 1).ToString();
 			
-			this.nextGoldText.text = Localization.GetMessageFormat("Arena.NextGold", (rank * 50).ToString());
+			this.nextGoldText.text = Localization.GetMessageFormat("Arena.NextGold", (rank * ArenaSession.GoldBonusPerRank).ToString());
 			this.nextGoldCoin.localPosition = new Vector3(this.nextGoldText.renderer.bounds.max.x, 0f, 0f);
 
 			if(!this._screenshooting)

@@ -134,7 +134,7 @@ public class ArenaScreen : MonoBehaviour, IShopItemsContainer
 		this.socialButton.Tap = this.OnAchievementAuthenticateTap;
 		AchievementManager.Authenticated += this.OnAchievementAuthenticated;
 		
-		this.battleTitle.text = Localization.GetMessageFormat("Arena.BattleTitle", (ArenaSession.Current.Wave + 1).ToString(), 10.ToString());
+		this.battleTitle.text = Localization.GetMessageFormat("Arena.BattleTitle", (ArenaSession.Current.Wave + 1).ToString(), ArenaSession.WaveCount.ToString());
 		
 		yield return null;
 		
