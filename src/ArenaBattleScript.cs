@@ -43,8 +43,8 @@ public class ArenaBattleScript : Script
 		// is emptied and removed from the available army.
 		for(var i = 0; i < player.SlotCount; i++)
 		{
-			var armor = player.GetEquippedArmy(i);
-			if(armor == null)
+			var slotArmy = player.GetEquippedArmy(i);
+			if(slotArmy == null)
 			{
 				continue;
 			}
@@ -55,13 +55,13 @@ public class ArenaBattleScript : Script
 				var stack = army[j];
 				// Summoned stacks are skipped and the creature class must match, so a stack from
 				// another slot or a summon never keeps this slot alive.
-				if(!stack.isSummoned && stack.originalIndex == i && stack.creature.metadata.className == armor.Creature.className)
+				if(!stack.isSummoned && stack.originalIndex == i && stack.creature.metadata.className == slotArmy.Creature.className)
 				{
 					if(!stack.isDead && stack.count > 0)
 					{
 						// Capped by the equipped count, so a battle can never grow a slot beyond
 						// what was bought.
-						left = Mathf.Min(armor.Count, stack.count);
+						left = Mathf.Min(slotArmy.Count, stack.count);
 					}
 				}
 			}
@@ -69,11 +69,11 @@ public class ArenaBattleScript : Script
 			if(left <= 0)
 			{
 				player.SetEquippedArmy(i, null);
-				player.AvailableArmy.Remove(armor);
+				player.AvailableArmy.Remove(slotArmy);
 			}
 			else
 			{
-				armor.Count = left;
+				slotArmy.Count = left;
 			}
 		}
 		

@@ -47,15 +47,15 @@ public class ArenaShop : MonoBehaviour
         for (int i = 0; i < items.Count; i++)
         {
             var resource = this.slotPrototype;
-            var brick = Object.Instantiate(resource, position, Quaternion.identity);
-            brick.transform.parent = parent;
-            brick.opacityController.opacityController = this.opacityController;
-            brick.cover.opacityController = this.opacityController;
+            var slot = Object.Instantiate(resource, position, Quaternion.identity);
+            slot.transform.parent = parent;
+            slot.opacityController.opacityController = this.opacityController;
+            slot.cover.opacityController = this.opacityController;
             position.x += this.slotsSpacing;
-            brick.shop = this;
-            brick.item = this.items[i];
-            this.slots[i] = brick;
-            brick.gameObject.SetActive(true);
+            slot.shop = this;
+            slot.item = this.items[i];
+            this.slots[i] = slot;
+            slot.gameObject.SetActive(true);
         }
     }
 

@@ -58,16 +58,16 @@ public class ShopEvent : NodeEvent, IShopItemsContainer
 		var shopPopup = Instantiate(node.map.shopPopupPrototype, new Vector3(0, 0, 20), Quaternion.identity);
 
 		// Only items that are enabled and available are activated and added to the popup.
-		foreach (var ii in this._items)
+		foreach (var item in this._items)
 		{
-			if (!ii.isEnabled)
+			if (!item.isEnabled)
 				continue;
 
-			if (!ii.isAvailable)
+			if (!item.isAvailable)
 				continue;
 
-			ii.Activate();
-			shopPopup.items.Add(ii);
+			item.Activate();
+			shopPopup.items.Add(item);
 		}
 
 		shopPopup.gameObject.SetActive(true);
@@ -83,12 +83,12 @@ public class ShopEvent : NodeEvent, IShopItemsContainer
 	public override void Configure(JObject config)
 	{
 		base.Configure(config);
-		var c = config.Object("items");
+		var itemConfigs = config.Object("items");
 
-		foreach (var ii in this._items)
+		foreach (var item in this._items)
 		{
-			var i = c.Object(ii.name);
-			ii.Configure(i);
+			var itemConfig = itemConfigs.Object(item.name);
+			item.Configure(itemConfig);
 		}
 	}
 
@@ -132,10 +132,10 @@ public class ShopEvent : NodeEvent, IShopItemsContainer
 		_items = GetComponentsInChildren<ShopItem>();
 		items = new Dictionary<string, ShopItem>(_items.Length);
 
-		foreach (var ii in _items)
+		foreach (var item in _items)
 		{
-			ii.shop = this;
-			items[ii.name] = ii;
+			item.shop = this;
+			items[item.name] = item;
 		}
 
 		if (pulseTransform != null)
@@ -245,8 +245,8 @@ public class ShopEvent : NodeEvent, IShopItemsContainer
 
 	public Popup MakeInfo(string title, string description, string comment, PPSpriteBundle iconSpriteBundle, string iconSprite)
 	{
-		var p = WorldMap.current.MakeInfo(title, description, iconSpriteBundle, iconSprite);
-		p.comment = comment;
-		return p;
+		var popup = WorldMap.current.MakeInfo(title, description, iconSpriteBundle, iconSprite);
+		popup.comment = comment;
+		return popup;
 	}
 }
