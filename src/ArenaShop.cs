@@ -46,8 +46,7 @@ public class ArenaShop : MonoBehaviour
         this.slots = new ArenaShopItemSlot[this.items.Count];
         for (int i = 0; i < items.Count; i++)
         {
-            var resource = this.slotPrototype;
-            var slot = Object.Instantiate(resource, position, Quaternion.identity);
+            var slot = Object.Instantiate(this.slotPrototype, position, Quaternion.identity);
             slot.transform.parent = parent;
             slot.opacityController.opacityController = this.opacityController;
             slot.cover.opacityController = this.opacityController;

@@ -63,8 +63,7 @@ public class CreatureStackArenaEnemySlot : CreatureStackBuilderBase
 
     public override Creature ConfigureStack(CreatureStack stack)
     {
-        GameObject source = this._creatureData.gameObject;
-        GameObject creatureGO = Object.Instantiate(source);
+        GameObject creatureGO = Object.Instantiate(this._creatureData.gameObject);
         creatureGO.name = this._creatureData.className;
 
         CreatureStackBuilderBase builder = creatureGO.GetComponent<CreatureStackBuilderBase>();

@@ -1139,8 +1139,7 @@ namespace Braveland.GameData
 
 		private static T CreateShopItem<T>(string name, IShopItemsContainer shop) where T : ShopItem
 		{
-			GameObject obj = new GameObject(name);
-			T result = obj.AddComponent<T>();
+			T result = new GameObject(name).AddComponent<T>();
 			result.shop = shop;
 			return result;
 		}
